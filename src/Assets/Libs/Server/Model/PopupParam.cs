@@ -1,0 +1,9 @@
+internal class PopupParam {
+	public string key;
+	public object[] data;
+	
+	public PopupParam(string key, object[] data) {
+		this.key = key;
+		this.data = data;
+	}
+}
