@@ -153,7 +153,7 @@ public class RewardManager {
             CollectionData.puzzleUpdate();
         }
 
-        if (DefenceMain.state != DefenceMain.State.ALL) {
+        if (DefenceMain.state != DefenceMain.DefenceState.None) {
             return;
         }
 

@@ -31,7 +31,11 @@ public class Setting {
         provider = "googleplay";
         baseGameUrl = "http://game.defence.example/game/"; ;
         requestLoginUrl = "http://login.defence.example/game/login/Login";
-        
+        string envLoginUrl = System.Environment.GetEnvironmentVariable("GAME_LOGIN_URL");
+        if (!string.IsNullOrEmpty(envLoginUrl)) {
+            requestLoginUrl = envLoginUrl;
+        }
+
     }
 
     internal static string getLoginParam() {

@@ -186,7 +186,7 @@ class MixPopup : MonoBehaviour
 
 	public void startEffect(Card card)
 	{
-		targetCard = new GachaCard(card);
+		targetCard = new GachaCard(card, 0);
 
 		objBg.SetActive(true);
 		aniBg.gameObject.GetComponent<RectTransform>().localScale = new Vector2(0.72f, 0.65f);

@@ -117,12 +117,12 @@ public class NewCardPopup : MonoBehaviour
 	public void onClickMix()
 	{
 		SoundManager.playSound(Constants.SOUND_CHANNEL_EFFECT, "click");
-		CardLogic.doMix(modelId, startEffect);
+		CardLogic.doMix(modelId, startEffect, string.Empty);
 	}
 
 	public void startEffect(Card card)
 	{
-		targetCard = new GachaCard(card);
+		targetCard = new GachaCard(card, 0);
 
 		startChar();
 	}

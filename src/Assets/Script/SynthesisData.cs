@@ -4,6 +4,9 @@ using System.Collections.Generic;
 using System;
 
 class SynthesisData {
+	// 합성 탭 (무기, 방어구, 서적, 반지, 목걸이, 지팡이, 망토)
+	public enum CAT { WEAPON = 1, ARMOR, BOOK, RING, NECKLACE, WAND, CLOAK }
+
 	private static Dictionary<int, List<SynthesisModel>> synthesisListDict = new Dictionary<int, List<SynthesisModel>>();
 	private static Dictionary<int, SynthesisModel> synthesisDict = new Dictionary<int, SynthesisModel>();
 	private static ArrayList synthesisModelList;

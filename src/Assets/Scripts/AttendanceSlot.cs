@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Hashtable = System.Collections.Hashtable;
 
-using PacketDefine;
 
 class AttendanceSlot : MonoBehaviour
 {

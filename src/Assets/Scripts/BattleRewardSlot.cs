@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Hashtable = System.Collections.Hashtable;
 
-using PacketDefine;
 
 class BattleRewardSlot : MonoBehaviour
 {

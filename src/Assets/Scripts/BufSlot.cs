@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using System.Text;
 using Hashtable = System.Collections.Hashtable;
 
-using PacketDefine;
 
 class BufSlot : MonoBehaviour
 {

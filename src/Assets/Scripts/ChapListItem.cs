@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Hashtable = System.Collections.Hashtable;
 
-using PacketDefine;
 
 public class ChapListItem : MonoBehaviour
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Text;
-using Rosetta;
 using Spine.Unity;
 using UnityEngine.UI;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Rosetta;
 using UnityEngine.UI;
 using System.Text;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Rosetta;
 using UnityEngine.UI;
 
 public class TutoPopup : MonoBehaviour 

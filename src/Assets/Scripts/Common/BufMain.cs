@@ -1,9 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Jboy.Common;
-using CommonProtocol;
 using System.Collections.Generic;
-using CodeStage.AntiCheat.ObscuredTypes;
 
 class BufMain : MonoBehaviour {
 	public GameObject objChar;

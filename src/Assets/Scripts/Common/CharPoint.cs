@@ -1,7 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Jboy.Common;
-using CommonProtocol;
 using UnityEngine.SceneManagement;
 
 public class CharPoint : MonoBehaviour {

@@ -1,11 +1,8 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System;
-using Jboy.Common;
-using CommonProtocol;
 using System.Collections;
 using System.Collections.Generic;
-using CodeStage.AntiCheat.ObscuredTypes;
 
 public class LevelupEffect : MonoBehaviour {
     public GameObject objLevelUpEffect;

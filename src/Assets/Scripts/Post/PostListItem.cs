@@ -1,7 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using CodeStage.AntiCheat.ObscuredTypes;
-using DG.Tweening;
 
 public class PostListItem : MonoBehaviour
 {

@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System;
-using CodeStage.AntiCheat.ObscuredTypes;
-using DG.Tweening;
 using System.Text;
 
 public class PuzzleListItem : MonoBehaviour

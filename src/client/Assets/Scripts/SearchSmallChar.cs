@@ -1,7 +1,6 @@
 using UnityEngine;
 using Spine.Unity;
 using UnityEngine.UI;
-using Rosetta;
 
 public class SearchSmallChar : MonoBehaviour
 {

@@ -1,10 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System;
-using Jboy.Common;
-using CommonProtocol;
 using System.Text;
-using CodeStage.AntiCheat.ObscuredTypes;
 
 class StageListItem: MonoBehaviour {
 	public Image imgHasPuzzle;

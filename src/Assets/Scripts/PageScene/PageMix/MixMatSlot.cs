@@ -1,5 +1,4 @@
 using UnityEngine;
-using LitJson;
 using UnityEngine.UI;
 using System;
 using System.Text;

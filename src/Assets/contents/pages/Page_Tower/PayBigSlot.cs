@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Text;
 using System;
-using Stores;
 using UnityEngine.UI;
 
 class PayBigSlot : MonoBehaviour

@@ -58,7 +58,7 @@ class WarLogic
 			GameView.loadPopupSimple("battle_result", new object[]{2, PlayerData.player.reward_medal});
 		}
 
-		if (DefenceMain.state == InterDefence.DefenceState.NONE)
+		if (DefenceMain.state == DefenceMain.DefenceState.None)
 		{
 			GameView.isOpenMainBattleState = false;
 			if (isPre == false)

@@ -48,7 +48,7 @@ public class DTextObject : MonoBehaviour {
 	{
 		traitBg.SetActive(true);
 
-		if (trait.traitType == DTrait.TraitType.None)
+		if (trait.traitType == DTrait.TraitType.NONE)
 			return;
 
 		textMesh = transform.Find("text").GetComponent<TextMesh>();

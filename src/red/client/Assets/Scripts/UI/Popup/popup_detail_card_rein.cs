@@ -1218,7 +1218,7 @@ public class CardInfoPopup : MonoBehaviour
                     }
                     else
                     {
-                        talnetCardSlot1.Build(trait);
+                        talnetCardSlot1.Build(trait, false);
                     }
                 }
             }
@@ -1230,7 +1230,7 @@ public class CardInfoPopup : MonoBehaviour
                 }
                 else
                 {
-                    talnetCardSlot1.Build(null);
+                    talnetCardSlot1.Build(null, false);
                 }
             }
         }
@@ -1254,7 +1254,7 @@ public class CardInfoPopup : MonoBehaviour
                     }
                     else
                     {
-                        talnetCardSlot2.Build(trait2);
+                        talnetCardSlot2.Build(trait2, false);
                     }
                 }
             }
@@ -1266,7 +1266,7 @@ public class CardInfoPopup : MonoBehaviour
                 }
                 else
                 {
-                    talnetCardSlot2.Build(null);
+                    talnetCardSlot2.Build(null, false);
                 }
             }
         }
@@ -1290,7 +1290,7 @@ public class CardInfoPopup : MonoBehaviour
                     }
                     else
                     {
-                        talnetCardSlot3.Build(trait3);
+                        talnetCardSlot3.Build(trait3, false);
                     }
                 }
             }
@@ -1302,7 +1302,7 @@ public class CardInfoPopup : MonoBehaviour
                 }
                 else
                 {
-                    talnetCardSlot3.Build(null);
+                    talnetCardSlot3.Build(null, false);
                 }
             }
         }

@@ -619,7 +619,7 @@ public class DMBase
             SoundManager.playDefenceEffect(SoundManager.INTERDEFECT, "collapse");
             unit.sa.state.SetAnimation(1, "die_idle", MetaData.trueLoop);
             unit.sa.state.SetAnimation(2, "die", MetaData.falseLoop);
-            new DSkillEff(unit.getBase(), DSkillEff.BASE_SKILL).playCastleBreak(unit.spineObject.transform.position);
+            new DSkillEff(unit.getBase(), 0).playCastleBreak(unit.spineObject.transform.position);
             if (isLeft)
             {
                 DefenceMain.setGameover(DefenceMain.DefenceResult.Lose);
@@ -748,12 +748,12 @@ public class DMBase
     {
         DUnit tempUnit = trait.getUnit();
         DBuff buff = new DBuff(type, tempUnit.getStatByString(eff), duration, num, trait);
-        if(type == TraitModel.BASE_BUFF)
+        if(type == "BaseBuff")
         {
             baseBuffStat[tempUnit.getStatByString(eff)] += num;
             baseBuffList.AddLast(buff);
         }
-        else if (type == TraitModel.BASE_DEBUFF)
+        else if (type == "BaseDebuff")
         {
             baseBuffStat[tempUnit.getStatByString(eff)] -= num;
             baseBuffList.AddLast(buff);
@@ -785,11 +785,11 @@ public class DMBase
     //baseBuff 해제 함수
     public void removeBaseBuff(string type, DUnit.Stat stat, float num)
     {
-        if (type == TraitModel.BASE_BUFF)
+        if (type == "BaseBuff")
         {
             baseBuffStat[stat] -= num;
         }
-        else if (type == TraitModel.BASE_DEBUFF)
+        else if (type == "BaseDebuff")
         {
             baseBuffStat[stat] += num;
         }

@@ -2,8 +2,6 @@ using System;
 using UnityEngine;
 using Spine;
 using Spine.Unity;
-using Spine.Unity.Modules;
-using AssemblyCSharp;
 
 internal class DSkill
 {

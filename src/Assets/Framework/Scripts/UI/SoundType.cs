@@ -1,0 +1,10 @@
+/// <summary>
+/// 사운드 채널 (SoundManager.playSound 의 type : 1 = bgm, 2 = effect)
+/// </summary>
+public static class SoundType
+{
+	// 효과음
+	public const int SE = 2;
+	// UI 버튼음
+	public const int UI = 2;
+}

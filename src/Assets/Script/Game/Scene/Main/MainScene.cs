@@ -1,0 +1,18 @@
+using UnityEngine;
+
+// scMain: opens the page the player came back to, else the main page
+public class MainScene : MonoBehaviour
+{
+    void Start()
+    {
+        GameView.start();
+        if (MapData.prev_page_key != null && MapData.prev_page_key.Length > 0)
+        {
+            GameView.loadPage(MapData.prev_page_key);
+        }
+        else
+        {
+            GameView.loadPage("main");
+        }
+    }
+}

@@ -1,0 +1,79 @@
+using UnityEngine;
+using UnityEngine.UI;
+using System.Collections;
+
+/// <summary>
+/// 상단 은화 패널
+/// </summary>
+public class SilverPanel : MonoBehaviour
+{
+	public Text textSilver;
+
+	private int curValue = -1;		// 표시중인 값
+	private int targetValue;		// 표시할 값
+	private bool isCount = false;	// 카운트 연출중
+
+	/// <summary>
+	/// 은화 표시. isDirect 가 false 이면 이전 값에서 카운트 연출.
+	/// </summary>
+	public void Build(int silver, bool isDirect = false)
+	{
+		targetValue = silver;
+
+		if (isDirect || curValue < 0 || curValue == silver || !gameObject.activeInHierarchy)
+		{
+			OnEnd();
+			return;
+		}
+
+		if (!isCount)
+		{
+			isCount = true;
+			StartCoroutine(countValue());
+		}
+	}
+
+	IEnumerator countValue()
+	{
+		float startValue = curValue;
+		float tmpNum = 0f;
+		float factor = 2f;
+
+		while (tmpNum < 1f)
+		{
+			tmpNum += Time.deltaTime * factor;
+			if (tmpNum > 1f)
+			{
+				tmpNum = 1f;
+			}
+			curValue = (int)(startValue + (targetValue - startValue) * tmpNum);
+			textSilver.text = Number.commaInt(curValue);
+			yield return null;
+		}
+
+		isCount = false;
+		curValue = targetValue;
+		textSilver.text = Number.commaInt(curValue);
+	}
+
+	void OnDisable()
+	{
+		// 비활성화 되면 코루틴도 멈춘다.
+		isCount = false;
+	}
+
+	/// <summary>
+	/// 연출 종료. 최종 값으로 표시.
+	/// </summary>
+	public void OnEnd()
+	{
+		if (isCount)
+		{
+			StopAllCoroutines();
+			isCount = false;
+		}
+
+		curValue = targetValue;
+		textSilver.text = Number.commaInt(curValue);
+	}
+}

@@ -1,0 +1,110 @@
+// Stand-in for the Unity scenes, which are not in the repository: for each scene, the components
+// it starts and their inspector keys, nothing else. Types are looked up by name in the Game assembly.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+
+public static class Scenes
+{
+    // scene -> objects: name, then "Type" or "Type key=value ..." per component
+    static readonly Dictionary<string, string[][]> table = new Dictionary<string, string[][]>
+    {
+        ["scLoading"] = new[]
+        {
+            new[] { "로딩", "LoadingMain" },
+            new[] { "#basePool", "Popup key=#pool type=1" },
+            new[] { "#baseCover", "Popup key=#cover type=1" },
+            new[] { "Base", "Popup key=Base type=1", "BasePopup" },
+            new[] { "Decision", "Popup key=Decision type=1", "DecisionPopup" },
+            new[] { "agree", "Popup key=agree type=1", "AgreePopup" },
+            new[] { "exit", "Popup key=exit type=1" },
+            new[] { "Loading", "Loading" },
+            new[] { "LoadingPage", "LoadingPage" },
+            new[] { "Volatile", "Volatile" },
+            new[] { "RetryAlet", "RetryAlet" },
+        },
+        ["scTitle"] = new[] { new[] { "TitleMain", "TitleMain" } },
+        ["scMain"] = new[]
+        {
+            new[] { "MainScene", "MainScene" },
+            new[] { "ItemGetEffect", "ItemGetEffect" },
+            new[] { "LevelupEffect", "LevelupEffect" },
+            new[] { "TutorialScript", "TutorialScript" },
+            new[] { "#mainPool", "Popup key=#pool type=10" },
+            new[] { "#mainCover", "Popup key=#cover type=10" },
+            page("main", "Page_Main"), page("stage", "Page_Stage"), page("card_info", "Page_CardInfo"),
+            page("card_deploy", "Page_CardDeploy"), page("card", "Page_Card"), page("tower", "Page_Tower"),
+            page("search", "Page_Search"), page("relation", "Page_Relation"), page("gacha", "Page_Gacha"),
+            page("guild", "Page_Guild"), page("battle", "Page_Battle"), page("create", "Page_Name"),
+            page("mix", "Page_Mix"), page("post", "Page_Post"), page("synthesis", "Page_Synthesis"),
+            page("research", "Page_Research"), page("collection", "Page_Collection"), page("shop", "Page_Shop"),
+            popup("CardInfo", "CardInfoPopup"), popup("mix_info", "MixInfoPopup"), popup("mix_select", "MixSelectPopup"),
+            popup("puzzle_full", "PuzzleFullPopup"), popup("item_info", "ItemInfoPopup"), popup("guild_info", "GuildInfo"),
+            popup("guild_make", "GuildMakePopup"), popup("guild_manage", "GuildManagePopup"), popup("guild_auth", "GuildAuthPopup"),
+            popup("guild_member", "GuildMemberInfoPopup"), popup("banq", "BanqPopup"), popup("battle_result", "BattleResultPopup"),
+            popup("battle_log", "BattleLogPopup"), popup("battle_reward", "BattleRewardPopup"), popup("buf_info", "BufPopup"),
+            popup("ranking", "RankPopup"), popup("quest_main", "QuestPopup"), popup("resource", "ResourcePopup"),
+            popup("reward", "RewardPopup"), popup("search_reward", "SearchRewardPopup"), popup("shop_buy", "ShopBuyPopup"),
+            popup("shop_level", "ShopLevelPopup"), popup("new_tuto", "TutoPopup"), popup("attendance", "AttendancePopup"),
+            popup("event", "EventPopup"), popup("card_log", "CardLogPopup"), popup("connect", "ConnectPopup"),
+            popup("coupon", "CouponPopup"), popup("gacha_detail", "GachaDetail"), popup("notice", "NoticePopup"),
+            popup("option", "OptionPopup"), popup("pay", "PayPopup"), popup("post_main", "PostPopup"),
+            popup("mail_write", "MailWritePopup"),
+        },
+        ["scGacha"] = new[] { new[] { "Gacha", "Gacha" } },
+        ["scDialogue"] = new[] { new[] { "Dialogue", "Dialogue" } },
+        ["scDefence"] = new[]
+        {
+            new[] { "Defence", "Defence" }, new[] { "DefenceStage", "DefenceStage" }, new[] { "DefenceUI", "DefenceUI" },
+            new[] { "PopupDefenceOver", "PopupDefenceOver" }, new[] { "PopupPause", "PopupPause" },
+            new[] { "DTutorialControl", "DTutorialControl" }, new[] { "DefenceCutScene", "DefenceCutScene" },
+            new[] { "DBossCutScene", "DBossCutScene" },
+        },
+        ["scDefenceTest"] = new[] { new[] { "DefenceTest", "DefenceTest" } },
+    };
+
+    static string[] page(string key, string type) { return new[] { "page_" + key, "Page key=" + key + " group=0", type }; }
+    static string[] popup(string key, string type) { return new[] { "popup_" + key, "Popup key=" + key + " type=10", type }; }
+
+    static Assembly game = typeof(GameView).Assembly;
+
+    // SceneManager.sceneBuilder: makes the scene's objects inactive, sets the inspector keys, then wakes them
+    public static void build(string scene)
+    {
+        string[][] objects;
+        if (!table.TryGetValue(scene, out objects))
+        {
+            Debug.Log("[Player] no scene " + scene);
+            return;
+        }
+        List<GameObject> made = new List<GameObject>();
+        foreach (string[] obj in objects)
+        {
+            GameObject go = new GameObject(obj[0]);
+            go.SetActive(false);
+            for (int i = 1; i < obj.Length; i++)
+            {
+                string[] parts = obj[i].Split(' ');
+                Type type = game.GetType(parts[0]);
+                if (type == null)
+                {
+                    Debug.Log("[Player] " + scene + ": no class " + parts[0] + " in this build");
+                    continue;
+                }
+                Component c = go.AddComponent(type);
+                for (int p = 1; p < parts.Length; p++)
+                {
+                    string[] kv = parts[p].Split('=');
+                    FieldInfo f = type.GetField(kv[0], BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+                    f.SetValue(c, Convert.ChangeType(kv[1], f.FieldType));
+                }
+            }
+            made.Add(go);
+        }
+        foreach (GameObject go in made)
+        {
+            go.SetActive(true);
+        }
+    }
+}

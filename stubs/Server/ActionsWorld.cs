@@ -1,0 +1,599 @@
+// Stands in for the game's server: the actions of battles, gacha, shop, iap, mail, quests, search and guild.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Linq;
+
+namespace Server
+{
+    public partial class StandInServer
+    {
+        // ---- defence (story stages) ------------------------------------------------------------
+
+        XElement newCrypt()
+        {
+            XElement crypt = Beans.create("defenceCrypt", "type", 1, "key", Guid.NewGuid().ToString("N").Substring(0, 16));
+            st.set("defenceCrypt", crypt);
+            return crypt;
+        }
+
+        XElement section(int id)
+        {
+            XElement s = st.list("section").Find("section_id", id);
+            if (s == null)
+            {
+                s = Beans.create("section", "section_id", id, "stage_reward", "0000000000", "is_new", 1, "view_new", "0000000000");
+                st.listOf("section").Add(s);
+            }
+            return s;
+        }
+
+        XElement stage(Req r)
+        {
+            return st.rows("stage", "stageModel").With("section_id", r.I("section_id")).With("type", r.I("type") == 2 ? 2 : 1).Find("idx", r.I("idx"));
+        }
+
+        Reply doDefence(Req r)
+        {
+            if (stage(r) == null) return Reply.error(2, "no such stage");
+            return new Reply().add(P).add(newCrypt()).add(section(r.I("section_id"))).list("card", st.deckCards(P.I("deck")));
+        }
+
+        Reply doDefenceEnd(Req r)
+        {
+            XElement model = stage(r);
+            var rep = new Reply();
+            if (r.I("result") == 1 && model != null)
+            {
+                XElement s = section(model.I("section_id"));
+                char[] stars = s.S("stage_reward").PadRight(10, '0').ToCharArray();
+                int i = model.I("idx") - 1;
+                bool first = i < stars.Length && stars[i] == '0';
+                if (i < stars.Length) stars[i] = '3';
+                s.Set("stage_reward", new string(stars));
+                advance(model);
+                st.give("s0*" + model.I("earn_silver") + " e0*" + model.I("earn_exp") + " " + model.S("display_reward")
+                    + (first ? " " + model.S("first_reward") : ""), rep);
+                rep.list("section", new[] { s });
+            }
+            rep.add(P).add(st.get("player_gacha")).list("reward_item", rep.rewardItems);
+            st.progressQuests(r.S("quest"), rep);
+            return rep;
+        }
+
+        // the player's last stage moves on when the last open stage is cleared
+        void advance(XElement model)
+        {
+            if (model.I("type") != 1) return;
+            int sec = model.I("section_id"), idx = model.I("idx");
+            if (sec != P.I("last_section") || idx < P.I("last_stage")) return;
+            if (model.I("next_stage") != -1) { P.Set("last_stage", idx + 1); return; }
+            XElement next = st.rows("section", "sectionModel").With("type", 1).Where(x => x.I("id") > sec).OrderBy(x => x.I("id")).FirstOrDefault();
+            if (next != null) P.Set("last_section", next.I("id")).Set("last_stage", 1);
+        }
+
+        Reply doDefenceInstant(Req r)
+        {
+            XElement model = stage(r);
+            if (model == null) return Reply.error(2, "no such stage");
+            var rep = new Reply();
+            st.give("s0*" + model.I("earn_silver") + " e0*" + model.I("earn_exp") + " " + model.S("display_reward"), rep);
+            rep.add(P);
+            st.progressQuests(r.S("quest"), rep);
+            return rep;
+        }
+
+        // ---- tower ---------------------------------------------------------------------------
+
+        XElement tower { get { return st.get("player_tower"); } }
+
+        Reply doTowerJoin(Req r)
+        {
+            tower.Set("status", 2).Set("start", 1).Set("cur_seq", 0).Set("money", 0).Set("reward_chk", 0);
+            return new Reply().add(P).add(tower);
+        }
+
+        Reply doTowerStart(Req r)
+        {
+            if (st.rows("tower", "towerInfoModel").With("tower_id", 1).Find("seq", r.I("seq")) == null) return Reply.error(2, "no such floor");
+            return new Reply().add(newCrypt()).add(tower).list("card", st.deckCards(P.I("deck")));
+        }
+
+        Reply doTowerEnd(Req r)
+        {
+            var rep = new Reply();
+            int seq = r.I("seq");
+            XElement info = st.rows("tower", "towerInfoModel").With("tower_id", 1).Find("seq", seq);
+            if (r.I("result") == 1)
+            {
+                tower.Set("cur_seq", seq).Set("last_seq", Math.Max(seq, tower.I("last_seq"))).Set("money", r.I("money"));
+                if (seq >= st.rows("tower", "towerInfoModel").With("tower_id", 1).Max(x => x.I("seq"))) tower.Set("status", 4);
+                if (info != null) st.give("s0*" + info.I("silver") + " w0*" + info.I("medal"), rep);
+            }
+            else tower.Set("status", 3);
+            rep.add(P).add(tower).add(st.get("player_gacha")).list("reward_item", rep.rewardItems);
+            st.progressQuests(r.S("quest"), rep);
+            return rep;
+        }
+
+        Reply doTowerInit(Req r)
+        {
+            tower.Set("status", 0).Set("start", 0).Set("cur_seq", 0).Set("money", 0).Set("select_npc", "").Set("result_type", 0).Set("result_value", 0);
+            return new Reply().add(P).add(tower);
+        }
+
+        Reply doTowerReward(Req r)
+        {
+            var rep = new Reply();
+            XElement model = st.rows("tower", "towerModel").Find("id", 1);
+            if (model != null && tower.I("reward_chk") == 0) st.give(model.S("reward"), rep);
+            tower.Set("reward_chk", 1);
+            return rep.add(P).add(tower);
+        }
+
+        Reply doTowerNpc(Req r)
+        {
+            XElement npc = st.rows("tower", "towerNpcModel").Find("id", r.I("sid"));
+            if (npc == null) return Reply.error(2, "no such npc");
+            string sel = tower.S("select_npc");
+            tower.Set("select_npc", (sel.Length > 0 ? sel + "," : "") + npc.I("id") + "*" + npc.S("max_value"))
+                .Set("npc_count", tower.I("npc_count") + 1).Set("result_type", npc.I("id")).Set("result_value", npc.S("max_value"));
+            return new Reply().add(tower);
+        }
+
+        // ---- war (PvP) -------------------------------------------------------------------------
+
+        Reply warInfo(Req r)
+        {
+            return new Reply().add(P).add(st.get("war")).add(st.get("player_war")).add(st.get("player_war_stat"))
+                .list("player_war_stat", st.list("player_war_stat"));
+        }
+
+        Reply doWar(Req r)
+        {
+            XElement oppo = st.list("warOppo").Find("id", r.I("target_id"));
+            if (oppo == null) return Reply.error(2, "no such opponent");
+            int deck = st.list("deploy").Find("idx", 3) != null ? 3 : P.I("deck");
+            var cards = st.deckCards(deck);
+            var theirs = st.list("oppo_card").With("owner", oppo.I("id")).ToList();
+            for (int i = 0; i < 12; i++) cards.Add(i < theirs.Count ? theirs[i] : Beans.create("card", "card_id", 0));
+            return new Reply().add(newCrypt()).add(oppo).list("card", cards).list("research", st.list("oppo_research"));
+        }
+
+        Reply doWarEnd(Req r)
+        {
+            var rep = new Reply();
+            XElement pw = st.get("player_war");
+            bool win = r.I("result") == 1;
+            if (win) { pw.Inc("point1", 10); st.give("m0*10", rep); }
+            XElement oppo = st.list("warOppo").Find("id", r.I("target_id"));
+            st.listOf("war_record").Add(Beans.create("war_record", "id", st.nextId(), "oppo_id", r.I("target_id"),
+                "oppo_player_name", oppo == null ? "" : oppo.S("name"), "is_attack", 1, "is_win", win ? 1 : 0, "record_at", now));
+            XElement item = rep.rewardItems.FirstOrDefault() ?? Beans.create("reward_item", "type", "Medal");
+            rep.add(pw).add(item).add(P).add(st.get("player_gacha")).list("player_war_stat", st.list("player_war_stat"));
+            st.progressQuests(r.S("quest"), rep);
+            return rep;
+        }
+
+        Reply rankList(Req r)
+        {
+            // type 1 = war ranking, 2 = tower ranking: the same players, sorted by rank
+            return new Reply().list("rank_player", st.list("rank_player").OrderBy(x => x.I("rank")));
+        }
+
+        // ---- gacha ---------------------------------------------------------------------------
+
+        Reply doGacha(Req r)
+        {
+            int id = r.I("id");
+            if (st.rows("gacha", "gachaModel").Find("id", id) == null) return Reply.error(2, "no such gacha");
+            int cardId = st.draw("gacha_pool", id);
+            bool owned = st.card(cardId) != null;
+            XElement c = st.addCard(cardId);
+            c.Set("count", owned ? c.I("count") + 1 : 1);
+            XElement g = st.get("player_gacha");
+            if (g.I("free1") > 0) g.Set("free1", 0);
+            var rep = new Reply().list("card", new[] { c.Copy().Set("gacha", "1") }).add(P).add(g);
+            st.progressQuests(r.S("quest"), rep);
+            return rep;
+        }
+
+        // ---- shop ----------------------------------------------------------------------------
+
+        Reply shopBuy(Req r)
+        {
+            XElement shop = st.list("shop").Find("id", r.I("shop_id"));
+            XElement item = shop == null ? null : shop.Element("item_list").Elements().Find("idx", r.I("idx"));
+            if (item == null) return Reply.error(2, "no such item");
+            var rep = new Reply();
+            st.give(item.S("reward"), rep);
+            item.Inc("count", 1);
+            shop.Inc("exp", item.I("exp"));
+            return rep.add(item).add(P).add(shop).list("shop", st.list("shop"));
+        }
+
+        Reply shopRefresh(Req r)
+        {
+            XElement shop = st.list("shop").Find("id", r.I("shop_id"));
+            if (shop == null) return Reply.error(2, "no such shop");
+            shop.Set("refresh_at", 0);
+            return new Reply().add(P).add(shop);
+        }
+
+        // ---- iap -----------------------------------------------------------------------------
+
+        XElement premium(string key)
+        {
+            XElement p = st.list("premium").Find("key", key);
+            if (p == null) { p = Beans.create("premium", "key", key); st.listOf("premium").Add(p); }
+            return p;
+        }
+
+        Reply buyIap(XElement iap, Reply rep)
+        {
+            st.give(iap.S("reward"), rep);
+            if (iap.I("type") == 1 && iap.S("key").Length > 0)
+                premium(iap.S("key")).Set("left", 30).Set("cash", iap.I("cash")).Set("possible", 1).Set("buy_at", now);
+            return rep.add(P).list("premium", st.list("premium"));
+        }
+
+        Reply iapBuy(Req r)
+        {
+            XElement iap = st.list("iap").Find("code", r.S("data"));
+            if (iap == null) return Reply.error(2, "no such item");
+            return buyIap(iap, new Reply()).add(st.get("player_tower"));
+        }
+
+        Reply doIap(Req r)
+        {
+            // the receipt is not checked: extra_data (provider none/dev) or data names the item
+            XElement iap = st.list("iap").Find("code", r.S("extra_data")) ?? st.list("iap").Find("code", r.S("data"));
+            if (iap == null) return Reply.error(2, "no such item");
+            XElement result = Beans.create("iap_result", "order_id", "order-" + st.nextId(), "code", iap.S("code"), "is_test", 1);
+            return buyIap(iap, new Reply()).add(result);
+        }
+
+        Reply doPremium(Req r)
+        {
+            XElement p = premium(r.S("key"));
+            var rep = new Reply();
+            if (p.I("possible") > 0)
+            {
+                st.give("g0*" + p.I("cash"), rep);
+                p.Set("possible", 0).Set("left", Math.Max(0, p.I("left") - 1));
+            }
+            return rep.add(P).list("premium", st.list("premium"));
+        }
+
+        // ---- mail ----------------------------------------------------------------------------
+
+        XElement mail(Req r) { return st.list("mail").Find("id", r.I("mail_id")); }
+
+        void countMail()
+        {
+            var mails = st.list("mail");
+            P.Set("mail_unread", mails.Count(m => m.I("type") == 2 && m.I("read_chk") == 0))
+             .Set("mail_unread_reward", mails.Count(m => m.I("type") == 1 && m.I("reward_chk") == 0));
+        }
+
+        Reply mailRead(Req r)
+        {
+            XElement m = mail(r);
+            if (m == null) return Reply.error(2, "no such mail");
+            m.Set("read_chk", 1);
+            countMail();
+            return new Reply().add(m);
+        }
+
+        Reply mailRewardOne(Req r)
+        {
+            XElement m = mail(r);
+            if (m == null) return Reply.error(2, "no such mail");
+            var rep = new Reply();
+            if (m.I("reward_chk") == 0) st.give(m.S("reward"), rep);
+            m.Set("read_chk", 1).Set("reward_chk", 1);
+            countMail();
+            return rep.add(m);
+        }
+
+        Reply mailRewardAll(Req r)
+        {
+            var rep = new Reply();
+            var done = new List<XElement>();
+            foreach (XElement m in st.list("mail").With("type", 1).With("reward_chk", 0))
+            {
+                st.give(m.S("reward"), rep);
+                m.Set("read_chk", 1).Set("reward_chk", 1);
+                done.Add(m);
+            }
+            countMail();
+            return rep.list("mail", done);
+        }
+
+        Reply mailDelOne(Req r)
+        {
+            XElement m = mail(r);
+            if (m != null) m.Remove();
+            countMail();
+            return new Reply();
+        }
+
+        Reply mailSend(Req r)
+        {
+            st.listOf("sent_mail").Add(Beans.create("mail", "id", st.nextId(), "type", 2, "title", r.S("title"),
+                "sender", P.S("name"), "summary", r.S("receiver"), "detail", r.S("msg"), "mail_at", now));
+            return new Reply().add(P);
+        }
+
+        // ---- quests --------------------------------------------------------------------------
+
+        Reply questReady(Req r)
+        {
+            XElement q = st.list("quest2").Find("qcode", r.S("qcode"));
+            if (q == null) return Reply.error(2, "no such quest");
+            if (q.I("state") < 2) q.Set("state", 2).Set("count", Math.Max(q.I("count"), q.I("max_count")));
+            return new Reply().add(q);
+        }
+
+        Reply completeQuests(IEnumerable<XElement> quests, bool group)
+        {
+            var rep = new Reply();
+            XElement last = null;
+            foreach (XElement q in quests.ToList())
+            {
+                st.give(group ? q.S("group_reward") : q.S("reward"), rep);
+                q.Set("state", 3);
+                XElement pq = st.get("player_quest2");
+                string counter = q.S("type") == "daily" ? "daily_count" : q.S("type") == "repeat" ? "repeat_count" : "normal_count";
+                pq.Add(counter, 1);
+                last = q;
+                if (group) break;   // a group's reward is given once
+            }
+            if (last != null) rep.add(last);
+            return rep.add(st.get("player_quest2"));
+        }
+
+        Reply questComplete(Req r)
+        {
+            XElement q = st.list("quest2").Find("qcode", r.S("qcode"));
+            if (q == null) return Reply.error(2, "no such quest");
+            return completeQuests(new[] { q }, false);
+        }
+
+        Reply questCompleteGroup(Req r)
+        {
+            var qs = st.list("quest2").With("group_id", r.I("group_id")).ToList();
+            if (qs.Count == 0) return Reply.error(2, "no such quest");
+            Reply rep = completeQuests(qs, true);
+            foreach (XElement q in qs) q.Set("state", 4);
+            return rep;
+        }
+
+        Reply questCompleteEvent(Req r)
+        {
+            var qs = st.list("quest2").With("group_id", r.I("group_id")).ToList();
+            Reply rep = qs.Count == 0 ? new Reply() : completeQuests(qs, true);
+            foreach (XElement q in qs) q.Set("state", 4);
+            XElement one = rep.root.Element("quest2");
+            if (one != null) one.Remove();   // doCompleteEvent reads quest2_list, not quest2
+            return rep.list("quest2", qs);
+        }
+
+        // ---- search --------------------------------------------------------------------------
+
+        XElement search { get { return st.get("player_search"); } }
+
+        // "sid,reward" of the area offering search sid
+        string area(int sid)
+        {
+            for (int i = 1; i <= 8; i++)
+            {
+                string a = search.S("search_area" + i);
+                if (a.StartsWith(sid + ",")) return a;
+            }
+            return sid + ",";
+        }
+
+        Reply searchSelect(Req r)
+        {
+            search.Set("area", area(r.I("sid")));
+            return new Reply().add(search);
+        }
+
+        Reply searchStart(Req r)
+        {
+            XElement model = st.rows("search", "searchModel").Find("id", r.I("sid"));
+            if (model == null) return Reply.error(2, "no such area");
+            search.Set("area", area(r.I("sid"))).Set("army_data", r.S("data")).Set("status", 1)
+                .Set("end_at", now + 60L * model.I("use_time")).Inc("search_count", 1);
+            var rep = new Reply().add(P).add(search);
+            st.progressQuests(r.S("quest"), rep);
+            return rep;
+        }
+
+        Reply searchCancel(Req r)
+        {
+            search.Set("status", 0).Set("end_at", 0).Set("area", "").Set("army_data", "");
+            return new Reply().add(search);
+        }
+
+        Reply searchComplete(Req r)
+        {
+            if (search.I("status") == 1) search.Set("status", 2).Set("end_at", 0);
+            return new Reply().add(P).add(search);
+        }
+
+        Reply searchReward(Req r)
+        {
+            var rep = new Reply();
+            string a = search.S("area");
+            int comma = a.IndexOf(',');
+            if (search.I("status") >= 2 && comma >= 0) st.give(a.Substring(comma + 1), rep);
+            search.Set("status", 0).Set("end_at", 0).Set("area", "").Set("army_data", "").Inc("exp", 10);
+            return rep.add(P).add(search);
+        }
+
+        // ---- guild ---------------------------------------------------------------------------
+
+        XElement myGuild { get { return P.I("guild_id") > 0 ? st.get("guild") : null; } }
+
+        Reply guildList(Req r)
+        {
+            string q = r.S("search");
+            return new Reply().add(P).list("guild", st.list("guild").Where(g => q.Length == 0 || g.S("name").Contains(q)));
+        }
+
+        Reply guildProfile(Req r)
+        {
+            int tid = r.I("tid");
+            if (tid == P.I("id")) return new Reply().add(P);
+            XElement m = members().Find("player_id", tid);
+            if (m == null) return Reply.error(2, "no such player");
+            return new Reply().add(Beans.create("player", "id", tid, "name", m.S("player_name"), "level", m.I("player_level"),
+                "main", m.I("player_main"), "guild_id", P.I("guild_id"), "guild_name", P.S("guild_name")));
+        }
+
+        /// <summary>The members of the player's guild: the player and the world's members.</summary>
+        List<XElement> members()
+        {
+            var l = new List<XElement>();
+            XElement own = st.get("player_guild");
+            if (myGuild == null || own == null) return l;
+            l.Add(own.Set("player_name", P.S("name")).Set("player_level", P.I("level")).Set("player_main", P.I("main")));
+            foreach (XElement m in st.list("member")) l.Add(m.Set("guild_id", P.I("guild_id")));
+            return l;
+        }
+
+        Reply memberGrade(Req r, int grade)
+        {
+            XElement m = members().Find("player_id", r.I("tid"));
+            if (m != null) m.Set("grade", grade);
+            return new Reply().add(P).add(st.get("player_guild")).list("player_guild", members());
+        }
+
+        Reply guildSec(Req r)
+        {
+            XElement m = st.list("member").Find("player_id", r.I("tid"));
+            if (m != null) { m.Remove(); if (myGuild != null) myGuild.Inc("cur_member", -1); }
+            return new Reply().add(myGuild).add(P).list("player_guild", members());
+        }
+
+        Reply guildAuthMaster(Req r)
+        {
+            if (myGuild == null) return Reply.error(2, "no guild");
+            myGuild.Set("master_name", P.S("name"));
+            st.get("player_guild").Set("grade", 3);
+            return new Reply().add(myGuild).add(P).add(st.get("player_guild")).list("player_guild", members());
+        }
+
+        Reply guildReqOk(Req r)
+        {
+            XElement q = st.list("guild_req").Find("id", r.I("msg_id"));
+            if (q != null)
+            {
+                q.Remove();
+                st.listOf("member").Add(Beans.create("player_guild", "player_id", q.I("player_id"), "player_name", q.S("sender"),
+                    "player_level", 1, "grade", 1, "join_at", now));
+                if (myGuild != null) myGuild.Inc("cur_member", 1);
+            }
+            return new Reply().add(P).list("guild_req", st.list("guild_req"));
+        }
+
+        Reply guildReqCancel(Req r)
+        {
+            XElement q = st.list("guild_req").Find("id", r.I("msg_id"));
+            if (q != null) q.Remove();
+            return new Reply().add(P).list("guild_req", st.list("guild_req"));
+        }
+
+        Reply guildReqAllCancel(Req r)
+        {
+            st.listOf("guild_req").RemoveNodes();
+            return new Reply().add(P).list("guild_req", new XElement[0]);
+        }
+
+        Reply joinGuild(XElement g, int grade)
+        {
+            st.set("guild", g);
+            st.set("player_guild", Beans.create("player_guild", "player_id", P.I("id"), "guild_id", g.I("id"), "player_level", P.I("level"),
+                "player_name", P.S("name"), "player_main", P.I("main"), "grade", grade, "join_at", now, "last_login_at", now));
+            P.Set("guild_id", g.I("id")).Set("guild_name", g.S("name"));
+            return new Reply().add(st.get("guild")).add(P).add(st.get("player_guild"));
+        }
+
+        Reply guildMake(Req r)
+        {
+            XElement g = Beans.create("guild", "id", st.nextId(), "name", r.S("name"), "image", "1", "type", r.I("type"), "level", 1,
+                "cur_member", 1, "max_member", 15, "master_name", P.S("name"), "intro", r.S("intro"), "create_at", now,
+                "is_public", r.I("public"), "next_exp", 100);
+            return joinGuild(g, 3);
+        }
+
+        Reply guildJoin(Req r)
+        {
+            XElement g = st.list("guild").Find("id", r.I("guild_id"));
+            if (g == null) return Reply.error(2, "no such guild");
+            return joinGuild(g.Copy().Inc("cur_member", 1), 1);
+        }
+
+        Reply guildMod(Req r)
+        {
+            if (myGuild == null) return Reply.error(2, "no guild");
+            myGuild.Set("type", r.I("type")).Set("is_public", r.I("public")).Set("notice", r.S("notice")).Set("intro", r.S("intro")).Set("image", r.I("img_idx"));
+            return new Reply().add(myGuild).add(P);
+        }
+
+        Reply guildLeave(bool withGuild)
+        {
+            XElement g = myGuild ?? Beans.create("guild");
+            st.set("guild", null);
+            st.set("player_guild", null);
+            P.Set("guild_id", 0).Set("guild_name", "");
+            var rep = new Reply();
+            if (withGuild) rep.add(g.Copy().Inc("cur_member", -1));
+            return rep.add(P).add(Beans.create("player_guild", "player_id", P.I("id")));
+        }
+
+        Reply addChat(Req r)
+        {
+            XElement pg = st.get("player_guild");
+            st.listOf("chat").Add(Beans.create("chat", "idx", st.nextId(), "player_id", P.I("id"), "name", P.S("name"),
+                "grade", pg == null ? 0 : pg.I("grade"), "type", 1, "msg", r.S("msg")));
+            return new Reply().add(P).list("chat", st.list("chat"));
+        }
+
+        Reply openBanq(Req r)
+        {
+            XElement model = st.rows("buf", "bufModel").Find("id", r.I("id"));
+            if (model == null) return Reply.error(2, "no such banquet");
+            long end = now + (long)model.F("time");
+            XElement banq = Beans.create("banq", "id", st.nextId(), "buf_id", model.I("id"), "grade", 1, "name", P.S("name"), "count", 1,
+                "max_count", Math.Max(1, model.I("count")), "join_list", P.I("id"), "end_at", end, "level", model.I("req_level"));
+            st.listOf("banq").Add(banq);
+            XElement buf = addBuf(model, end);
+            XElement pg = st.get("player_guild");
+            if (pg != null) pg.Set("open_banquet_at", now);
+            var rep = new Reply().add(banq).add(buf).add(P).add(st.get("player_gacha")).add(pg);
+            st.progressQuests(r.S("quest"), rep);
+            return rep;
+        }
+
+        Reply joinBanq(Req r)
+        {
+            XElement banq = st.list("banq").Find("id", r.I("bid"));
+            if (banq == null) return Reply.error(2, "no such banquet");
+            banq.Inc("count", 1).Set("join_list", banq.S("join_list") + (banq.S("join_list").Length > 0 ? "," : "") + P.I("id"));
+            XElement model = st.rows("buf", "bufModel").Find("id", banq.I("buf_id"));
+            var rep = new Reply().add(addBuf(model, banq.L("end_at"))).add(P).list("banq", st.list("banq")).add(st.get("player_guild"));
+            st.progressQuests(r.S("quest"), rep);
+            return rep;
+        }
+
+        XElement addBuf(XElement model, long end)
+        {
+            XElement buf = st.list("buf").Find("buf_id", model.I("id"));
+            if (buf == null) { buf = Beans.create("buf", "buf_id", model.I("id")); st.listOf("buf").Add(buf); }
+            return buf.Set("buf_type", model.I("type")).Set("value", model.S("value")).Set("buf_name", model.S("name")).Set("end_at", end);
+        }
+    }
+}

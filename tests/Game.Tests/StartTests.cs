@@ -1,0 +1,86 @@
+using UnityEngine;
+using Xunit;
+
+// The start: options kept across a restart, the login against the server stand-in, scLoading to the main page.
+public class StartTests
+{
+    public StartTests()
+    {
+        TestGame.start();
+    }
+
+    [Fact]
+    public void optionFlagsSurviveARestart()
+    {
+        DataDic.setPushState(true);
+        DataDic.setStorySkip(false);
+        PlayerPrefs.reload();
+        Assert.True(DataDic.chkPushState());
+        Assert.False(DataDic.chkStorySkip());
+    }
+
+    [Fact]
+    public void loginFillsThePlayerTheCardsAndTheModels()
+    {
+        Setting.init();
+        GameData.init();
+        GameView.init();
+        TestGame.Host host = TestGame.host();
+        Comm.init(host);
+        ModelLoader.init(host);
+        TickGenerator.init(host);
+        Comm.initUrl(TestGame.server.baseUrl);
+
+        bool loggedIn = false;
+        GameServer.startLoginProcess(() => loggedIn = true);
+        TestGame.runUntil(() => loggedIn);
+        bool loaded = false;
+        GameServer.startUserLogin(() => loaded = true);
+        TestGame.runUntil(() => loaded);
+
+        Assert.Equal("Tester", PlayerData.player.name);
+        Assert.Equal(8, CardData.getCardList().Count);
+        Assert.Equal("劉備", CardData.get(PlayerData.player.main).model.name1);
+        Assert.Empty(EngineLoop.exceptions);
+    }
+
+    [Fact]
+    public void errorReplyOpensTheDecisionPopup()
+    {
+        UnityEngine.SceneManagement.SceneManager.LoadScene("scLoading");
+        TestGame.runUntil(() => TestGame.active<TitleMain>() != null);
+        Comm.initUrl(TestGame.server.baseUrl);
+        bool shown = false;
+        Comm.request("no/SuchAction", null, res => shown = GameData.chkErrorMsg(res));
+        TestGame.runUntil(() => shown);
+        DecisionPopup popup = TestGame.active<DecisionPopup>();
+        Assert.NotNull(popup);
+        Assert.Equal("unknown action", popup.detail.text);
+    }
+
+    [Fact]
+    public void loadingReachesTheMainPageWithThePlayersData()
+    {
+        TestGame.toMain();
+        Page_Main main = TestGame.active<Page_Main>();
+        Assert.True(main.gameObject.activeInHierarchy);
+        string screen = TestGame.screen();
+        Assert.Contains("Tester", screen);
+        Assert.Contains(Number.commaInt(PlayerData.player.silver), screen);
+        Assert.Empty(EngineLoop.exceptions);
+    }
+
+    [Fact]
+    public void maintenanceReplyLeadsBackToTheTitle()
+    {
+        TestGame.toMain();
+        TestGame.server.failStatus = 503;
+        QuestLogic2.doGetQuest2ListOnly();
+        TestGame.runUntil(() => TestGame.active<BasePopup>() != null);
+        BasePopup popup = TestGame.active<BasePopup>();
+        Assert.Equal("メンテナンス時間です。", popup.detail.text);
+        TestGame.server.failStatus = 0;
+        popup.btnOk.onClick.Invoke();
+        TestGame.runUntil(() => TestGame.active<TitleMain>() != null && TestGame.active<Page_Main>() == null);
+    }
+}
