@@ -10,6 +10,8 @@ public class DataLayerTests
     {
         TestGame.start();
         GameData.init();
+        Comm.init(TestGame.host());
+        Comm.initUrl(TestGame.server.baseUrl);
     }
 
     static Response parse(string xml)

@@ -47,8 +47,7 @@ public class StartTests
     [Fact]
     public void errorReplyOpensTheDecisionPopup()
     {
-        UnityEngine.SceneManagement.SceneManager.LoadScene("scLoading");
-        TestGame.runUntil(() => TestGame.active<TitleMain>() != null);
+        TestGame.toTitle();
         Comm.initUrl(TestGame.server.baseUrl);
         bool shown = false;
         Comm.request("no/SuchAction", null, res => shown = GameData.chkErrorMsg(res));

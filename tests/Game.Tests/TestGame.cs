@@ -1,8 +1,11 @@
 using System;
 using System.IO;
+using System.Reflection;
+using System.Reflection.Emit;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using Server;
 using Xunit;
 
 // What every test starts from: a clean engine, empty PlayerPrefs, a fresh server stand-in on a free port.
@@ -15,11 +18,32 @@ static class TestGame
         if (server != null) server.stop();
         Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", Path.Combine(Path.GetTempPath(), "game-tests-playerprefs.txt"));
         EngineLoop.reset();
+        restartStatics();
         PlayerPrefs.DeleteAll();
         server = new StandInServer();
         server.start();
         Environment.SetEnvironmentVariable("GAME_LOGIN_URL", server.loginUrl);
         SceneManager.sceneBuilder = Scenes.build;
+    }
+
+    // the game keeps its state in static fields: put them back as a new process would have them
+    static void restartStatics()
+    {
+        foreach (Type type in typeof(GameView).Assembly.GetTypes())
+        {
+            if (type.IsGenericTypeDefinition) continue;
+            foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                if (f.IsLiteral || f.IsInitOnly) continue;
+                f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+            }
+            if (type.TypeInitializer == null) continue;
+            DynamicMethod rerun = new DynamicMethod("rerun", null, Type.EmptyTypes, type.Module, true);
+            ILGenerator il = rerun.GetILGenerator();
+            il.Emit(OpCodes.Call, type.TypeInitializer);
+            il.Emit(OpCodes.Ret);
+            ((Action)rerun.CreateDelegate(typeof(Action)))();
+        }
     }
 
     // a MonoBehaviour for the game's statics to run their coroutines on
@@ -35,13 +59,19 @@ static class TestGame
         Assert.True(EngineLoop.runUntil(cond, seconds), "timed out");
     }
 
+    // scLoading to the title, the terms already agreed to
+    public static void toTitle()
+    {
+        DataDic.setAgree1(true);
+        SceneManager.LoadScene("scLoading");
+        runUntil(() => active<TitleMain>() != null);
+        EngineLoop.run(0.5f);
+    }
+
     // from scLoading through the title (sign-in refused, go on without it) to the main page
     public static void toMain()
     {
-        SceneManager.LoadScene("scLoading");
-        runUntil(() => active<TitleMain>() != null);
-        DataDic.setAgree1(true);
-        EngineLoop.run(0.5f);
+        toTitle();
         Input.tap();
         runUntil(() => active<DecisionPopup>() != null);
         active<DecisionPopup>().btnNo.onClick.Invoke();
