@@ -55,13 +55,13 @@ class GiftSlot : MonoBehaviour {
 
 	public void onClickBuy() {
 
-		SoundManager.playSound (SOUND_TYPE.BUTTON, "click");
+		SoundManager.playSound (SoundManager.Ch.UI, "click");
 
 	}
 
 	public void onClickThis() {
 		if(giftModel != null) {
-			SoundManager.playSound (SOUND_TYPE.BUTTON, "click");
+			SoundManager.playSound (SoundManager.Ch.UI, "click");
 			RewardItem ri = new RewardItem ();
 			ri.type = "Gift";
 			ri.id = giftModel.id;

@@ -92,7 +92,7 @@ class GuildListItem : MonoBehaviour {
 		if(myGuild == null) {
 			return;
 		}
-		SoundManager.playSound (SOUND_TYPE.BUTTON, "click");
+		SoundManager.playSound (SoundManager.Ch.UI, "click");
 		GameView.loadPopupSimple ("guild_info", myGuild);
 	}
 

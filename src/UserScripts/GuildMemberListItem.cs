@@ -120,7 +120,7 @@ class GuildMemberListItem : MonoBehaviour {
 	}
 
 	public void onClickThis() {
-		SoundManager.playSound (SOUND_TYPE.BUTTON, "click");
+		SoundManager.playSound (SoundManager.Ch.UI, "click");
 		GameView.loadPopupSimple ("guild_member", member.player_id);		
 	}
 

@@ -42,17 +42,17 @@ class GuildReqListItem : MonoBehaviour {
 	}
 
 	public void onClickInfo() {
-		SoundManager.playSound (SOUND_TYPE.BUTTON, "click");
+		SoundManager.playSound (SoundManager.Ch.UI, "click");
 		GameView.loadPopupSimple ("guild_member", myReq.player_id);
 	}
 
 	public void onClickOk() {
-		SoundManager.playSound (SOUND_TYPE.BUTTON, "click");
+		SoundManager.playSound (SoundManager.Ch.UI, "click");
 		GuildLogic.reqGuildReqOk(PlayerData.get().guild_id, myReq.player_id, myReq.id);
 	}
 
 	public void onClickNo() {
-		SoundManager.playSound (SOUND_TYPE.BUTTON, "click");
+		SoundManager.playSound (SoundManager.Ch.UI, "click");
 		GuildLogic.reqGuildReqCancel(PlayerData.get().guild_id, myReq.player_id, myReq.id);
 	}
 }

@@ -179,7 +179,7 @@ class LineSlot : MonoBehaviour {
 
 	public void onClickJoin() {
 		if(curBanq != null) {
-			SoundManager.playSound (SOUND_TYPE.BUTTON, "click");
+			SoundManager.playSound (SoundManager.Ch.UI, "click");
 			PlayerLogic.reqJoinBanq (curBanq.id);
 		}
 	}

@@ -98,6 +98,7 @@ namespace UnityEngine
     static class Cloner
     {
         static readonly Assembly engineAsm = typeof(Object).Assembly;
+        const int ArrayLength = 24;
 
         // The copy keeps the original's local position; with no parent it becomes a root of the current scene.
         internal static Object Instantiate(Object original, Transform parent)
@@ -206,6 +207,7 @@ namespace UnityEngine
     static class Inspector
     {
         static readonly Assembly engineAsm = typeof(Object).Assembly;
+        const int ArrayLength = 24;
 
         internal static bool IsSerialized(FieldInfo f)
         {
@@ -219,7 +221,15 @@ namespace UnityEngine
             for (var ty = c.GetType(); ty != null && ty.Assembly != engineAsm; ty = ty.BaseType)
                 foreach (var f in ty.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (!IsSerialized(f) || f.GetValue(c) != null) continue;
+                    if (!IsSerialized(f)) continue;
+                    var cur = f.GetValue(c);
+                    if (cur is Array have && typeof(Object).IsAssignableFrom(f.FieldType.GetElementType()))
+                    {
+                        for (int i = 0; i < have.Length; i++)
+                            if (have.GetValue(i) == null) have.SetValue(Blank(f.FieldType.GetElementType(), f.Name + i, c, depth), i);
+                        continue;
+                    }
+                    if (cur != null) continue;
                     var v = Blank(f.FieldType, f.Name, c, depth);
                     if (v != null) f.SetValue(c, v);
                 }
@@ -228,7 +238,16 @@ namespace UnityEngine
         static object Blank(Type ft, string name, Component owner, int depth)
         {
             if (ft == typeof(string)) return "";
-            if (ft.IsArray) return ft.GetArrayRank() == 1 ? Array.CreateInstance(ft.GetElementType(), 0) : null;
+            if (ft.IsArray)
+            {
+                if (ft.GetArrayRank() != 1) return null;
+                // a prefab's slot arrays hold their slots: the code indexes them by number
+                var et = ft.GetElementType();
+                int n = typeof(Object).IsAssignableFrom(et) && depth < 2 ? ArrayLength : 0;
+                var arr = Array.CreateInstance(et, n);
+                for (int i = 0; i < n; i++) arr.SetValue(Blank(et, name + i, owner, depth), i);
+                return arr;
+            }
             if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(ft);
             if (!typeof(Object).IsAssignableFrom(ft) || ft.IsAbstract) return null;
             if (ft == typeof(GameObject)) return Child(owner, name);

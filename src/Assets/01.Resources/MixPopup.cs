@@ -167,7 +167,7 @@ class MixPopup : MonoBehaviour
 
 	public void onClose()
 	{
-		SoundManager.playSound(Constants.SOUND_CHANNEL_EFFECT, "click_back");
+		SoundManager.playSound(SoundManager.Ch.UI, "click_back");
 
 		onEnd();
 		basePopup.closePopup();
@@ -180,7 +180,7 @@ class MixPopup : MonoBehaviour
 
 	public void onClickMix()
 	{
-		SoundManager.playSound(Constants.SOUND_CHANNEL_EFFECT, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 		CardLogic.doMix(modelId, startEffect, string.Empty);
 	}
 
@@ -190,7 +190,7 @@ class MixPopup : MonoBehaviour
 
 		objBg.SetActive(true);
 		aniBg.gameObject.GetComponent<RectTransform>().localScale = new Vector2(0.72f, 0.65f);
-		SoundManager.playSound(Constants.SOUND_CHANNEL_EFFECT, "door");
+		SoundManager.playSound(SoundManager.Ch.UI, "door");
 
 		aniBg.Initialize(true);
 
@@ -375,7 +375,7 @@ class MixPopup : MonoBehaviour
 		int i = 0;
 
 		while(i < cardGrade) {
-			SoundManager.playSound(Constants.SOUND_CHANNEL_EFFECT, "star");
+			SoundManager.playSound(SoundManager.Ch.UI, "star");
 			if(cardGrade == 1) {
 				imgStars[i].texture = ImageLoader.star1;
 			} else if(cardGrade == 2) {

@@ -130,7 +130,7 @@ public class MixSelectPopup : MonoBehaviour {
 
 	public void onClose()
 	{
-		SoundManager.playSound(Constants.SOUND_CHANNEL_EFFECT, "click_back");
+		SoundManager.playSound(SoundManager.Ch.UI, "click_back");
 
 		basePopup.closePopup();
 	}

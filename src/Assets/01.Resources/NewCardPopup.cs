@@ -103,7 +103,7 @@ public class NewCardPopup : MonoBehaviour
 
 	public void onClose()
 	{
-		SoundManager.playSound(Constants.SOUND_CHANNEL_EFFECT, "click_back");
+		SoundManager.playSound(SoundManager.Ch.UI, "click_back");
 
 		onEnd();
 		basePopup.closePopup();
@@ -116,7 +116,7 @@ public class NewCardPopup : MonoBehaviour
 
 	public void onClickMix()
 	{
-		SoundManager.playSound(Constants.SOUND_CHANNEL_EFFECT, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 		CardLogic.doMix(modelId, startEffect, string.Empty);
 	}
 

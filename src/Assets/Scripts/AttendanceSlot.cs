@@ -198,7 +198,7 @@ class AttendanceSlot : MonoBehaviour
 			return;
 		}
 
-		SoundManager.playSound( SoundSystem.KIND.SE,"click" );
+		SoundManager.playSound( SoundManager.Ch.UI,"click" );
 
 		AttendanceLogic.doAttendanceGetReward( curType,curItem.aid );
 	}

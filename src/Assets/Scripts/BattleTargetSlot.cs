@@ -72,7 +72,7 @@ class BattleTargetSlot : MonoBehaviour
 
 	public void onClick()
 	{
-		SoundManager.playSound( SoundSystem.KIND.SE,"click" );
+		SoundManager.playSound( SoundManager.Ch.UI,"click" );
 
 		if( CardData.isAblePVP() == false )
 		{

@@ -312,7 +312,7 @@ public class ChapListItem : MonoBehaviour
 	{
 		if( model != null )
 		{
-			SoundManager.playSound( SoundSystem.KIND.SE,"click" );
+			SoundManager.playSound( SoundManager.Ch.UI,"click" );
 
 			if( chkEnable == false )
 			{

@@ -26,10 +26,8 @@ public class SoundManager
 
 	private string lastBgm;
 
-	// playSound 의 type : 1 = bgm, 2 = effect
-	public class Ch { public const int UI = 2; }
-	public enum DefenceEffect { EFF_A = 1, EFF_B = 2 }
-	public const int INTERDEFECT = 2;
+	// the channel (type) of playSound and playDefenceEffect: 1 = bgm, 2 = effect
+	public class Ch { public const int BGM = 1; public const int UI = 2; }
 
 	public SoundManager()
 	{

@@ -289,7 +289,7 @@ class MixListItem : MonoBehaviour
 	/// </summary>
 	public void onClickMix()
 	{
-		SoundManager.playSound (ESFX.Click, "click");
+		SoundManager.playSound (SoundManager.Ch.UI, "click");
 		int slotCalc = 0;
 
 		StringBuilder matData = new StringBuilder();
@@ -315,7 +315,7 @@ class MixListItem : MonoBehaviour
 	/// </summary>
 	public void onClickMixScroll()
 	{
-		SoundManager.playSound (ESFX.Click, "click");
+		SoundManager.playSound (SoundManager.Ch.UI, "click");
 		GameView.loadPopupSimple("mix_info" ,new object[] { model });
 	}
 

@@ -223,7 +223,7 @@ public class PostListItem : MonoBehaviour
 			return;
 		}
 			
-		SoundManager.playSound (ESFX.Click, "click");
+		SoundManager.playSound (SoundManager.Ch.UI, "click");
 		MailLogic.doGetRewardOne (this.curMail);
 	}
 
@@ -242,7 +242,7 @@ public class PostListItem : MonoBehaviour
 			return;
 		}
 
-		SoundManager.playSound (ESFX.Click, "click");
+		SoundManager.playSound (SoundManager.Ch.UI, "click");
 		MailLogic.doReadOne (this.curMail);
 	}
 }

@@ -164,7 +164,7 @@ public class PuzzleListItem : MonoBehaviour
 	{
 		if (model != null)
 		{
-			SoundManager.playSound (ESFX.Click, "click");
+			SoundManager.playSound (SoundManager.Ch.UI, "click");
 			GameView.loadPopupSimple("puzzle_full", new object[]{ model });
 		}
 	}

@@ -184,7 +184,7 @@ class QuestListItem : MonoBehaviour
 			return;
 		}
 
-		SoundManager.playSound(ESFX.Click, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 
 		QuestLogic2.doCompleteQuest2(curQuest, null);
 	}

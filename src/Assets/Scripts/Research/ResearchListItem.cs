@@ -173,7 +173,7 @@ public class ResearchListItem : MonoBehaviour
 	public void onClickInfo()
 	{
 		if(! canClick) return;
-		SoundManager.playSound (ESFX.Click, "click");
+		SoundManager.playSound (SoundManager.Ch.UI, "click");
 		if(model != null) 
 		{
 			// 실제 서버로직.

@@ -56,14 +56,14 @@ public class ConnectPopup : MonoBehaviour
 
     public void onClose()
     {
-        SoundManager.playSound((int)SoundType.SE, "click_back");
+        SoundManager.playSound((int)SoundManager.Ch.UI, "click_back");
         onEnd();
         basePopup.closePopup();
     }
 
     public void onClickConnect()
     {
-        SoundManager.playSound((int)SoundType.SE, "click");
+        SoundManager.playSound((int)SoundManager.Ch.UI, "click");
 
         SceneControl.closeCurLoadTitle();
     }

@@ -53,7 +53,7 @@ public class DecisionPopup : MonoBehaviour
 
 	void onYes()
 	{
-		SoundManager.playSound((int)SoundType.SE, "click");
+		SoundManager.playSound((int)SoundManager.Ch.UI, "click");
 		basePopup.closePopup();
 		if(callback != null)
 		{
@@ -63,7 +63,7 @@ public class DecisionPopup : MonoBehaviour
 
 	void onNo()
 	{
-		SoundManager.playSound((int)SoundType.SE, "click_back");
+		SoundManager.playSound((int)SoundManager.Ch.UI, "click_back");
 		basePopup.closePopup();
 		if(callback2 != null)
 		{

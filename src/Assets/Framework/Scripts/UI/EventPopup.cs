@@ -320,7 +320,7 @@ public class EventPopup: MonoBehaviour
 
     public void onClose()
     {
-        SoundManager.playSound((int)SoundType.SE, "click_back");
+        SoundManager.playSound((int)SoundManager.Ch.UI, "click_back");
         basePopup.closePopup();
     }
 }

@@ -55,7 +55,7 @@ public class BattleRewardPopup : MonoBehaviour
 
     public void onClose()
     {
-        SoundManager.playSound((int)SOUND.EFFECT, "click_back");
+        SoundManager.playSound((int)SoundManager.Ch.UI, "click_back");
         onEnd();
 
         basePopup.closePopup();
@@ -142,6 +142,6 @@ public class BattleRewardPopup : MonoBehaviour
 
     public void openHelp()
     {
-        SoundManager.playSound((int)SOUND.EFFECT, "click");
+        SoundManager.playSound((int)SoundManager.Ch.UI, "click");
     }
 }

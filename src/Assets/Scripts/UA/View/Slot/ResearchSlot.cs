@@ -141,7 +141,7 @@ public class ResearchSlot : MonoBehaviour {
         if (canClick == false)
             return;
 
-        SoundManager.playSound(SoundType.UI, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
 
         if (model != null) {
 
@@ -163,7 +163,7 @@ public class ResearchSlot : MonoBehaviour {
     }
 
     public void playCompleteEffect() {
-        SoundManager.playSound(SoundType.UI, "research_levelup");
+        SoundManager.playSound(SoundManager.Ch.UI, "research_levelup");
         StartCoroutine(playAndStop());
     }
 

@@ -491,7 +491,7 @@ public class DMBase
         {
             if (!(DefenceUI.castleAttackEnable.activeInHierarchy))
             {
-                SoundManager.playDefenceEffect(SoundManager.INTERDEFECT, "use_rainofarrow");
+                SoundManager.playDefenceEffect(SoundManager.Ch.UI, "use_rainofarrow");
                 DefenceUI.castleAtkPrepareText.SetActive(false);
                 DefenceUI.castleAttackEnable.SetActive(true);
             }
@@ -616,7 +616,7 @@ public class DMBase
         if (unit == castle)
         {
             DefenceMain.getCamera().GetComponent<DCameraControl>().cameraToBase(isLeft, 1.0f);
-            SoundManager.playDefenceEffect(SoundManager.INTERDEFECT, "collapse");
+            SoundManager.playDefenceEffect(SoundManager.Ch.UI, "collapse");
             unit.sa.state.SetAnimation(1, "die_idle", MetaData.trueLoop);
             unit.sa.state.SetAnimation(2, "die", MetaData.falseLoop);
             new DSkillEff(unit.getBase(), 0).playCastleBreak(unit.spineObject.transform.position);
@@ -703,7 +703,7 @@ public class DMBase
 
         if (unit.isBoss)
         {
-            SoundManager.playDefenceEffect(SoundManager.INTERDEFECT, "fireball");
+            SoundManager.playDefenceEffect(SoundManager.Ch.UI, "fireball");
             DefenceMain.cameraShake();
         }
         DefenceMain.kill(unit);

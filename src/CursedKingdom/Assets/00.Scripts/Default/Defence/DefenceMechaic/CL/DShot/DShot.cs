@@ -133,7 +133,7 @@ public class DShot
         {
             if (shotObj.transform.position.x >= targetUnit.getBound())
             {
-                SoundManager.playDefenceEffect(SoundManager.INTERDEFECT, "attack1");
+                SoundManager.playDefenceEffect(SoundManager.Ch.UI, "attack1");
                 DAtkResult atkInfo = targetUnit.attackBy(shotUnit, this);
                 shotUnit.shotAttackResult(atkInfo);
                 GameObject.Destroy(shotObj);
@@ -144,7 +144,7 @@ public class DShot
         {
             if(shotObj.transform.position.x <= targetUnit.getBound())
             {
-                SoundManager.playDefenceEffect(SoundManager.INTERDEFECT, "attack1");
+                SoundManager.playDefenceEffect(SoundManager.Ch.UI, "attack1");
                 DAtkResult atkInfo = targetUnit.attackBy(shotUnit, this);
                 shotUnit.shotAttackResult(atkInfo);
                 GameObject.Destroy(shotObj);

@@ -80,7 +80,7 @@ internal class DSkill
         {
             if (skill.image == "blizzard")
             {
-                SoundManager.playDefenceEffect(SoundManager.INTERDEFECT, "icestorm");
+                SoundManager.playDefenceEffect(SoundManager.Ch.UI, "icestorm");
                 float allyPos = ally.genPoint;
                 float oppoPos = oppo.genPoint;
                 float adjustPos = (oppoPos - allyPos) / 2;

@@ -26,7 +26,7 @@ public class DUnit
 
     public enum UnitType
     {
-        Normal,
+        Normal,     // 표시만 (버프 이펙트 없음)
         Unit,       // 카드로 출격
         ProdUnit,   // 병영 생산, 소환
         Castle,
@@ -78,9 +78,10 @@ public class DUnit
         Always
     }
 
-    private const float MOVE_RATIO = 0.1f;          // ArmyModel.speed 20 = 2 a second
+    private const float MOVE_RATIO = 0.1f;          // ArmyModel.speed 20 = 2 world units (200 px of map) a second
     private const float ATTACK_SPEED_RATIO = 0.1f;  // ArmyModel.attack_speed 20 = a blow every 2 seconds
     private const float MIN_ATTACK_TIME = 0.3f;
+    private const float DEFAULT_ATTACK_TIME = 2.0f;
     private const float MELEE_RANGE = 0.5f;
     private const float SPLASH_RANGE = 1.0f;
     private const float BASE_HIT = 1.0f;
@@ -165,6 +166,7 @@ public class DUnit
         hp = maxHp;
 
         initObject(so);
+        initCastleRange();
     }
 
     // 적 본진 (StageModel.enemy_castle = id*level*reinforce)
@@ -281,7 +283,7 @@ public class DUnit
         stat[Stat.Defence] = def;
         stat[Stat.Range] = model.range;
         stat[Stat.Speed] = model.speed * MOVE_RATIO;
-        float atkTerm = model.attack_speed * ATTACK_SPEED_RATIO;
+        float atkTerm = model.attack_speed > 0 ? model.attack_speed * ATTACK_SPEED_RATIO : DEFAULT_ATTACK_TIME;
         stat[Stat.AttackSpeed] = 1f / (atkTerm < MIN_ATTACK_TIME ? MIN_ATTACK_TIME : atkTerm); // 초당 공격 횟수
 
         maxHp = hpv > 1f ? hpv : 1f;
@@ -448,6 +450,19 @@ public class DUnit
             hpBar.initHpBar(this);
             hpBar.updateHpBar();
         }
+    }
+
+    // 화살비 사거리 표시 (DefenceUI.checkCastleAttack 이 쿨타임에 따라 켜고 끔)
+    // the far edge of the arrow rain (castle x + range), shown while the rain is ready
+    private void initCastleRange()
+    {
+        GameObject prefab = Resources.Load<GameObject>("Defence/Object/CastleRange");
+        GameObject obj = prefab != null ? GameObject.Instantiate<GameObject>(prefab) : new GameObject("CastleRange");
+        obj.transform.SetParent(DefenceObject.unitLayer.transform);
+        Vector3 pos = spineObject.transform.localPosition;
+        obj.transform.localPosition = new Vector3(pos.x + (isLeft ? stat[Stat.Range] : -stat[Stat.Range]), DefenceObject.castleRangeY, 0);
+        obj.SetActive(false);
+        DefenceMain.castleRange = obj;
     }
 
     // 병종별 세로 위치 (뒤: 공성차, 중간: 기마, 앞: 그 외), 보스는 맨 앞에 크게
@@ -1092,7 +1107,7 @@ public class DUnit
         atkUnit.atkCount++;
         hitCount++;
 
-        atkInfo.isHit = UnityEngine.Random.Range(0f, 1f) < atkInfo.hitProb;
+        atkInfo.isHit = atkInfo.hitProb >= 1f || UnityEngine.Random.Range(0f, 1f) < atkInfo.hitProb;
         atkInfo.isCrit = atkInfo.isHit && UnityEngine.Random.Range(0f, 1f) < atkInfo.criProb;
 
         atkUnit.checkTrait(DTrait.CheckType.OnAtk, atkInfo);
