@@ -89,7 +89,11 @@ namespace Server
 
         Reply doTowerJoin(Req r)
         {
-            tower.Set("status", 2).Set("start", 1).Set("cur_seq", 0).Set("money", 0).Set("reward_chk", 0);
+            // the tower's starting money, and one helper buff to pick from three offers ("id*value,...")
+            XElement model = st.rows("tower", "towerModel").Find("id", 1);
+            string offers = string.Join(",", st.rows("tower", "towerNpcModel").Take(3).Select(x => x.I("id") + "*" + x.S("max_value")));
+            tower.Set("status", 2).Set("start", 1).Set("cur_seq", 0).Set("money", model == null ? 0 : model.I("money")).Set("reward_chk", 0)
+                .Set("npc_count", 1).Set("select_npc", offers);
             return new Reply().add(P).add(tower);
         }
 
@@ -108,7 +112,7 @@ namespace Server
             {
                 tower.Set("cur_seq", seq).Set("last_seq", Math.Max(seq, tower.I("last_seq"))).Set("money", r.I("money"));
                 if (seq >= st.rows("tower", "towerInfoModel").With("tower_id", 1).Max(x => x.I("seq"))) tower.Set("status", 4);
-                if (info != null) st.give("s0*" + info.I("silver") + " w0*" + info.I("medal"), rep);
+                if (info != null) st.give("s0*" + info.I("silver") + " w0*" + info.I("medal") + " n0*" + info.I("money"), rep);
             }
             else tower.Set("status", 3);
             rep.add(P).add(tower).add(st.get("player_gacha")).list("reward_item", rep.rewardItems);
@@ -118,7 +122,8 @@ namespace Server
 
         Reply doTowerInit(Req r)
         {
-            tower.Set("status", 0).Set("start", 0).Set("cur_seq", 0).Set("money", 0).Set("select_npc", "").Set("result_type", 0).Set("result_value", 0);
+            tower.Set("status", 0).Set("start", 0).Set("cur_seq", 0).Set("money", 0).Set("select_npc", "").Set("result_type", 0).Set("result_value", 0).Set("npc_count", 0);
+            for (int i = 1; i <= 6; i++) tower.Set("buf" + i + "_type", 0).Set("buf" + i + "_value", 0);
             return new Reply().add(P).add(tower);
         }
 
@@ -133,11 +138,17 @@ namespace Server
 
         Reply doTowerNpc(Req r)
         {
+            // sid: one of the offers in select_npc; a type 1 helper adds money, the others raise buf<buf_type-1>_value
             XElement npc = st.rows("tower", "towerNpcModel").Find("id", r.I("sid"));
-            if (npc == null) return Reply.error(2, "no such npc");
-            string sel = tower.S("select_npc");
-            tower.Set("select_npc", (sel.Length > 0 ? sel + "," : "") + npc.I("id") + "*" + npc.S("max_value"))
-                .Set("npc_count", tower.I("npc_count") + 1).Set("result_type", npc.I("id")).Set("result_value", npc.S("max_value"));
+            string offer = tower.S("select_npc").Split(',').FirstOrDefault(x => x.Split('*')[0] == r.S("sid"));
+            if (npc == null || offer == null || tower.I("npc_count") <= 0) return Reply.error(2, "no such npc");
+            string value = offer.Split('*')[1];
+            float v = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
+            string buf = "buf" + (npc.I("buf_type") - 1);
+            if (npc.I("type") == 1) tower.Inc("money", (long)v);
+            else tower.Set(buf + "_type", npc.I("id")).Set(buf + "_value", tower.F(buf + "_value") + v);
+            tower.Inc("npc_count", -1).Set("result_type", npc.I("id")).Set("result_value", value);
+            if (tower.I("npc_count") <= 0) tower.Set("select_npc", "");
             return new Reply().add(tower);
         }
 
@@ -145,6 +156,10 @@ namespace Server
 
         Reply warInfo(Req r)
         {
+            // the war's first half runs now (time1 .. time2), so the page counts down to its end
+            XElement war = st.get("war");
+            if (war.I("state") == 1 && war.L("time2") <= now)
+                war.Set("time1", now - 86400).Set("time2", now + 2 * 86400).Set("time3", now + 3 * 86400).Set("time4", now + 5 * 86400);
             return new Reply().add(P).add(st.get("war")).add(st.get("player_war")).add(st.get("player_war_stat"))
                 .list("player_war_stat", st.list("player_war_stat"));
         }
@@ -165,10 +180,16 @@ namespace Server
             var rep = new Reply();
             XElement pw = st.get("player_war");
             bool win = r.I("result") == 1;
+            pw.Set("prev_point1", pw.I("point1"));
             if (win) { pw.Inc("point1", 10); st.give("m0*10", rep); }
+            // the grade goes up when its next_point is reached
+            XElement grade = st.rows("war", "war_grade").Find("grade", pw.I("grade1"));
+            if (grade != null && grade.I("next_grade") > 0 && pw.I("point1") >= grade.I("next_point")) pw.Set("grade1", grade.I("next_grade"));
             XElement oppo = st.list("warOppo").Find("id", r.I("target_id"));
+            XElement stat = st.list("player_war_stat").Find("id", r.I("target_id"));
             st.listOf("war_record").Add(Beans.create("war_record", "id", st.nextId(), "oppo_id", r.I("target_id"),
-                "oppo_player_name", oppo == null ? "" : oppo.S("name"), "is_attack", 1, "is_win", win ? 1 : 0, "record_at", now));
+                "oppo_player_name", oppo == null ? "" : oppo.S("name"), "oppo_player_image", stat.S("image"), "oppo_guild_name", stat.S("guild_name"),
+                "oppo_grade", stat.I("best_grade"), "oppo_best_grade", stat.I("best_grade"), "is_attack", 1, "is_win", win ? 1 : 0, "record_at", now));
             XElement item = rep.rewardItems.FirstOrDefault() ?? Beans.create("reward_item", "type", "Medal");
             rep.add(pw).add(item).add(P).add(st.get("player_gacha")).list("player_war_stat", st.list("player_war_stat"));
             st.progressQuests(r.S("quest"), rep);
@@ -177,8 +198,8 @@ namespace Server
 
         Reply rankList(Req r)
         {
-            // type 1 = war ranking, 2 = tower ranking: the same players, sorted by rank
-            return new Reply().list("rank_player", st.list("rank_player").OrderBy(x => x.I("rank")));
+            // type 1 = war ranking, 2 = tower ranking: the same players, as stored (the client sorts them by rank)
+            return new Reply().list("rank_player", st.list("rank_player"));
         }
 
         // ---- gacha ---------------------------------------------------------------------------
