@@ -33,7 +33,8 @@ public class StartTests
 
         bool loggedIn = false;
         GameServer.startLoginProcess(() => loggedIn = true);
-        TestGame.runUntil(() => loggedIn);
+        // the models load beside the login, as on the title
+        TestGame.runUntil(() => loggedIn && PlayerPrefs.HasKey("card_c") && PlayerPrefs.HasKey("script_c") && PlayerPrefs.HasKey("tower_c"));
         bool loaded = false;
         GameServer.startUserLogin(() => loaded = true);
         TestGame.runUntil(() => loaded);
