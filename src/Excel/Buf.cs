@@ -18,6 +18,8 @@ public class Buf : Bean
 
     public void initTimer()
     {
+        timer.setTickCallback(PlayerData.updateBuf);
+        timer.setCompleteCallback(PlayerLogic.reqBufList);
         timer.setCount(ClientTime.getRemainTime(end_at));
     }
 

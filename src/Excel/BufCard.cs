@@ -16,6 +16,8 @@ public class BufCard : Bean
 
     public void initTimer()
     {
+        timer.setTickCallback(PlayerData.updateCardBuf);
+        timer.setCompleteCallback(PlayerLogic.reqBufCardList);
         timer.setCount(ClientTime.getRemainTime(end_at));
     }
 

@@ -218,7 +218,7 @@ public class PlayerLogic
 		}
 		else
 		{
-			PlayerData.bufClear();
+			PlayerData.bufCardClear();
 		}
 	}
 	
