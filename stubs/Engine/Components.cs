@@ -62,9 +62,10 @@ namespace UnityEngine
         public bool loop { get; set; }
         public bool mute { get; set; }
         public bool playOnAwake { get; set; } = true;
-        public void Play() { }
-        public void PlayOneShot(AudioClip clip) { }
-        public void Stop() { }
+        public bool isPlaying { get; private set; }
+        public void Play() { isPlaying = true; }
+        public void PlayOneShot(AudioClip clip) { isPlaying = true; }
+        public void Stop() { isPlaying = false; }
     }
 
     public class AudioListener : Behaviour { }

@@ -18,11 +18,12 @@ public static class Scenes
             new[] { "Base", "Popup key=Base type=1", "BasePopup" },
             new[] { "Decision", "Popup key=Decision type=1", "DecisionPopup" },
             new[] { "agree", "Popup key=agree type=1", "AgreePopup" },
-            new[] { "exit", "Popup key=exit type=1" },
+            new[] { "exit", "Popup key=exit type=1", "ExitPopup" },
             new[] { "Loading", "Loading" },
             new[] { "LoadingPage", "LoadingPage" },
             new[] { "Volatile", "Volatile" },
             new[] { "RetryAlet", "RetryAlet" },
+            new[] { "PushNotificator", "PushNotificator" },
         },
         ["scTitle"] = new[] { new[] { "TitleMain", "TitleMain" } },
         ["scMain"] = new[]
