@@ -291,7 +291,7 @@ namespace Server
             if (m == null) return Reply.error(2, "no such mail");
             var rep = new Reply();
             if (m.I("reward_chk") == 0) st.give(m.S("reward"), rep);
-            m.Set("read_chk", 1).Set("reward_chk", 1);
+            m.Set("read_chk", 1).Set("reward_chk", 1).Remove();   // a taken reward mail leaves the box, as the client drops it
             countMail();
             return rep.add(m);
         }
@@ -303,7 +303,7 @@ namespace Server
             foreach (XElement m in st.list("mail").With("type", 1).With("reward_chk", 0))
             {
                 st.give(m.S("reward"), rep);
-                m.Set("read_chk", 1).Set("reward_chk", 1);
+                m.Set("read_chk", 1).Set("reward_chk", 1).Remove();
                 done.Add(m);
             }
             countMail();

@@ -103,6 +103,7 @@ public class MailLogic
 		
 		Mail m = res.data["mail"] as Mail;
 		MailData.setMailOneNormal(m);
+		MailData.CalMailCount(m.type);
 		MailData.mailUpdate();
 		MailData.callbackViewMail(m);
 	}
