@@ -1042,6 +1042,10 @@ internal class CardData
 				traitCategoryModelDict.Add(category, model);			
 			}
 		}
+		foreach (CardModel cardModel in modelDict.Values)
+		{
+			cardModel.procAbleTait();
+		}
 	}
 	
 	public static TraitMainModel getTraitMainByCategory(int category)
