@@ -40,6 +40,7 @@ public static class Scenes
             page("mix", "Page_Mix"), page("post", "Page_Post"), page("synthesis", "Page_Synthesis"),
             page("research", "Page_Research"), page("collection", "Page_Collection"), page("shop", "Page_Shop"),
             popup("CardInfo", "CardInfoPopup"), popup("mix_info", "MixInfoPopup"), popup("mix_select", "MixSelectPopup"),
+            popup("artifice_info", "ArtificeInfoPopup"),
             popup("puzzle_full", "PuzzleFullPopup"), popup("item_info", "ItemInfoPopup"), popup("guild_info", "GuildInfo"),
             popup("guild_make", "GuildMakePopup"), popup("guild_manage", "GuildManagePopup"), popup("guild_auth", "GuildAuthPopup"),
             popup("guild_member", "GuildMemberInfoPopup"), popup("banq", "BanqPopup"), popup("battle_result", "BattleResultPopup"),
