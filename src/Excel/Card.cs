@@ -48,9 +48,10 @@ public class Card : Bean
                 , "trait1", "trait2", "trait3", "trait4", "trait_str", "awake", "is_fav", "gacha", "synthesis", "syn_reward" });
     }
 
+    // an awakened card is one grade up (CardData.getCardGrade: a card not held has its model's grade)
     public int getGrade()
     {
-        return model.grade;
+        return model.grade + awake;
     }
 
     public string getImage()
