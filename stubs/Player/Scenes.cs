@@ -35,7 +35,7 @@ public static class Scenes
             new[] { "#mainCover", "Popup key=#cover type=10" },
             page("main", "Page_Main"), page("stage", "Page_Stage"), page("card_info", "Page_CardInfo"),
             page("card_deploy", "Page_CardDeploy"), page("card", "Page_Card"), page("tower", "Page_Tower"),
-            page("search", "Page_Search"), page("relation", "Page_Relation"), page("gacha", "Page_Gacha"),
+            page("search", "Page_Search"), page("relation", "Page_Relation objSlots=4"), page("gacha", "Page_Gacha"),
             page("guild", "Page_Guild"), page("battle", "Page_Battle"), page("create", "Page_Name"),
             page("mix", "Page_Mix"), page("post", "Page_Post"), page("synthesis", "Page_Synthesis"),
             page("research", "Page_Research"), page("collection", "Page_Collection"), page("shop", "Page_Shop"),
@@ -98,7 +98,14 @@ public static class Scenes
                 {
                     string[] kv = parts[p].Split('=');
                     FieldInfo f = type.GetField(kv[0], BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
-                    f.SetValue(c, Convert.ChangeType(kv[1], f.FieldType));
+                    if (f.FieldType.IsArray)
+                    {
+                        // an inspector array's length: the slots the prefab holds
+                        Array all = (Array)f.GetValue(c), held = Array.CreateInstance(f.FieldType.GetElementType(), int.Parse(kv[1]));
+                        Array.Copy(all, held, held.Length);
+                        f.SetValue(c, held);
+                    }
+                    else f.SetValue(c, Convert.ChangeType(kv[1], f.FieldType));
                 }
             }
             made.Add(go);
