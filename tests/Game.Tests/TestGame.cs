@@ -16,7 +16,7 @@ static class TestGame
     public static void start()
     {
         if (server != null) server.stop();
-        Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", Path.Combine(Path.GetTempPath(), "game-tests-playerprefs.txt"));
+        Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", Path.Combine(Path.GetTempPath(), "game-tests-playerprefs-" + Environment.ProcessId + ".txt"));
         EngineLoop.reset();
         restartStatics();
         PlayerPrefs.DeleteAll();
