@@ -120,11 +120,16 @@ namespace UnityEngine
         /// <summary>Stand-in hook: the mouse button 0 goes down during the next frame (and up the frame after).</summary>
         public static void tap() { tapPending = true; }
 
+        /// <summary>Stand-in hook: a tap on that object: the event system's raycast finds it while the tap lasts.</summary>
+        public static void tap(GameObject target) { tapPending = true; tapTarget = target; }
+        internal static GameObject tapTarget;
+
         internal static void NewFrame()
         {
             if (tapPending) { tapPending = false; downFrame = Time.frameCount; upFrame = Time.frameCount + 1; }
+            else if (Time.frameCount > upFrame) tapTarget = null;
         }
-        internal static void Reset() { tapPending = false; downFrame = upFrame = -1; mousePosition = new Vector3(640, 360, 0); }
+        internal static void Reset() { tapPending = false; tapTarget = null; downFrame = upFrame = -1; mousePosition = new Vector3(640, 360, 0); }
 
         public static Vector3 mousePosition { get; set; } = new Vector3(640, 360, 0);
         public static bool GetMouseButtonDown(int button) { return button == 0 && downFrame == Time.frameCount; }

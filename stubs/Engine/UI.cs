@@ -47,7 +47,11 @@ namespace UnityEngine.EventSystems
             }
         }
         // Nothing is drawn, so a ray hits nothing.
-        public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults) { raycastResults.Clear(); }
+        public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
+        {
+            raycastResults.Clear();
+            if (Input.tapTarget != null) raycastResults.Add(new RaycastResult { gameObject = Input.tapTarget });
+        }
     }
 
     public class BaseEventData

@@ -1,5 +1,5 @@
 // Stand-in for Unity's player: loads scene scLoading (or the scene named as the argument) and runs
-// frames, reading typed commands: tap, click PATH, send PATH METHOD [ARG], show, wait SECONDS, quit.
+// frames, reading typed commands: tap, touch PATH, click PATH, send PATH METHOD [ARG], show, wait SECONDS, quit.
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
@@ -55,6 +55,9 @@ public static class Program
             case "tap":
                 Input.tap();
                 break;
+            case "touch":
+                Input.tap(GameObject.Find(p[1]));
+                break;
             case "wait":
                 waitUntil = clock.Elapsed.TotalSeconds + float.Parse(p[1], System.Globalization.CultureInfo.InvariantCulture);
                 break;
@@ -69,7 +72,7 @@ public static class Program
                 show();
                 break;
             default:
-                Console.WriteLine("commands: tap | click PATH | send PATH METHOD [ARG] | show | wait SECONDS | quit");
+                Console.WriteLine("commands: tap | touch PATH | click PATH | send PATH METHOD [ARG] | show | wait SECONDS | quit");
                 break;
         }
         return true;
