@@ -1,4 +1,5 @@
-// Stands in for the game's server. Usage: dotnet run --project stubs/Server -- 8080
+// Stands in for the game's server. Usage: dotnet run --project stubs/Server -- 8080 [DATASET]
+// DATASET (optional): a second data set whose files take the place of data/'s, e.g. "newplayer" (data/newplayer/: a player without a name).
 // It listens on 127.0.0.1:PORT, prints the login URL (give it to the client as GAME_LOGIN_URL),
 // and runs until standard input closes or Ctrl-C (a background job, whose input is /dev/null, runs until stopped).
 using System;
@@ -12,7 +13,7 @@ namespace Server
         public static int Main(string[] args)
         {
             int port = args.Length > 0 ? int.Parse(args[0]) : 8080;
-            var server = new StandInServer();
+            var server = new StandInServer(null, args.Length > 1 ? args[1] : null);
             server.start(port);
             Console.WriteLine(server.loginUrl);
 

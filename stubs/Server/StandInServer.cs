@@ -30,10 +30,12 @@ namespace Server
         readonly object gate = new object();
         HttpListener listener;
 
-        /// <summary>dataDir: the folder with player.xml, world.xml and models/; default AppContext.BaseDirectory/server-data.</summary>
-        public StandInServer(string dataDir = null)
+        /// <summary>dataDir: the folder with player.xml, world.xml and models/; default AppContext.BaseDirectory/server-data.
+        /// dataSet: a second data set whose files take the place of dataDir's, a folder or a folder's name in dataDir (e.g. "newplayer").</summary>
+        public StandInServer(string dataDir = null, string dataSet = null)
         {
-            state = new State(dataDir ?? Path.Combine(AppContext.BaseDirectory, "server-data"));
+            dataDir = dataDir ?? Path.Combine(AppContext.BaseDirectory, "server-data");
+            state = new State(dataDir, dataSet == null || Directory.Exists(dataSet) ? dataSet : Path.Combine(dataDir, dataSet));
             initActions();
         }
 

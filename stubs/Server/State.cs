@@ -20,19 +20,28 @@ namespace Server
             "map", "tower", "search", "notice", "quest2", "shop", "synthesis", "tip" };
 
         public readonly string dataDir;
+        /// <summary>A second data set (or null): a folder whose files (player.xml, world.xml, models/K.xml) take the place of dataDir's.</summary>
+        public readonly string setDir;
         public readonly XElement root = new XElement("state");
         public readonly Dictionary<string, XElement> models = new Dictionary<string, XElement>();
         int serial = 1000;
 
-        public State(string dataDir)
+        public State(string dataDir, string setDir = null)
         {
             this.dataDir = dataDir;
+            this.setDir = setDir;
             foreach (string f in new[] { "player.xml", "world.xml" })
-                foreach (XElement e in XElement.Load(Path.Combine(dataDir, f)).Elements()) root.Add(new XElement(e));
+                foreach (XElement e in XElement.Load(file(f)).Elements()) root.Add(new XElement(e));
             foreach (string k in MODEL_KEYS) models[k] = XElement.Load(modelPath(k));
         }
 
-        public string modelPath(string key) { return Path.Combine(dataDir, "models", key + ".xml"); }
+        string file(string f)
+        {
+            string p = setDir == null ? null : Path.Combine(setDir, f);
+            return p != null && File.Exists(p) ? p : Path.Combine(dataDir, f);
+        }
+
+        public string modelPath(string key) { return file(Path.Combine("models", key + ".xml")); }
 
         public static long now() { return DateTimeOffset.UtcNow.ToUnixTimeSeconds(); }
 

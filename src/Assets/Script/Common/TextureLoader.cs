@@ -220,6 +220,8 @@ public class TextureLoader
 
 		object spineObj = loadSpineFromMemory(mainPath, spineName);
 		object materialObj = loadSpineFromMemory(mainPath, materialName);
+		if (spineObj == null) spineObj = Resources.Load<SkeletonDataAsset>(mainPath + "/" + spineName);
+		if (materialObj == null) materialObj = Resources.Load<Material>(mainPath + "/" + materialName);
 
 		if (spineObj != null && materialObj != null) {
 			callback.Invoke(spineObj, materialObj, identifier);
