@@ -118,13 +118,17 @@ namespace UnityEngine
         static int downFrame = -1, upFrame = -1;
 
         /// <summary>Stand-in hook: the mouse button 0 goes down during the next frame (and up the frame after).</summary>
-        public static void tap() { tapPending = true; }
+        public static void tap() { tapPending = true; over = null; }
+        /// <summary>Stand-in hook: a tap with the pointer over `target`, which EventSystem.RaycastAll then reports as hit.</summary>
+        public static void tap(GameObject target) { tapPending = true; over = target; }
+        internal static GameObject over;
+        internal static bool tapping { get { return downFrame == Time.frameCount || upFrame == Time.frameCount; } }
 
         internal static void NewFrame()
         {
             if (tapPending) { tapPending = false; downFrame = Time.frameCount; upFrame = Time.frameCount + 1; }
         }
-        internal static void Reset() { tapPending = false; downFrame = upFrame = -1; mousePosition = new Vector3(640, 360, 0); }
+        internal static void Reset() { tapPending = false; over = null; downFrame = upFrame = -1; mousePosition = new Vector3(640, 360, 0); }
 
         public static Vector3 mousePosition { get; set; } = new Vector3(640, 360, 0);
         public static bool GetMouseButtonDown(int button) { return button == 0 && downFrame == Time.frameCount; }

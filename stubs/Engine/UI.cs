@@ -46,8 +46,12 @@ namespace UnityEngine.EventSystems
                 return current_;
             }
         }
-        // Nothing is drawn, so a ray hits nothing.
-        public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults) { raycastResults.Clear(); }
+        // Nothing is drawn, so a ray hits nothing, except the object a tap was given (Input.tap(target)) while that tap lasts.
+        public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
+        {
+            raycastResults.Clear();
+            if (Input.over != null && Input.tapping) raycastResults.Add(new RaycastResult { gameObject = Input.over });
+        }
     }
 
     public class BaseEventData

@@ -1,5 +1,5 @@
 // Stand-in for Unity's player: loads scene scLoading (or the scene named as the argument) and runs
-// frames, reading typed commands: tap, click PATH, send PATH METHOD [ARG], show, wait SECONDS, quit.
+// frames, reading typed commands: tap [PATH], click PATH, send PATH METHOD [ARG], show, wait SECONDS, quit.
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
@@ -53,7 +53,8 @@ public static class Program
             case "quit":
                 return false;
             case "tap":
-                Input.tap();
+                if (p.Length > 1) Input.tap(GameObject.Find(p[1]));
+                else Input.tap();
                 break;
             case "wait":
                 waitUntil = clock.Elapsed.TotalSeconds + float.Parse(p[1], System.Globalization.CultureInfo.InvariantCulture);
@@ -69,7 +70,7 @@ public static class Program
                 show();
                 break;
             default:
-                Console.WriteLine("commands: tap | click PATH | send PATH METHOD [ARG] | show | wait SECONDS | quit");
+                Console.WriteLine("commands: tap [PATH] | click PATH | send PATH METHOD [ARG] | show | wait SECONDS | quit");
                 break;
         }
         return true;

@@ -342,10 +342,10 @@ namespace Server
             foreach (XElement q in quests.ToList())
             {
                 st.give(group ? q.S("group_reward") : q.S("reward"), rep);
-                q.Set("state", 3);
+                q.Set("state", group ? 4 : 3);   // 3: the quest's reward taken, 4: the group's
                 XElement pq = st.get("player_quest2");
                 string counter = q.S("type") == "daily" ? "daily_count" : q.S("type") == "repeat" ? "repeat_count" : "normal_count";
-                pq.Add(counter, 1);
+                if (!group) pq.Inc(counter, 1);
                 last = q;
                 if (group) break;   // a group's reward is given once
             }
