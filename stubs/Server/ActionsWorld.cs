@@ -200,15 +200,45 @@ namespace Server
 
         // ---- shop ----------------------------------------------------------------------------
 
+        Reply shopList(Req r)
+        {
+            // a shop's stock comes back when its refresh time has passed; the next one is an hour on
+            foreach (XElement shop in st.list("shop")) if (shop.L("refresh_at") <= now) restock(shop);
+            return new Reply().list("shop", st.list("shop"));
+        }
+
+        void restock(XElement shop)
+        {
+            foreach (XElement item in shop.Element("item_list").Elements()) item.Set("count", item.I("stock"));
+            shop.Set("refresh_at", now + 3600);
+        }
+
+        static readonly Dictionary<char, string> COSTS = new Dictionary<char, string> { { 's', "silver" }, { 'g', "cash" }, { 'm', "medal" }, { 'w', "tower_medal" } };
+
+        /// <summary>Takes a cost "t0*N" (s silver, g cash, m medal, w tower medal) from the player; false when it is short.</summary>
+        bool pay(string cost)
+        {
+            int star = cost.IndexOf('*'), amount;
+            string field;
+            if (star < 1 || !COSTS.TryGetValue(cost[0], out field) || !int.TryParse(cost.Substring(star + 1), out amount)) return true;
+            if (P.I(field) < amount) return false;
+            P.Inc(field, -amount);
+            return true;
+        }
+
         Reply shopBuy(Req r)
         {
             XElement shop = st.list("shop").Find("id", r.I("shop_id"));
             XElement item = shop == null ? null : shop.Element("item_list").Elements().Find("idx", r.I("idx"));
             if (item == null) return Reply.error(2, "no such item");
+            if (item.I("count") <= 0) return Reply.error(2, "sold out");
+            if (!pay(item.S("cost"))) return Reply.error(2, "not enough");
             var rep = new Reply();
             st.give(item.S("reward"), rep);
-            item.Inc("count", 1);
+            item.Inc("count", -1);
             shop.Inc("exp", item.I("exp"));
+            if (shop.I("next_exp") > 0 && shop.I("exp") >= shop.I("next_exp"))
+                shop.Inc("level", 1).Set("prev_exp", shop.I("next_exp")).Set("next_exp", shop.I("next_exp") + 100 * shop.I("level"));
             return rep.add(item).add(P).add(shop).list("shop", st.list("shop"));
         }
 
@@ -216,7 +246,11 @@ namespace Server
         {
             XElement shop = st.list("shop").Find("id", r.I("shop_id"));
             if (shop == null) return Reply.error(2, "no such shop");
-            shop.Set("refresh_at", 0);
+            // the cost as the client shows it: the row of buy_count, else the dearest (type 1 silver, else cash)
+            var costs = st.rows("shop", "shopCostModel").With("id", shop.I("id")).ToList();
+            XElement cost = costs.Find("count", shop.I("buy_count")) ?? costs.OrderByDescending(c => c.I("cost")).FirstOrDefault();
+            if (cost != null && !pay((cost.I("type") == 1 ? "s0*" : "g0*") + cost.I("cost"))) return Reply.error(2, "not enough");
+            restock(shop);
             return new Reply().add(P).add(shop);
         }
 
@@ -241,6 +275,18 @@ namespace Server
         {
             XElement iap = st.list("iap").Find("code", r.S("data"));
             if (iap == null) return Reply.error(2, "no such item");
+            // paid in gems: money, or for AP (ap1) and the tower key (key1) the cost row of the times bought (as PaySlot shows it)
+            string key = iap.S("key"), count = key == "ap1" ? "ap_buy" : key == "key1" ? "key_buy" : null;
+            int cost = iap.I("money");
+            if (count != null)
+            {
+                var costs = st.rows("shop", "shopCostModel").With("id", key == "ap1" ? 10001 : 10002).ToList();
+                XElement row = costs.Find("count", P.I(count)) ?? costs.OrderByDescending(c => c.I("cost")).FirstOrDefault();
+                cost = row == null ? 0 : row.I("cost");
+            }
+            if (!pay("g0*" + cost)) return Reply.error(2, "not enough");
+            if (count != null) P.Inc(count, 1);
+            if (key == "key1") st.get("player_tower").Inc("key_point", 1);
             return buyIap(iap, new Reply()).add(st.get("player_tower"));
         }
 
