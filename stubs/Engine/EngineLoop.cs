@@ -77,6 +77,7 @@ namespace UnityEngine
             Resources.Clear();
             Application.quitRequested = false;
             UnityEngine.Purchasing.StandardPurchasingModule.testPurchaseSucceeds = false;
+            UnityEngine.Purchasing.StandardPurchasingModule.testConfirmed.Clear();
         }
     }
 

@@ -30,6 +30,8 @@ namespace UnityEngine.Purchasing
     {
         /// <summary>Stand-in hook for tests only: when true, a purchase completes with a fake receipt.</summary>
         public static bool testPurchaseSucceeds;
+        /// <summary>Stand-in hook for tests only: the product ids whose pending purchase was confirmed (consumed), in order.</summary>
+        public static readonly List<string> testConfirmed = new List<string>();
         static readonly StandardPurchasingModule instance = new StandardPurchasingModule();
         public static StandardPurchasingModule Instance() { return instance; }
     }
@@ -97,7 +99,7 @@ namespace UnityEngine.Purchasing
                     listener.ProcessPurchase(new PurchaseEventArgs(product));
                 });
             }
-            public void ConfirmPendingPurchase(Product product) { }
+            public void ConfirmPendingPurchase(Product product) { if (product != null) StandardPurchasingModule.testConfirmed.Add(product.definition.id); }
         }
     }
 }
