@@ -292,8 +292,9 @@ namespace Server
 
         Reply doIap(Req r)
         {
-            // the receipt is not checked: extra_data (provider none/dev) or data names the item
-            XElement iap = st.list("iap").Find("code", r.S("extra_data")) ?? st.list("iap").Find("code", r.S("data"));
+            // the receipt is not checked: extra_data (provider none/dev), or the receipt's productId, names the item
+            var product = System.Text.RegularExpressions.Regex.Match(r.S("data"), "productId[\\\\\"]*:[\\\\\"]*([^\\\\\"]+)");
+            XElement iap = st.list("iap").Find("code", r.S("extra_data")) ?? st.list("iap").Find("code", product.Groups[1].Value);
             if (iap == null) return Reply.error(2, "no such item");
             XElement result = Beans.create("iap_result", "order_id", "order-" + st.nextId(), "code", iap.S("code"), "is_test", 1);
             return buyIap(iap, new Reply()).add(result);
