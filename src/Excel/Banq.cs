@@ -24,7 +24,7 @@ public class Banq : Bean
 
     public string getValueToString()
     {
-        return getModel().value.ToString();
+        return ((int)(getModel().value * 100)).ToString();
     }
 
     // join_list: the ids of the players who joined, comma separated

@@ -13,7 +13,7 @@ public class GuildMemberInfoPopup : MonoBehaviour {
     public Text textGrade;
     public Text textRank;
     public Text textPoint;
-    public GameObject[] charSlotList;
+    public GameObject[] charSlotList = new GameObject[12];
     private DeploySlot[] charMainList;
     public Button btnAuth;
     public Button btnUp;

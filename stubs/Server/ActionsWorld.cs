@@ -484,20 +484,38 @@ namespace Server
 
         XElement myGuild { get { return P.I("guild_id") > 0 ? st.get("guild") : null; } }
 
+        /// <summary>The world's guilds, and the player's own when it is not one of them.</summary>
+        List<XElement> allGuilds()
+        {
+            var l = st.list("guild");
+            if (myGuild != null && l.Find("id", myGuild.I("id")) == null) l.Add(myGuild);
+            return l;
+        }
+
         Reply guildList(Req r)
         {
             string q = r.S("search");
-            return new Reply().add(P).list("guild", st.list("guild").Where(g => q.Length == 0 || g.S("name").Contains(q)));
+            return new Reply().add(P).list("guild", allGuilds().Where(g => q.Length == 0 || g.S("name").Contains(q)));
         }
 
         Reply guildProfile(Req r)
         {
             int tid = r.I("tid");
-            if (tid == P.I("id")) return new Reply().add(P);
             XElement m = members().Find("player_id", tid);
-            if (m == null) return Reply.error(2, "no such player");
-            return new Reply().add(Beans.create("player", "id", tid, "name", m.S("player_name"), "level", m.I("player_level"),
-                "main", m.I("player_main"), "guild_id", P.I("guild_id"), "guild_name", P.S("guild_name")));
+            XElement q = st.list("guild_req").Find("player_id", tid);
+            XElement p;
+            if (tid == P.I("id")) p = P.Copy();
+            else if (m != null) p = Beans.create("player", "id", tid, "name", m.S("player_name"), "level", m.I("player_level"),
+                "main", m.I("player_main"), "guild_id", P.I("guild_id"), "guild_name", P.S("guild_name"));
+            else if (q != null) p = Beans.create("player", "id", tid, "name", q.S("sender"), "level", 1, "main", 1001);
+            else return Reply.error(2, "no such player");
+            // the profile's guild grade and deck: "cid,..." and "cid,level;..."
+            var deck = tid == P.I("id") ? st.deckCards(P.I("deck")).Where(c => c.I("card_id") > 0).ToList()
+                : new List<XElement> { Beans.create("card", "card_id", p.I("main"), "level", 1) };
+            p.Set("param_grade", m == null ? 0 : m.I("grade")).Set("param_point", m == null ? 0 : m.I("contribution"))
+                .Set("param_deploy", string.Join(",", deck.Select(c => c.S("card_id"))))
+                .Set("param_deploy_level", string.Join(";", deck.Select(c => c.S("card_id") + "," + c.S("level"))));
+            return new Reply().add(p);
         }
 
         /// <summary>The members of the player's guild: the player and the world's members.</summary>
@@ -515,6 +533,17 @@ namespace Server
         {
             XElement m = members().Find("player_id", r.I("tid"));
             if (m != null) m.Set("grade", grade);
+            return new Reply().add(P).add(st.get("player_guild")).list("player_guild", members());
+        }
+
+        // doAuth: the master hands the guild over to member tid
+        Reply guildAuth(Req r)
+        {
+            XElement m = members().Find("player_id", r.I("tid"));
+            if (myGuild == null || m == null) return Reply.error(2, "no such member");
+            m.Set("grade", 3);
+            st.get("player_guild").Set("grade", 2);
+            myGuild.Set("master_name", m.S("player_name"));
             return new Reply().add(P).add(st.get("player_guild")).list("player_guild", members());
         }
 
@@ -570,7 +599,9 @@ namespace Server
 
         Reply guildMake(Req r)
         {
-            XElement g = Beans.create("guild", "id", st.nextId(), "name", r.S("name"), "image", "1", "type", r.I("type"), "level", 1,
+            XElement price = st.list("v").Find("key", "ValueGuildMake");
+            if (price != null && !pay("s0*" + price.I("value"))) return Reply.error(2, "not enough silver");
+            XElement g = Beans.create("guild", "id", st.nextId(), "name", r.S("name"), "image", "guild_1", "type", r.I("type"), "level", 1,
                 "cur_member", 1, "max_member", 15, "master_name", P.S("name"), "intro", r.S("intro"), "create_at", now,
                 "is_public", r.I("public"), "next_exp", 100);
             return joinGuild(g, 3);
@@ -586,7 +617,8 @@ namespace Server
         Reply guildMod(Req r)
         {
             if (myGuild == null) return Reply.error(2, "no guild");
-            myGuild.Set("type", r.I("type")).Set("is_public", r.I("public")).Set("notice", r.S("notice")).Set("intro", r.S("intro")).Set("image", r.I("img_idx"));
+            myGuild.Set("type", r.I("type")).Set("is_public", r.I("public")).Set("notice", r.S("notice")).Set("intro", r.S("intro"))
+                .Set("image", st.rows("guild", "guildModel").Find("level", r.I("img_idx")).S("image"));
             return new Reply().add(myGuild).add(P);
         }
 
@@ -595,6 +627,7 @@ namespace Server
             XElement g = myGuild ?? Beans.create("guild");
             st.set("guild", null);
             st.set("player_guild", null);
+            st.listOf("banq").RemoveNodes();
             P.Set("guild_id", 0).Set("guild_name", "");
             var rep = new Reply();
             if (withGuild) rep.add(g.Copy().Inc("cur_member", -1));
@@ -614,11 +647,11 @@ namespace Server
             XElement model = st.rows("buf", "bufModel").Find("id", r.I("id"));
             if (model == null) return Reply.error(2, "no such banquet");
             long end = now + (long)model.F("time");
-            XElement banq = Beans.create("banq", "id", st.nextId(), "buf_id", model.I("id"), "grade", 1, "name", P.S("name"), "count", 1,
+            XElement pg = st.get("player_guild");
+            XElement banq = Beans.create("banq", "id", st.nextId(), "buf_id", model.I("id"), "grade", pg == null ? 1 : pg.I("grade"), "name", P.S("name"), "count", 1,
                 "max_count", Math.Max(1, model.I("count")), "join_list", P.I("id"), "end_at", end, "level", model.I("req_level"));
             st.listOf("banq").Add(banq);
             XElement buf = addBuf(model, end);
-            XElement pg = st.get("player_guild");
             if (pg != null) pg.Set("open_banquet_at", now);
             var rep = new Reply().add(banq).add(buf).add(P).add(st.get("player_gacha")).add(pg);
             st.progressQuests(r.S("quest"), rep);
@@ -629,8 +662,9 @@ namespace Server
         {
             XElement banq = st.list("banq").Find("id", r.I("bid"));
             if (banq == null) return Reply.error(2, "no such banquet");
-            banq.Inc("count", 1).Set("join_list", banq.S("join_list") + (banq.S("join_list").Length > 0 ? "," : "") + P.I("id"));
             XElement model = st.rows("buf", "bufModel").Find("id", banq.I("buf_id"));
+            if (!pay("s0*" + model.I("silver"))) return Reply.error(2, "not enough silver");
+            banq.Inc("count", 1).Set("join_list", banq.S("join_list") + (banq.S("join_list").Length > 0 ? "," : "") + P.I("id"));
             var rep = new Reply().add(addBuf(model, banq.L("end_at"))).add(P).list("banq", st.list("banq")).add(st.get("player_guild"));
             st.progressQuests(r.S("quest"), rep);
             return rep;

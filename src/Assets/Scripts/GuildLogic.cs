@@ -20,7 +20,7 @@ public class GuildLogic
 	//======================================================
 	public static void reqGuildList (int type)
 	{
-		Comm.request("guild/GuildList", "type=" + 1, loadGuildList, 1);
+		Comm.request("guild/GuildList", "type=" + type, loadGuildList, 1);
 		GameView.addLoading();
 	}
 	private static void loadGuildList(Response res)
