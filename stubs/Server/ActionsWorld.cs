@@ -202,7 +202,7 @@ namespace Server
 
         Reply shopList(Req r)
         {
-            // a shop's stock comes back when its refresh time has passed; the next one is an hour on
+            // a shop's stock comes back when its refresh time has passed; the next one is half an hour on
             foreach (XElement shop in st.list("shop")) if (shop.L("refresh_at") <= now) restock(shop);
             return new Reply().list("shop", st.list("shop"));
         }
@@ -210,7 +210,7 @@ namespace Server
         void restock(XElement shop)
         {
             foreach (XElement item in shop.Element("item_list").Elements()) item.Set("count", item.I("stock"));
-            shop.Set("refresh_at", now + 3600);
+            shop.Set("refresh_at", now + 1800);
         }
 
         static readonly Dictionary<char, string> COSTS = new Dictionary<char, string> { { 's', "silver" }, { 'g', "cash" }, { 'm', "medal" }, { 'w', "tower_medal" } };

@@ -38,7 +38,7 @@ public class ShopTests
     {
         Page_Shop page = openShop();
         EngineLoop.run(1.5f);
-        Assert.StartsWith("次の更新まで 59:", page.textRefreshRemain.text);
+        Assert.Matches("^次の更新まで (29:5|30:00)", page.textRefreshRemain.text);
         int silver = PlayerData.player.silver;
 
         Object.FindObjectsOfType<ShopListItem>().First(i => i.textDesc.text == "張飛").onClickBuy();
