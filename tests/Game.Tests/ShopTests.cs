@@ -58,7 +58,7 @@ public class ShopTests
     }
 
     [Fact]
-    public void refreshingAShopAfterTheDecisionTakesItsGemsAndRestocks()
+    public void refreshingAShopAfterTheDecisionTakesItsGemsAndRestocksAndItsDetailShows()
     {
         Page_Shop page = openShop();
         TestGame.server.state.list("shop").Find("id", 1).Element("item_list").Elements().Find("idx", 2).Set("count", 0);
@@ -71,6 +71,12 @@ public class ShopTests
         TestGame.runUntil(() => PlayerData.player.cash == cash - 30);
 
         Assert.Equal(1, ShopData.getShop(1).getItemOne(2).count);
+
+        // the shop's detail link
+        EngineLoop.run(1.5f);
+        page.onClickOnDetail();
+        TestGame.runUntil(() => TestGame.active<GachaDetail>() != null);
+        Assert.Equal("雑貨屋の商品は30分ごとに入れ替わります。", TestGame.active<GachaDetail>().textDetail.text);
         Assert.Empty(EngineLoop.exceptions);
     }
 
