@@ -13,7 +13,7 @@ public class GuildMemberInfoPopup : MonoBehaviour {
     public Text textGrade;
     public Text textRank;
     public Text textPoint;
-    public GameObject[] charSlotList = new GameObject[12];
+    public GameObject[] charSlotList;
     private DeploySlot[] charMainList;
     public Button btnAuth;
     public Button btnUp;

@@ -44,7 +44,7 @@ public static class Scenes
             popup("artifice_info", "ArtificeInfoPopup"),
             popup("puzzle_full", "PuzzleFullPopup"), popup("item_info", "ItemInfoPopup"), popup("guild_info", "GuildInfo"),
             popup("guild_make", "GuildMakePopup"), popup("guild_manage", "GuildManagePopup"), popup("guild_auth", "GuildAuthPopup"),
-            popup("guild_member", "GuildMemberInfoPopup"), popup("banq", "BanqPopup"), popup("battle_result", "BattleResultPopup"),
+            popup("guild_member", "GuildMemberInfoPopup charSlotList=12"), popup("banq", "BanqPopup"), popup("battle_result", "BattleResultPopup"),
             popup("battle_log", "BattleLogPopup"), popup("battle_reward", "BattleRewardPopup"), popup("buf_info", "BufPopup"),
             popup("ranking", "RankPopup"), popup("quest_main", "QuestPopup"), popup("resource", "ResourcePopup"),
             popup("reward", "RewardPopup"), popup("search_reward", "SearchRewardPopup"), popup("shop_buy", "ShopBuyPopup"),
