@@ -394,9 +394,29 @@ namespace Server
             return sid + ",";
         }
 
+        // new areas: the offered areas move round by one
+        Reply searchRefresh(Req r)
+        {
+            var areas = new List<string>();
+            for (int i = 1; i <= 8; i++) if (search.S("search_area" + i).Length > 0) areas.Add(search.S("search_area" + i));
+            for (int i = 0; i < areas.Count; i++) search.Set("search_area" + (i + 1), areas[(i + 1) % areas.Count]);
+            return new Reply().add(P).add(search);
+        }
+
         Reply searchSelect(Req r)
         {
             search.Set("area", area(r.I("sid")));
+            // the army: for each slot with a condition, an owned card of that army type (else the slot stays empty)
+            XElement model = st.rows("search", "searchModel").Find("id", r.I("sid"));
+            var army = new List<string>();
+            for (int i = 1; i <= 4; i++)
+            {
+                string cond = model.S("slot_cond" + i);
+                XElement pick = cond.Length == 0 ? null : st.list("card").FirstOrDefault(c => !army.Contains(c.S("card_id"))
+                    && st.rows("army", "armyModel").Find("id", c.I("card_id")).S("type") == cond);
+                army.Add(pick == null ? "" : pick.S("card_id"));
+            }
+            search.Set("army_data", string.Join(",", army));
             return new Reply().add(search);
         }
 
