@@ -52,7 +52,19 @@ public static class Scenes
             popup("option", "OptionPopup"), popup("pay", "PayPopup"), popup("post_main", "PostPopup"),
             popup("mail_write", "MailWritePopup"),
         },
-        ["scGacha"] = new[] { new[] { "Gacha", "Gacha" } },
+        ["scGacha"] = new[]
+        {
+            new[] { "Gacha", "Gacha" },
+            // the prefab's children that Gacha counts: result slots under result_layout, the stars under starObject
+            new[] { "Gacha/gachaResultObject/result_layout/slot0", "GachaCardSlot" }, new[] { "Gacha/gachaResultObject/result_layout/slot1", "GachaCardSlot" },
+            new[] { "Gacha/gachaResultObject/result_layout/slot2", "GachaCardSlot" }, new[] { "Gacha/gachaResultObject/result_layout/slot3", "GachaCardSlot" },
+            new[] { "Gacha/gachaResultObject/result_layout/slot4", "GachaCardSlot" }, new[] { "Gacha/gachaResultObject/result_layout/slot5", "GachaCardSlot" },
+            new[] { "Gacha/gachaResultObject/result_layout/slot6", "GachaCardSlot" }, new[] { "Gacha/gachaResultObject/result_layout/slot7", "GachaCardSlot" },
+            new[] { "Gacha/gachaResultObject/result_layout/slot8", "GachaCardSlot" }, new[] { "Gacha/gachaResultObject/result_layout/slot9", "GachaCardSlot" },
+            new[] { "Gacha/starObject/star0" }, new[] { "Gacha/starObject/star1" }, new[] { "Gacha/starObject/star2" },
+            new[] { "Gacha/starObject/star3" }, new[] { "Gacha/starObject/star4" }, new[] { "Gacha/starObject/star5" },
+            new[] { "Gacha/starObject/star6" }, new[] { "Gacha/starObject/star7" }, new[] { "Gacha/starObject/star8" },
+        },
         ["scDialogue"] = new[] { new[] { "Dialogue", "Dialogue" } },
         ["scDefence"] = new[]
         {
@@ -81,7 +93,10 @@ public static class Scenes
         List<GameObject> made = new List<GameObject>();
         foreach (string[] obj in objects)
         {
-            GameObject go = new GameObject(obj[0]);
+            int slash = obj[0].IndexOf('/');
+            // "Root/child/...": an object inside one made above (its missing parts made as placeholders)
+            GameObject go = slash < 0 ? new GameObject(obj[0])
+                : made.Find(m => m.name == obj[0].Substring(0, slash)).transform.Find(obj[0].Substring(slash + 1)).gameObject;
             go.SetActive(false);
             for (int i = 1; i < obj.Length; i++)
             {
