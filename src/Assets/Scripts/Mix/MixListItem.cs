@@ -316,7 +316,7 @@ class MixListItem : MonoBehaviour
 	public void onClickMixScroll()
 	{
 		SoundManager.playSound (SoundManager.Ch.UI, "click");
-		GameView.loadPopupSimple("mix_info" ,new object[] { model });
+		GameView.loadPopupSimple("mix_info" ,new object[] { model, string.Empty });
 	}
 
 	void doScrollMix()
