@@ -149,14 +149,15 @@ namespace UnityEngine
             bool rooted = name.StartsWith("/");
             var segs = name.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
             if (segs.Length == 0) return null;
+            // As Unity does: a path starts at an active object; below it the path is followed as Transform.Find
+            // follows it, through inactive children too.
             bool anyInactive = false;
             foreach (var g in Scenes.AllObjects(false))
             {
                 if (g.name != segs[0] || (rooted && g.transform._parent != null)) continue;
+                if (!g.activeInHierarchy) { anyInactive = true; continue; }
                 var t = segs.Length == 1 ? g.transform : Transform.FindPath(g.transform, segs, 1);
-                if (t == null) continue;
-                if (t.go.activeInHierarchy) return t.go;
-                anyInactive = true;
+                if (t != null) return t.go;
             }
             if (anyInactive) return null;
             // Nothing made this path: make it of blank placeholder objects, as the scene would have held it.
@@ -170,7 +171,7 @@ namespace UnityEngine
             }
             var leaf = root.transform;
             for (int i = 1; i < segs.Length; i++) leaf = leaf.FindOrMake(segs[i]);
-            return leaf.go.activeInHierarchy ? leaf.go : null;
+            return leaf.go;
         }
     }
 }

@@ -218,10 +218,12 @@ namespace UnityEngine
         internal static void Fill(Component c, int depth)
         {
             if (depth > 3) return;
-            for (var ty = c.GetType(); ty != null && ty.Assembly != engineAsm; ty = ty.BaseType)
+            // the game's components and the Spine plug-in's (a prefab's skeleton has its data asset set)
+            for (var ty = c.GetType(); ty != null && (ty.Assembly != engineAsm || ty.Namespace == "Spine.Unity"); ty = ty.BaseType)
                 foreach (var f in ty.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     if (!IsSerialized(f)) continue;
+                    if (Resources.inspectorValues.TryGetValue(ty.Name + "." + f.Name, out var set)) { f.SetValue(c, set); continue; }
                     var cur = f.GetValue(c);
                     if (cur is Array have && typeof(Object).IsAssignableFrom(f.FieldType.GetElementType()))
                     {

@@ -56,18 +56,51 @@ public static class Scenes
         ["scDialogue"] = new[] { new[] { "Dialogue", "Dialogue" } },
         ["scDefence"] = new[]
         {
-            new[] { "Defence", "Defence" }, new[] { "DefenceStage", "DefenceStage" }, new[] { "DefenceUI", "DefenceUI" },
-            new[] { "PopupDefenceOver", "PopupDefenceOver" }, new[] { "PopupPause", "PopupPause" },
-            new[] { "DTutorialControl", "DTutorialControl" }, new[] { "DefenceCutScene", "DefenceCutScene" },
-            new[] { "DBossCutScene", "DBossCutScene" },
+            new[] { "PopupDefenceOver", "PopupDefenceOver" }, new[] { "디펜스카메라", "Camera", "DCameraControl" },
+            new[] { "메인", "Defence" }, new[] { "DefenceStage", "DefenceStage" }, new[] { "DefenceUI", "DefenceUI" },
+            new[] { "캔버스/옵션창", "PopupPause" },
+            new[] { "캔버스/하단/튜토리얼창", "DTutorialControl" }, new[] { "캔버스/상단/컷씬", "DefenceCutScene" },
+            new[] { "캔버스/하단/보스컷신", "DBossCutScene" },
         },
         ["scDefenceTest"] = new[] { new[] { "DefenceTest", "DefenceTest" } },
     };
+
+    // inspector values the code shows but does not set: the first hand's cards are never unlocked by code
+    // (only a card refilled from the queue is, by its tween), so the card prefab holds isLock unticked
+    static Scenes()
+    {
+        Resources.inspectorValues["DefenceCardObject.isLock"] = false;
+    }
 
     static string[] page(string key, string type) { return new[] { "page_" + key, "Page key=" + key + " group=0", type }; }
     static string[] popup(string key, string type) { return new[] { "popup_" + key, "Popup key=" + key + " type=10", type }; }
 
     static Assembly game = typeof(GameView).Assembly;
+
+    // an object of the scene by its path ("캔버스/하단/보스컷신"): the root is made inactive and woken with the others
+    static GameObject make(string path, List<GameObject> made)
+    {
+        string[] names = path.Split('/');
+        GameObject go = made.Find(g => g.name == names[0]);
+        if (go == null)
+        {
+            go = new GameObject(names[0]);
+            go.SetActive(false);
+            made.Add(go);
+        }
+        for (int i = 1; i < names.Length; i++)
+        {
+            Transform child = null;
+            foreach (Transform t in go.transform) if (t.name == names[i]) child = t;
+            if (child == null)
+            {
+                child = new GameObject(names[i]).transform;
+                child.SetParent(go.transform, false);
+            }
+            go = child.gameObject;
+        }
+        return go;
+    }
 
     // SceneManager.sceneBuilder: makes the scene's objects inactive, sets the inspector keys, then wakes them
     public static void build(string scene)
@@ -81,12 +114,11 @@ public static class Scenes
         List<GameObject> made = new List<GameObject>();
         foreach (string[] obj in objects)
         {
-            GameObject go = new GameObject(obj[0]);
-            go.SetActive(false);
+            GameObject go = make(obj[0], made);
             for (int i = 1; i < obj.Length; i++)
             {
                 string[] parts = obj[i].Split(' ');
-                Type type = game.GetType(parts[0]);
+                Type type = game.GetType(parts[0]) ?? typeof(GameObject).Assembly.GetType("UnityEngine." + parts[0]);
                 if (type == null)
                 {
                     Debug.Log("[Player] " + scene + ": no class " + parts[0] + " in this build");
@@ -100,7 +132,6 @@ public static class Scenes
                     f.SetValue(c, Convert.ChangeType(kv[1], f.FieldType));
                 }
             }
-            made.Add(go);
         }
         foreach (GameObject go in made)
         {

@@ -35,7 +35,9 @@ namespace Server
 
         Reply doDefence(Req r)
         {
-            if (stage(r) == null) return Reply.error(2, "no such stage");
+            XElement model = stage(r);
+            if (model == null) return Reply.error(2, "no such stage");
+            P.Set("ap", P.I("ap") - model.I("use_ap"));
             return new Reply().add(P).add(newCrypt()).add(section(r.I("section_id"))).list("card", st.deckCards(P.I("deck")));
         }
 
@@ -49,17 +51,33 @@ namespace Server
                 char[] stars = s.S("stage_reward").PadRight(10, '0').ToCharArray();
                 int i = model.I("idx") - 1;
                 bool first = i < stars.Length && stars[i] == '0';
-                if (i < stars.Length) stars[i] = '3';
+                if (i < stars.Length) stars[i] = '1';
                 s.Set("stage_reward", new string(stars));
                 advance(model);
-                st.give("s0*" + model.I("earn_silver") + " e0*" + model.I("earn_exp") + " " + model.S("display_reward")
-                    + (first ? " " + model.S("first_reward") : ""), rep);
+                // the list PopupDefenceOver.setReward reads: [0] the roulette's prize, [1..4] its other slots (shown only),
+                // [5] the stage's silver, [6] the first-clear reward
+                st.give("e0*" + model.I("earn_exp"), rep);
+                rep.rewardItems.Clear();
+                string[] shown = (model.S("display_reward") + " s0*" + model.I("earn_silver")).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                st.give(shown[0], rep);
+                for (int k = 1; k < 5; k++)
+                {
+                    string tok = shown[k % shown.Length];
+                    rep.rewardItems.Add(Beans.create("reward_item", "type", SHOWN_TYPES[tok[0]], "id", tok.Substring(1, tok.IndexOf('*') - 1), "amount", tok.Substring(tok.IndexOf('*') + 1)));
+                }
+                st.give("s0*" + model.I("earn_silver"), rep);
+                if (first) st.give(model.S("first_reward"), rep);
                 rep.list("section", new[] { s });
             }
             rep.add(P).add(st.get("player_gacha")).list("reward_item", rep.rewardItems);
             st.progressQuests(r.S("quest"), rep);
             return rep;
         }
+
+        static readonly Dictionary<char, string> SHOWN_TYPES = new Dictionary<char, string> {
+            { 's', "Silver" }, { 'g', "Cash" }, { 'e', "Exp" }, { 'c', "Card" }, { 'z', "Puzzle" }, { 'r', "Gift" },
+            { 'D', "Scroll" }, { 'o', "MagicPowder" }, { 'k', "InstantTicket" }, { 'm', "Medal" }, { 'a', "AP" },
+        };
 
         // the player's last stage moves on when the last open stage is cleared
         void advance(XElement model)
@@ -77,6 +95,7 @@ namespace Server
             XElement model = stage(r);
             if (model == null) return Reply.error(2, "no such stage");
             var rep = new Reply();
+            P.Set("ap", P.I("ap") - model.I("use_ap")).Set("instant_ticket", P.I("instant_ticket") - model.I("use_instant"));
             st.give("s0*" + model.I("earn_silver") + " e0*" + model.I("earn_exp") + " " + model.S("display_reward"), rep);
             rep.add(P);
             st.progressQuests(r.S("quest"), rep);

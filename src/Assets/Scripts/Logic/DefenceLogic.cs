@@ -69,7 +69,7 @@ class DefenceLogic
 		Comm.request("defence/doDefence",
 			"section_id="+ InterDefence.sectionId +
 			"&type="+ InterDefence.stageType +
-			"&idx="+ InterDefence.stageIdx + "&instant"+instantUse,
+			"&idx="+ InterDefence.stageIdx + "&instant="+instantUse,
 			defenceStartLoaded, 1);
 		GameView.addLoading();
 	}
