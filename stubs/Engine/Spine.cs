@@ -1,4 +1,4 @@
-// Stand-in for the Spine runtime (Spine, Spine.Unity): skeletons without art; an animation state whose animations last 1 second of scaled time and then raise Complete.
+// Stand-in for the Spine runtime (Spine, Spine.Unity): skeletons without art; an animation state whose animations last 1 second of scaled time, raise the events "hit" and "end", then Complete.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -30,7 +30,13 @@ namespace Spine
         public Bone FindBone(string boneName) { return null; }
     }
 
-    public class Event { }
+    // an animation's event; its name is what ToString gives, as in Spine
+    public class Event
+    {
+        readonly string name;
+        public Event(string name) { this.name = name; }
+        public override string ToString() { return name; }
+    }
 
     public class TrackEntry
     {
@@ -50,9 +56,9 @@ namespace Spine
         public delegate void CompleteDelegate(AnimationState state, int trackIndex, int loopCount);
         public delegate void EventDelegate(AnimationState state, int trackIndex, Event e);
 
-        const float Duration = 1f;    // the art is not here: every animation lasts one second
+        const float Duration = 1f;    // the art is not here: every animation lasts one second,
         public event CompleteDelegate Complete;
-        public event EventDelegate Event;      // no animation data, so no event is ever raised
+        public event EventDelegate Event;      // raises the event "hit" halfway and "end" at its end (the names the game's handlers read)
 
         readonly Dictionary<int, TrackEntry> current = new Dictionary<int, TrackEntry>();
         readonly Dictionary<int, Queue<TrackEntry>> queued = new Dictionary<int, Queue<TrackEntry>>();
@@ -79,7 +85,13 @@ namespace Spine
             {
                 var e = current[track];
                 int before = (int)Math.Floor(e.time / Duration);
+                float t0 = e.time;
                 e.time += dt * e.TimeScale;
+                for (int n = before; (e.loop || n == 0) && n * Duration < e.time; n++)
+                {
+                    if (t0 < (n + 0.5f) * Duration && e.time >= (n + 0.5f) * Duration) Event?.Invoke(this, track, new Spine.Event("hit"));
+                    if (t0 < (n + 1) * Duration && e.time >= (n + 1) * Duration) Event?.Invoke(this, track, new Spine.Event("end"));
+                }
                 int now = (int)Math.Floor(e.time / Duration);
                 if (now > before && (e.loop || before == 0))
                 {

@@ -56,6 +56,7 @@ namespace Server
                 advance(model);
                 // the list PopupDefenceOver.setReward reads: [0] the roulette's prize, [1..4] its other slots (shown only),
                 // [5] the stage's silver, [6] the first-clear reward
+                P.Set("org_exp", P.I("exp"));
                 st.give("e0*" + model.I("earn_exp"), rep);
                 rep.rewardItems.Clear();
                 string[] shown = (model.S("display_reward") + " s0*" + model.I("earn_silver")).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);

@@ -145,20 +145,20 @@ namespace Server
                 if (PLAYER_REWARD.TryGetValue(t, out pr))
                 {
                     type = pr[0];
-                    player.Add(pr[1], amount);
+                    player.Inc(pr[1], amount);
                     reward(r, pr[2], amount);
                 }
                 else if (t == 'D' && id >= 1 && id <= 3)
                 {
                     type = "Scroll";
-                    player.Add(SCROLLS[id], amount);
+                    player.Inc(SCROLLS[id], amount);
                     reward(r, "reward_" + SCROLLS[id], amount);
                 }
                 else if (t == 'p' || t == 'P')
                 {
                     type = t == 'p' ? "Point" : "GachaPoint";
                     XElement g = get("player_gacha");
-                    g.Add(t == 'p' ? "point1" : "gacha_point", amount);
+                    g.Inc(t == 'p' ? "point1" : "gacha_point", amount);
                     if (t == 'P') g.Set("reward_gacha_point", amount);
                     r.add(g);
                     if (t == 'P') g.Set("reward_gacha_point", 0);

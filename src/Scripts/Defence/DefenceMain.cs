@@ -177,6 +177,7 @@ public class Defence : MonoBehaviour {
 
     public static void uninitDefence()
     {
+        DefenceMain.state = DefenceMain.DefenceState.None;
         DefenceMain.clearUnitLayer();
         DefenceBGControl.clearBgLayer();
         DefenceUI.clearUI();

@@ -57,13 +57,16 @@ public static class InterDefence
 
     // 서버 응답을 받은 뒤 새 전투 정보를 채우기 전에 호출
     // called when the server has answered a battle start, before the new battle is filled in;
-    // what the page set before the request (type, section/stage, defenceType, targetId, onDefence) stays
+    // what the page set before the request (type, section/stage, a stage's defenceType, targetId, onDefence) stays
     public static void initInterDefence()
     {
         ENCRYPT_KEY = SimpleEncrypt.generateRandomKey();
 
         isTestMode = false;
         isTutorial = false;
+
+        // a stage's rule came from its page; tower and war battles have none of their own: the castle rule (lost at time out)
+        if (type != DefenceType.DEFENCE) defenceType = 1;
 
         stageName = "";
         stageModel = null;
