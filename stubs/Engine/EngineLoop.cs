@@ -130,7 +130,7 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) { return button == 0 && downFrame == Time.frameCount; }
         public static bool GetMouseButton(int button) { return button == 0 && downFrame == Time.frameCount; }
         public static bool GetMouseButtonUp(int button) { return button == 0 && upFrame == Time.frameCount; }
-        public static int touchCount { get { return 0; } }
+        public static int touchCount { get { return downFrame == Time.frameCount ? 1 : 0; } }   // a tap is a touch
         public static Touch GetTouch(int index) { return new Touch(); }
         public static bool GetButtonDown(string name) { return false; }
         public static bool GetButtonUp(string name) { return false; }

@@ -62,7 +62,23 @@ public static class Scenes
             new[] { "캔버스/하단/튜토리얼창", "DTutorialControl" }, new[] { "캔버스/상단/컷씬", "DefenceCutScene" },
             new[] { "캔버스/하단/보스컷신", "DBossCutScene" },
         },
-        ["scDefenceTest"] = new[] { new[] { "DefenceTest", "DefenceTest" } },
+        ["scDefenceTest"] = new[]
+        {
+            new[] { "DefenceTest", "DefenceTest" },
+            // the designers' input fields: their data files (in the folder the code names for its weight data) and battle settings
+            input("유닛파일위치/경로", "C:\\sgh_test\\unit.txt"), input("젠파일위치/경로", "C:\\sgh_test\\gen.txt"),
+            input("연구레벨위치/경로", "C:\\sgh_test\\research.txt"),
+            input("병력데이터위치/경로", "C:\\sgh_test\\Model\\ArmyData.xml"), input("책략데이터위치/경로", "C:\\sgh_test\\Model\\SkillData.xml"),
+            input("카드데이터위치/경로", "C:\\sgh_test\\Model\\CardData.xml"), input("디펜스기본데이터위치/경로", "C:\\sgh_test\\Model\\DefenceBaseData.xml"),
+            input("연구데이터위치/경로", "C:\\sgh_test\\Model\\ResearchData.xml"), input("특성데이터위치/경로", "C:\\sgh_test\\Model\\TraitData.xml"),
+            input("적 성채/입력", "9001*1"), input("제한시간/입력", "180"),
+            new[] { "캔버스/디버그창/지도-길이/입력", "Text text=4500" }, new[] { "캔버스/디버그창/디펜스타입/입력", "Text text=1" },
+            new[] { "캔버스/디버그창/지도타입/입력", "Text text=3" },
+            new[] { "캔버스/디버그창-PVP/플레이어 카드/카드 리스트", "InputField text=1050\n1001\n1080\n1099" },
+            new[] { "캔버스/디버그창-PVP/카드 레벨/카드 레벨", "InputField text=5\n5\n5\n5" },
+            new[] { "캔버스/디버그창-PVP/플레이어 카드2/카드 리스트", "InputField text=2001\n2002\n2001\n2003" },
+            new[] { "캔버스/디버그창-PVP/카드 레벨2/카드 레벨", "InputField text=1\n1\n1\n1" },
+        },
     };
 
     // inspector values the code shows but does not set: the first hand's cards are never unlocked by code
@@ -73,6 +89,7 @@ public static class Scenes
     }
 
     static string[] page(string key, string type) { return new[] { "page_" + key, "Page key=" + key + " group=0", type }; }
+    static string[] input(string path, string text) { return new[] { "캔버스/디버그창/" + path, "InputField text=" + text }; }
     static string[] popup(string key, string type) { return new[] { "popup_" + key, "Popup key=" + key + " type=10", type }; }
 
     static Assembly game = typeof(GameView).Assembly;
@@ -118,7 +135,7 @@ public static class Scenes
             for (int i = 1; i < obj.Length; i++)
             {
                 string[] parts = obj[i].Split(' ');
-                Type type = game.GetType(parts[0]) ?? typeof(GameObject).Assembly.GetType("UnityEngine." + parts[0]);
+                Type type = game.GetType(parts[0]) ?? typeof(GameObject).Assembly.GetType("UnityEngine." + parts[0]) ?? typeof(GameObject).Assembly.GetType("UnityEngine.UI." + parts[0]);
                 if (type == null)
                 {
                     Debug.Log("[Player] " + scene + ": no class " + parts[0] + " in this build");
@@ -129,7 +146,8 @@ public static class Scenes
                 {
                     string[] kv = parts[p].Split('=');
                     FieldInfo f = type.GetField(kv[0], BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
-                    f.SetValue(c, Convert.ChangeType(kv[1], f.FieldType));
+                    if (f != null) f.SetValue(c, Convert.ChangeType(kv[1], f.FieldType));
+                    else type.GetProperty(kv[0]).SetValue(c, kv[1]);
                 }
             }
         }
