@@ -70,18 +70,68 @@ public static class Scenes
         ["scDialogue"] = new[] { new[] { "Dialogue", "Dialogue" } },
         ["scDefence"] = new[]
         {
-            new[] { "Defence", "Defence" }, new[] { "DefenceStage", "DefenceStage" }, new[] { "DefenceUI", "DefenceUI" },
-            new[] { "PopupDefenceOver", "PopupDefenceOver" }, new[] { "PopupPause", "PopupPause" },
-            new[] { "DTutorialControl", "DTutorialControl" }, new[] { "DefenceCutScene", "DefenceCutScene" },
-            new[] { "DBossCutScene", "DBossCutScene" },
+            new[] { "PopupDefenceOver", "PopupDefenceOver" }, new[] { "디펜스카메라", "Camera", "DCameraControl" },
+            new[] { "메인", "Defence" }, new[] { "DefenceStage", "DefenceStage" }, new[] { "DefenceUI", "DefenceUI" },
+            new[] { "캔버스/옵션창", "PopupPause" },
+            new[] { "캔버스/하단/튜토리얼창", "DTutorialControl" }, new[] { "캔버스/상단/컷씬", "DefenceCutScene" },
+            new[] { "캔버스/하단/보스컷신", "DBossCutScene" },
         },
-        ["scDefenceTest"] = new[] { new[] { "DefenceTest", "DefenceTest" } },
+        ["scDefenceTest"] = new[]
+        {
+            new[] { "DefenceTest", "DefenceTest" },
+            // the designers' input fields: their data files (in the folder the code names for its weight data) and battle settings
+            input("유닛파일위치/경로", "C:\\sgh_test\\unit.txt"), input("젠파일위치/경로", "C:\\sgh_test\\gen.txt"),
+            input("연구레벨위치/경로", "C:\\sgh_test\\research.txt"),
+            input("병력데이터위치/경로", "C:\\sgh_test\\Model\\ArmyData.xml"), input("책략데이터위치/경로", "C:\\sgh_test\\Model\\SkillData.xml"),
+            input("카드데이터위치/경로", "C:\\sgh_test\\Model\\CardData.xml"), input("디펜스기본데이터위치/경로", "C:\\sgh_test\\Model\\DefenceBaseData.xml"),
+            input("연구데이터위치/경로", "C:\\sgh_test\\Model\\ResearchData.xml"), input("특성데이터위치/경로", "C:\\sgh_test\\Model\\TraitData.xml"),
+            input("적 성채/입력", "9001*1"), input("제한시간/입력", "180"),
+            new[] { "캔버스/디버그창/지도-길이/입력", "Text text=4500" }, new[] { "캔버스/디버그창/디펜스타입/입력", "Text text=1" },
+            new[] { "캔버스/디버그창/지도타입/입력", "Text text=3" },
+            new[] { "캔버스/디버그창-PVP/플레이어 카드/카드 리스트", "InputField text=1050\n1001\n1080\n1099" },
+            new[] { "캔버스/디버그창-PVP/카드 레벨/카드 레벨", "InputField text=5\n5\n5\n5" },
+            new[] { "캔버스/디버그창-PVP/플레이어 카드2/카드 리스트", "InputField text=2001\n2002\n2001\n2003" },
+            new[] { "캔버스/디버그창-PVP/카드 레벨2/카드 레벨", "InputField text=1\n1\n1\n1" },
+        },
     };
 
+    // inspector values the code shows but does not set: the first hand's cards are never unlocked by code
+    // (only a card refilled from the queue is, by its tween), so the card prefab holds isLock unticked
+    static Scenes()
+    {
+        Resources.inspectorValues["DefenceCardObject.isLock"] = false;
+    }
+
     static string[] page(string key, string type) { return new[] { "page_" + key, "Page key=" + key + " group=0", type }; }
+    static string[] input(string path, string text) { return new[] { "캔버스/디버그창/" + path, "InputField text=" + text }; }
     static string[] popup(string key, string type) { return new[] { "popup_" + key, "Popup key=" + key + " type=10", type }; }
 
     static Assembly game = typeof(GameView).Assembly;
+
+    // an object of the scene by its path ("캔버스/하단/보스컷신"): the root is made inactive and woken with the others
+    static GameObject make(string path, List<GameObject> made)
+    {
+        string[] names = path.Split('/');
+        GameObject go = made.Find(g => g.name == names[0]);
+        if (go == null)
+        {
+            go = new GameObject(names[0]);
+            go.SetActive(false);
+            made.Add(go);
+        }
+        for (int i = 1; i < names.Length; i++)
+        {
+            Transform child = null;
+            foreach (Transform t in go.transform) if (t.name == names[i]) child = t;
+            if (child == null)
+            {
+                child = new GameObject(names[i]).transform;
+                child.SetParent(go.transform, false);
+            }
+            go = child.gameObject;
+        }
+        return go;
+    }
 
     // SceneManager.sceneBuilder: makes the scene's objects inactive, sets the inspector keys, then wakes them
     public static void build(string scene)
@@ -95,15 +145,11 @@ public static class Scenes
         List<GameObject> made = new List<GameObject>();
         foreach (string[] obj in objects)
         {
-            int slash = obj[0].IndexOf('/');
-            // "Root/child/...": an object inside one made above (its missing parts made as placeholders)
-            GameObject go = slash < 0 ? new GameObject(obj[0])
-                : made.Find(m => m.name == obj[0].Substring(0, slash)).transform.Find(obj[0].Substring(slash + 1)).gameObject;
-            go.SetActive(false);
+            GameObject go = make(obj[0], made);
             for (int i = 1; i < obj.Length; i++)
             {
                 string[] parts = obj[i].Split(' ');
-                Type type = game.GetType(parts[0]);
+                Type type = game.GetType(parts[0]) ?? typeof(GameObject).Assembly.GetType("UnityEngine." + parts[0]) ?? typeof(GameObject).Assembly.GetType("UnityEngine.UI." + parts[0]);
                 if (type == null)
                 {
                     Debug.Log("[Player] " + scene + ": no class " + parts[0] + " in this build");
@@ -114,17 +160,17 @@ public static class Scenes
                 {
                     string[] kv = parts[p].Split('=');
                     FieldInfo f = type.GetField(kv[0], BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
-                    if (f.FieldType.IsArray)
+                    if (f != null && f.FieldType.IsArray)
                     {
                         // an inspector array's length: the slots the prefab holds
                         Array all = (Array)f.GetValue(c), held = Array.CreateInstance(f.FieldType.GetElementType(), int.Parse(kv[1]));
                         Array.Copy(all, held, held.Length);
                         f.SetValue(c, held);
                     }
-                    else f.SetValue(c, Convert.ChangeType(kv[1], f.FieldType));
+                    else if (f != null) f.SetValue(c, Convert.ChangeType(kv[1], f.FieldType));
+                    else type.GetProperty(kv[0]).SetValue(c, kv[1]);
                 }
             }
-            made.Add(go);
         }
         foreach (GameObject go in made)
         {
