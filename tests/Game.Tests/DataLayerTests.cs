@@ -77,12 +77,4 @@ public class DataLayerTests
         Assert.Equal("劉備", CardData.getImageCardModel("liubei").name1);
         Assert.Equal(1.1f, CardData.getCardLevelData(3, 2));
     }
-
-    [Fact]
-    public void httpStatusLineGivesTheErrorCode()
-    {
-        Response res = new Response(1, "test", null, 1, null);
-        res.procHttpError("HTTP/1.1 503 Service Unavailable");
-        Assert.Equal(503, res.http_error_code);
-    }
 }

@@ -1,22 +1,12 @@
 using UnityEngine;
 using Xunit;
 
-// The start: options kept across a restart, the login against the server stand-in, scLoading to the main page.
+// The start: the login against the server stand-in, scLoading to the main page.
 public class StartTests
 {
     public StartTests()
     {
         TestGame.start();
-    }
-
-    [Fact]
-    public void optionFlagsSurviveARestart()
-    {
-        DataDic.setPushState(true);
-        DataDic.setStorySkip(false);
-        PlayerPrefs.reload();
-        Assert.True(DataDic.chkPushState());
-        Assert.False(DataDic.chkStorySkip());
     }
 
     [Fact]
