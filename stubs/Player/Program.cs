@@ -14,6 +14,9 @@ public static class Program
 
     public static int Main(string[] args)
     {
+        // the game logs in where this setting says: the server stand-in on this machine unless told otherwise
+        if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_LOGIN_URL")))
+            Environment.SetEnvironmentVariable("GAME_LOGIN_URL", "http://127.0.0.1:8080/game/login/Login");
         SceneManager.sceneBuilder = Scenes.build;
         SceneManager.LoadScene(args.Length > 0 ? args[0] : "scLoading");
 
