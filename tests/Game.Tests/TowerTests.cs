@@ -1,22 +1,17 @@
-using System;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
-// The tower: join, pick a helper buff, try a floor, its end won or lost.
-// The battle itself is the defence battle issue's: scDefence comes up empty here, and the test sends
-// the battle's end (Defence.defenceEnd) as the battle would.
+// The tower: join, pick a helper buff, try a floor through the defence battle, its end won or lost.
 public class TowerTests
 {
     public TowerTests()
     {
         TestGame.start();
-        SceneManager.sceneBuilder = scene => { if (scene != "scDefence") Scenes.build(scene); };
     }
 
-    // main page -> tower page -> join -> try the first floor, up to the battle scene
-    static Page_Tower joinAndTryTheFirstFloor()
+    // main page -> tower page -> join
+    static Page_Tower joinTheTower()
     {
         TestGame.toMain();
         GameObject.Find("page_main").SendMessage("onClickTower");
@@ -27,47 +22,46 @@ public class TowerTests
         return page;
     }
 
+    // try the first floor: its battle plays with the tower's money and the floor's map
     static void tryTheFloor(Page_Tower page)
     {
         page.SendMessage("onClickTry");
-        TestGame.runUntil(() => SceneManager.GetSceneByName("scDefence").isLoaded);
+        TestGame.runUntil(() => DefenceMain.state == DefenceMain.DefenceState.Play, 30f);
         Assert.Equal(InterDefence.DefenceType.TOWER, InterDefence.type);
         Assert.Equal(3000, InterDefence.map.length);
-        Assert.Equal(12, InterDefence.playerCardList.Count);
-    }
-
-    // what the battle's result popup leaves to: only it may fail here, its scene not being built
-    static void onlyTheResultPopupFailed()
-    {
-        Assert.All(EngineLoop.exceptions, e => Assert.Contains("PopupDefenceOver", e.StackTrace));
-        EngineLoop.exceptions.Clear();
+        Assert.Equal(80f, DefenceMain.base1.getMaxMoney());
+        Assert.Contains("塔 1階", TestGame.screen());
+        EngineLoop.run(2f);
     }
 
     [Fact]
     public void joiningAndWinningAFloorMovesTheTowerOnAndRedrawsTheFloors()
     {
-        Page_Tower page = joinAndTryTheFirstFloor();
+        Page_Tower page = joinTheTower();
         page.SendMessage("openBuffSelect");
         page.npcSlot2.Click();
         TestGame.runUntil(() => TowerLogic.playerTower.result_type == 2);
         Assert.Equal("攻撃力 10%上昇", page.textBuf1.text);
         tryTheFloor(page);
 
-        DefenceMain.result = DefenceMain.DefenceResult.Win;
-        DefenceMain.base1 = InterDefence.base1;
-        DefenceMain.base1.money = 25;
-        Defence.defenceEnd((int)DefenceMain.DefenceResult.Win);
-        TestGame.runUntil(() => TowerLogic.playerTower.cur_seq == 1);
-        onlyTheResultPopupFailed();
+        DefenceStage stage = TestGame.active<DefenceStage>();
+        TestGame.runUntil(() =>
+        {
+            for (int i = 0; i < 5; i++) stage.useCard(i);
+            return DefenceMain.state == DefenceMain.DefenceState.Result;
+        }, 150f);
+        Assert.Equal(DefenceMain.DefenceResult.Win, DefenceMain.result);
+        int moneyLeft = (int)DefenceMain.base1.money;
+        // the result popup shows the floor's silver, medals and money
+        TestGame.runUntil(() => TestGame.screen().Contains("textAmount: 100\ntextAmount: 5\ntextAmount: 10"));
+        Assert.Equal(1, TowerLogic.playerTower.cur_seq);
         Assert.Equal(105, PlayerData.player.tower_medal);
 
-        // the result popup's exit: back to the main scene, on the tower page (Defence.uninitDefence needs the battle)
-        MapData.prev_page_key = "tower";
-        SceneControl.loadMain();
+        GameObject.Find("PopupDefenceOver").SendMessage("btnWin2");
         TestGame.runUntil(() => TestGame.active<Page_Tower>() != null);
         page = TestGame.active<Page_Tower>();
         Assert.Equal("2階", page.textTitle.text);
-        Assert.Equal("35", page.textMoneyIn.text);
+        Assert.Equal((moneyLeft + 10).ToString(), page.textMoneyIn.text);
         TowerSlot[] floors = page.rectScrollContent.GetComponentsInChildren<TowerSlot>();
         Assert.Equal(new[] { "3階", "2階", "1階" }, floors.Select(f => f.textSeq.text));
         Assert.Equal(new[] { false, false, true }, floors.Select(f => f.imgClear.enabled));
@@ -78,14 +72,20 @@ public class TowerTests
     [Fact]
     public void aLostFloorResetsTheTower()
     {
-        tryTheFloor(joinAndTryTheFirstFloor());
+        Page_Tower page = joinTheTower();
+        tryTheFloor(page);
 
-        DefenceMain.result = DefenceMain.DefenceResult.Lose;
-        Defence.defenceEnd((int)DefenceMain.DefenceResult.Lose);
+        // no card played: the castle falls (or the time runs out)
+        TestGame.runUntil(() => DefenceMain.state == DefenceMain.DefenceState.Result, 200f);
+        Assert.Equal(DefenceMain.DefenceResult.Lose, DefenceMain.result);
         TestGame.runUntil(() => TowerLogic.playerTower.status == TowerLogic.STATUS_NONE);
-        onlyTheResultPopupFailed();
-        Assert.Contains(TestGame.server.requests, r => r.Contains("tower/doTowerInit"));
-        Assert.Equal(0, TowerLogic.playerTower.cur_seq);
+        Assert.Contains("tower/doTowerInit", TestGame.server.requests);
+        Assert.DoesNotContain("tower/doTowerEnd", TestGame.server.requests);
         Assert.Equal("0", TestGame.server.state.get("player_tower").Attribute("status").Value);
+
+        GameObject.Find("PopupDefenceOver").SendMessage("doExit");
+        TestGame.runUntil(() => TestGame.active<Page_Tower>() != null);
+        Assert.Equal(L.get("ID_PAGE_TOWER_TITLE_NOTICE_JOIN"), TestGame.active<Page_Tower>().textTitle.text);
+        Assert.Empty(EngineLoop.exceptions);
     }
 }

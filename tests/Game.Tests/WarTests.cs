@@ -2,17 +2,14 @@ using System;
 using System.Linq;
 using System.Xml.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
-// PvP war and the rankings. The battle itself is the defence battle issue's: scDefence comes up empty here,
-// and the test sends the battle's end (Defence.defenceEnd) as the battle would.
+// PvP war and the rankings: a fight runs the defence battle in PvP mode against the opponent's cards.
 public class WarTests
 {
     public WarTests()
     {
         TestGame.start();
-        SceneManager.sceneBuilder = scene => { if (scene != "scDefence") Scenes.build(scene); };
     }
 
     static Page_Battle openWar()
@@ -31,21 +28,20 @@ public class WarTests
         Assert.Equal("90/100", page.textExp.text);
 
         page.objSlot1.SendMessage("onClick");
-        TestGame.runUntil(() => SceneManager.GetSceneByName("scDefence").isLoaded);
+        TestGame.runUntil(() => DefenceMain.state == DefenceMain.DefenceState.Play, 30f);
         Assert.Equal(InterDefence.DefenceType.PVP, InterDefence.type);
-        Assert.Equal("Tester VS 曹操", InterDefence.stageName);
-        Assert.Equal(12, InterDefence.playerCardList.Count);
+        Assert.Contains("Tester VS 曹操", TestGame.screen());
         Assert.Equal(12, InterDefence.oppoCardList.Count);
+        Assert.True(DefenceMain.base2.getUnitCount() > 0);
 
-        DefenceMain.result = DefenceMain.DefenceResult.Win;
-        Defence.defenceEnd((int)DefenceMain.DefenceResult.Win);
-        TestGame.runUntil(() => WarData.player_war.point1 == 100);
-        // the result popup (the battle's) cannot show here; nothing else may fail
-        Assert.All(EngineLoop.exceptions, e => Assert.Contains("PopupDefenceOver", e.StackTrace));
-        EngineLoop.exceptions.Clear();
+        // both armies stand on the field and fight by themselves
+        TestGame.runUntil(() => DefenceMain.state == DefenceMain.DefenceState.Result, 200f);
+        Assert.Equal(DefenceMain.DefenceResult.Win, DefenceMain.result);
+        TestGame.runUntil(() => TestGame.screen().Contains("경험치 획득량: +10"));
+        Assert.Equal(100, WarData.player_war.point1);
 
-        // back to the main scene (Defence.uninitDefence needs the battle): the slot left the war page to come back to
-        SceneControl.loadMain();
+        // the result popup's button: back to the war page the fight started from
+        GameObject.Find("PopupDefenceOver").SendMessage("btnWin2");
         TestGame.runUntil(() => TestGame.active<Page_Battle>() != null && TestGame.server.requests.Count(r => r == "war/WarInfo") == 2);
         TestGame.runUntil(() => TestGame.active<Page_Battle>().textMyBattleGradeName.text == "階級 2");
         Assert.Equal("0/100", TestGame.active<Page_Battle>().textExp.text);
