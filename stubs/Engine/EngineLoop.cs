@@ -47,7 +47,7 @@ namespace UnityEngine
             for (float t = 0; t < seconds - 1e-5f; t += dt)
             {
                 step(dt);
-                if (WWW.pending > 0) Thread.Sleep(2);
+                waitForReplies(dt);
             }
         }
 
@@ -58,9 +58,16 @@ namespace UnityEngine
             {
                 if (cond()) return true;
                 step(dt);
-                if (WWW.pending > 0) Thread.Sleep(2);
+                waitForReplies(dt);
             }
             return cond();
+        }
+
+        // while a request is in flight, a frame lasts up to its real time, so that game time keeps up with the network
+        static void waitForReplies(float dt)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (WWW.pending > 0 && clock.Elapsed.TotalSeconds < dt) Thread.Sleep(1);
         }
 
         /// <summary>Destroys every object and scene and clears coroutines, invokes, time and input.</summary>
@@ -73,6 +80,7 @@ namespace UnityEngine
             later.Clear();
             exceptions.Clear();
             Time.Reset();
+            Random.InitState(0);
             Input.Reset();
             Resources.Clear();
             Application.quitRequested = false;

@@ -168,7 +168,9 @@ namespace UnityEngine
 
     public static class Random
     {
-        static readonly System.Random rng = new System.Random();
+        static System.Random rng = new System.Random();
+        /// <summary>Unity's own seeding call; EngineLoop.reset() seeds with 0 so that a test's run repeats.</summary>
+        public static void InitState(int seed) { rng = new System.Random(seed); }
         /// <summary>min inclusive, max exclusive (min when max &lt;= min).</summary>
         public static int Range(int min, int max) { return max <= min ? min : rng.Next(min, max); }
         /// <summary>min and max inclusive.</summary>
