@@ -1,3 +1,4 @@
+using Server;
 using UnityEngine;
 using Xunit;
 
@@ -58,6 +59,23 @@ public class StartTests
         Assert.Contains("Tester", screen);
         Assert.Contains(Number.commaInt(PlayerData.player.silver), screen);
         Assert.Empty(EngineLoop.exceptions);
+    }
+
+    [Fact]
+    public void noAnswerShowsTheRetryPopupWhoseRetrySendsTheRequestAgain()
+    {
+        TestGame.toMain();
+        int port = TestGame.server.port;
+        TestGame.server.stop();
+        TestGame.active<Page_Main>().onClickRank();
+        TestGame.runUntil(() => TestGame.active<RetryAlet>() != null);
+        EngineLoop.run(1f);   // the other requests in flight fail too; one popup holds the first
+        TestGame.server = new StandInServer();
+        TestGame.server.start(port);
+        TestGame.active<RetryAlet>().onRetry();
+        TestGame.runUntil(() => TestGame.active<RankPopup>() != null);
+        Assert.Null(TestGame.active<RetryAlet>());
+        Assert.Contains("ranking/RankList", TestGame.server.requests[0]);
     }
 
     [Fact]
