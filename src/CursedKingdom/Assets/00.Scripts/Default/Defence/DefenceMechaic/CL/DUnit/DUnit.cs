@@ -1126,7 +1126,7 @@ public class DUnit
             atkInfo.finalDamage = 0;
         }
 
-        takeDamage(atkInfo.finalDamage);
+        changeHp(-atkInfo.finalDamage);
         atkInfo.afterHpRatio = hp / maxHp;
         atkInfo.isTargetDeath = hp <= 0;
         lastAtkInfo = atkInfo;
@@ -1157,6 +1157,22 @@ public class DUnit
         {
             return;
         }
+        takeDirectDamage(dmg, atkUnit, NumObject.NumType.SkillDmg);
+    }
+
+    // 범위 피해 (특성 SplashDmg): 맞은 피해의 ratio 만큼
+    public void attackBySplash(DUnit atkUnit, DAtkResult atkInfo, float ratio)
+    {
+        if (isDead || hp <= 0 || atkInfo == null)
+        {
+            return;
+        }
+        takeDirectDamage(atkInfo.finalDamage * ratio, atkUnit, NumObject.NumType.Dmg);
+    }
+
+    // 방어를 거치지 않는 피해: 결과를 남기고 죽음을 확인한다
+    private void takeDirectDamage(float dmg, DUnit atkUnit, NumObject.NumType numType)
+    {
         if (hasCond(UnitCond.Invincible) || dmg < 0)
         {
             dmg = 0;
@@ -1171,67 +1187,27 @@ public class DUnit
         atkInfo.finalDamage = dmg;
         atkInfo.beforeHpRatio = hp / maxHp;
 
-        takeDamage(dmg);
+        changeHp(-dmg);
         atkInfo.afterHpRatio = hp / maxHp;
         atkInfo.isTargetDeath = hp <= 0;
         lastAtkInfo = atkInfo;
 
         checkDeath();
 
-        showNumber(dmg, NumObject.NumType.SkillDmg);
+        showNumber(dmg, numType);
         DefenceMain.hitEffect(this, false);
     }
 
-    // 범위 피해 (특성 SplashDmg): 맞은 피해의 ratio 만큼
-    public void attackBySplash(DUnit atkUnit, DAtkResult atkInfo, float ratio)
-    {
-        if (isDead || hp <= 0 || atkInfo == null)
-        {
-            return;
-        }
-        float dmg = atkInfo.finalDamage * ratio;
-        if (hasCond(UnitCond.Invincible) || dmg < 0)
-        {
-            dmg = 0;
-        }
-
-        DAtkResult splashInfo = new DAtkResult();
-        splashInfo.atkUnit = atkUnit;
-        splashInfo.targetUnit = this;
-        splashInfo.isValid = true;
-        splashInfo.isHit = true;
-        splashInfo.atk = dmg;
-        splashInfo.finalDamage = dmg;
-        splashInfo.beforeHpRatio = hp / maxHp;
-
-        takeDamage(dmg);
-        splashInfo.afterHpRatio = hp / maxHp;
-        splashInfo.isTargetDeath = hp <= 0;
-        lastAtkInfo = splashInfo;
-
-        checkDeath();
-
-        showNumber(dmg, NumObject.NumType.Dmg);
-        DefenceMain.hitEffect(this, false);
-    }
-
-    private void takeDamage(float dmg)
+    // hp 를 0 ~ maxHp 안에서 바꾸고, PVP 의 진영 체력과 체력바에 반영한다
+    private void changeHp(float delta)
     {
         float before = hp;
-        hp -= dmg;
-        if (hp < 0)
-        {
-            hp = 0;
-        }
-        float lost = before - hp;
+        hp = Mathf.Clamp(hp + delta, 0, maxHp);
+        float applied = hp - before;
 
         if ((InterDefence.type == InterDefence.DefenceType.PVP || InterDefence.type == InterDefence.DefenceType.SUPERPVP) && !isBuildingType())
         {
-            getBase().pvpHp -= lost;
-            if (getBase().pvpHp < 0)
-            {
-                getBase().pvpHp = 0;
-            }
+            getBase().pvpHp = Mathf.Clamp(getBase().pvpHp + applied, 0, getBase().pvpMaxHp);
             updatePvpHpBar();
         }
         if (unitType == UnitType.Castle)
@@ -1247,28 +1223,7 @@ public class DUnit
         {
             return;
         }
-        float before = hp;
-        hp += val;
-        if (hp > maxHp)
-        {
-            hp = maxHp;
-        }
-        float gain = hp - before;
-
-        if ((InterDefence.type == InterDefence.DefenceType.PVP || InterDefence.type == InterDefence.DefenceType.SUPERPVP) && !isBuildingType())
-        {
-            getBase().pvpHp += gain;
-            if (getBase().pvpHp > getBase().pvpMaxHp)
-            {
-                getBase().pvpHp = getBase().pvpMaxHp;
-            }
-            updatePvpHpBar();
-        }
-        if (unitType == UnitType.Castle)
-        {
-            updateCastleHpBar();
-        }
-        updateHpBar();
+        changeHp(val);
 
         showNumber(val, NumObject.NumType.Heal);
         checkTrait(DTrait.CheckType.OnHeal);
