@@ -111,26 +111,17 @@ public static class Scenes
     // an object of the scene by its path ("캔버스/하단/보스컷신"): the root is made inactive and woken with the others
     static GameObject make(string path, List<GameObject> made)
     {
-        string[] names = path.Split('/');
-        GameObject go = made.Find(g => g.name == names[0]);
+        int slash = path.IndexOf('/');
+        string rootName = slash < 0 ? path : path.Substring(0, slash);
+        GameObject go = made.Find(g => g.name == rootName);
         if (go == null)
         {
-            go = new GameObject(names[0]);
+            go = new GameObject(rootName);
             go.SetActive(false);
             made.Add(go);
         }
-        for (int i = 1; i < names.Length; i++)
-        {
-            Transform child = null;
-            foreach (Transform t in go.transform) if (t.name == names[i]) child = t;
-            if (child == null)
-            {
-                child = new GameObject(names[i]).transform;
-                child.SetParent(go.transform, false);
-            }
-            go = child.gameObject;
-        }
-        return go;
+        // below the root, as Transform.Find answers a path the prefab holds (making what is missing)
+        return slash < 0 ? go : go.transform.Find(path.Substring(slash + 1)).gameObject;
     }
 
     // SceneManager.sceneBuilder: makes the scene's objects inactive, sets the inspector keys, then wakes them
