@@ -52,7 +52,7 @@ public static class Scenes
             popup("event", "EventPopup"), popup("card_log", "CardLogPopup"), popup("connect", "ConnectPopup"),
             popup("coupon", "CouponPopup"), popup("gacha_detail", "GachaDetail"), popup("notice", "NoticePopup"),
             popup("option", "OptionPopup"), popup("pay", "PayPopup"), popup("post_main", "PostPopup"),
-            popup("mail_write", "MailWritePopup"),
+            popup("mail_write", "MailWritePopup"), popup("awake", "AwakePopup charSlotList=5"),
         },
         ["scGacha"] = new[]
         {

@@ -41,6 +41,13 @@ public class BattleTests
         Assert.Empty(EngineLoop.exceptions);
     }
 
+    [Fact]
+    public void theBannerNamesTheStagesGoal()
+    {
+        startStageBattle(2, 1);   // defence type 1: lost at time out
+        Assert.Contains("3分 以内に敵の城を攻め落とせ！", TestGame.screen());
+    }
+
     [Theory]
     [InlineData(1, DefenceMain.DefenceResult.Lose)]   // the castle: lost at time out
     [InlineData(2, DefenceMain.DefenceResult.Win)]    // holding out: won at time out

@@ -38,6 +38,26 @@ public class CardTests
     }
 
     [Fact]
+    public void awakenOpenedFromTheCardPopupIsSentAndShowsTheNewGrade()
+    {
+        // 劉備 awakens at level 10 with 張飛 (card.xml: req_awake="10|1041*1")
+        TestGame.server.state.card(1001).Set("level", 10);
+        TestGame.server.state.addCard(1041);
+        CardInfoPopup popup = openCard(1001);
+
+        popup.onAwake();
+        TestGame.runUntil(() => TestGame.active<AwakePopup>() != null && TestGame.active<LoadingPage>() == null);
+        AwakePopup awake = TestGame.active<AwakePopup>();
+        Assert.Equal("10", awake.textReqLevelNum.text);
+        awake.onClickAwake();
+        TestGame.runUntil(() => CardData.get(1001).awake == 1);
+        Assert.Equal("1", TestGame.server.state.card(1001).S("awake"));
+        Assert.Equal("<color=#4a1d81>SR</color>", awake.textGrade.text);
+        EngineLoop.run(3.5f);
+        Assert.Empty(EngineLoop.exceptions);
+    }
+
+    [Fact]
     public void notEnoughSilverOffersTheShop()
     {
         CardInfoPopup popup = openCard(1115);

@@ -32,6 +32,16 @@ public class MainPageTests
     }
 
     [Fact]
+    public void aMenuStillLockedSaysWhichStageOpensIt()
+    {
+        TestGame.server.state.player.Set("last_stage", 4);
+        TestGame.toMain();
+        TestGame.active<Page_Main>().clickMenu("battle");
+        TestGame.runUntil(() => TestGame.screen().Contains("ステージ3-5まで進むと解放されます。"));
+        Assert.Null(TestGame.active<Page_Battle>());
+    }
+
+    [Fact]
     public void apTimerRunOutAsksTheServerAndRedrawsTheApPanel()
     {
         // 57 of 60 AP, the next point due in 30 seconds (TimeAP is 300)

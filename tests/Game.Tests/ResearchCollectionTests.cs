@@ -59,9 +59,11 @@ public class ResearchCollectionTests
     }
 
     [Fact]
-    public void aCompletedPuzzleIsShownAndMarkedSeen()
+    public void aCompletedPuzzleIsShownAndMarkedSeenOnce()
     {
         Assert.Equal(1, CollectionData.getPlayerPuzzle(2).new_chk);
+        // the main page's loading ends once its banner is in
+        TestGame.runUntil(() => TestGame.active<LoadingPage>() == null);
 
         openPage<Page_Collection>("collection");
         TestGame.runUntil(() => CollectionData.getPlayerPuzzle(2).new_chk == 2);
@@ -70,6 +72,7 @@ public class ResearchCollectionTests
         Assert.NotNull(TestGame.active<PuzzleFullPopup>());
         Assert.Contains("textBufJap: 体力+5%", TestGame.screen());
         Assert.Contains("3", TestGame.active<PuzzleListItem>().textHaveCount.text);
+        Assert.Single(TestGame.server.requests, a => a == "collection/doPuzzleComplete");
         Assert.Empty(EngineLoop.exceptions);
     }
 

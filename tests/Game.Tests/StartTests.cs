@@ -50,6 +50,23 @@ public class StartTests
     }
 
     [Fact]
+    public void noOnTheNewVersionPopupDoesNotLogIn()
+    {
+        TestGame.server.state.get("client").Set("version", "1.0.2");
+        TestGame.toTitle();
+        Input.tap();
+        TestGame.runUntil(() => TestGame.active<DecisionPopup>() != null);
+        TestGame.active<DecisionPopup>().btnNo.onClick.Invoke();   // sign-in refused: go on
+        TestGame.runUntil(() => TestGame.active<DecisionPopup>() != null);
+        Assert.Contains("新しいバージョン", TestGame.active<DecisionPopup>().detail.text);
+
+        TestGame.active<DecisionPopup>().btnNo.onClick.Invoke();
+        EngineLoop.run(5f);
+        Assert.DoesNotContain("auth/UserData", TestGame.server.requests);
+        Assert.Null(TestGame.active<Page_Main>());
+    }
+
+    [Fact]
     public void loadingReachesTheMainPageWithThePlayersData()
     {
         TestGame.toMain();

@@ -213,6 +213,7 @@ public class ImageLoader
 	public static void LoadTextureWeb(string url, RawImage img)
 	{
 		if (img == null) {
+			endRequest();
 			return;
 		}
 
@@ -220,6 +221,7 @@ public class ImageLoader
 		if (tex != null) {
 			img.texture = tex;
 			img.enabled = true;
+			endRequest();
 			return;
 		}
 
@@ -229,12 +231,14 @@ public class ImageLoader
 	public static void LoadTextureWebSet(string url, Action<Texture2D> callback)
 	{
 		if (callback == null) {
+			endRequest();
 			return;
 		}
 
 		Texture2D tex = loadWebFromMemory(url);
 		if (tex != null) {
 			callback(tex);
+			endRequest();
 			return;
 		}
 
@@ -257,11 +261,13 @@ public class ImageLoader
 	private static void requestWeb(string url, object target)
 	{
 		if (url == null || url.Length <= 0) {
+			endRequest();
 			return;
 		}
 
 		// 게임 서버 접속 전에는 받을 곳이 없다.
 		if (!Comm.isAlive() || Comm.imageUrl == null || Comm.imageUrl.Length <= 0) {
+			endRequest();
 			return;
 		}
 
@@ -275,6 +281,8 @@ public class ImageLoader
 
 	private static void procWebTexture(Response res, object target, string key)
 	{
+		endRequest();
+
 		if (res.status != Response.Status.Ok || res.data == null || !res.data.ContainsKey("image")) {
 			return;
 		}

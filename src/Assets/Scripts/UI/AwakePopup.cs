@@ -204,6 +204,7 @@ public class AwakePopup : MonoBehaviour {
         if (isReqLevelOk && isLevelOk) {
             isAwake = true;
         }
+        TextureLoader.loadComplete();
     }
 
     public void onClose()

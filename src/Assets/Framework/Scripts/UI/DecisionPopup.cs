@@ -43,6 +43,7 @@ public class DecisionPopup : MonoBehaviour
 		detail.text = _det;
 
 		callback 	= datas[2] as System.Action;
+		callback2	= null;
 
 		if(datas.Length  > 3)
 		{

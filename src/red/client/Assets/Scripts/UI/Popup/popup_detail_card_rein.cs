@@ -710,6 +710,21 @@ public class CardInfoPopup : MonoBehaviour
 
     }
 
+    public void onAwake()
+    {
+        if (!enableClick)
+        {
+            return;
+        }
+
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
+
+        if (selectCard != null && selectCard.model.isAbleAwake)
+        {
+            GameView.loadPopupSimple("awake", new object[] { selectCard });
+        }
+    }
+
     private void onEffect(Card levelupCard)
     {
         objLevelUp.SetActive(true);
