@@ -1,4 +1,4 @@
-// Stand-in for Unity's player loop, Time and Input: EngineLoop.step/run/runUntil/reset move frames; Input.tap() presses the mouse for one frame.
+// Stand-in for Unity's player loop, Time and Input: EngineLoop.step/run/runUntil/reset move frames; Input.tap() presses the mouse for one frame (or holds it for a time).
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -86,6 +86,7 @@ namespace UnityEngine
             Application.quitRequested = false;
             UnityEngine.Purchasing.StandardPurchasingModule.testPurchaseSucceeds = false;
             UnityEngine.Purchasing.StandardPurchasingModule.testConfirmed.Clear();
+            GooglePlayGames.PlayGamesPlatform.Reset();
         }
     }
 
@@ -124,26 +125,32 @@ namespace UnityEngine
     public static class Input
     {
         static bool tapPending;
+        static float holdSeconds;
         static int downFrame = -1, upFrame = -1;
 
         /// <summary>Stand-in hook: the mouse button 0 goes down during the next frame (and up the frame after).</summary>
-        public static void tap() { tapPending = true; over = null; }
+        public static void tap() { tap(null, 0); }
         /// <summary>Stand-in hook: a tap with the pointer over `target`, which EventSystem.RaycastAll then reports as hit.</summary>
-        public static void tap(GameObject target) { tapPending = true; over = target; }
+        public static void tap(GameObject target) { tap(target, 0); }
+        /// <summary>Stand-in hook: a press over `target` (null: over nothing) held that many seconds of frame time before it goes up.</summary>
+        public static void tap(GameObject target, float seconds) { tapPending = true; over = target; holdSeconds = seconds; }
         internal static GameObject over;
-        internal static bool tapping { get { return downFrame == Time.frameCount || upFrame == Time.frameCount; } }
+        internal static bool tapping { get { return downFrame <= Time.frameCount && Time.frameCount <= upFrame; } }
 
         internal static void NewFrame()
         {
-            if (tapPending) { tapPending = false; downFrame = Time.frameCount; upFrame = Time.frameCount + 1; }
+            if (!tapPending) return;
+            tapPending = false;
+            downFrame = Time.frameCount;
+            upFrame = downFrame + Math.Max(1, (int)Math.Ceiling(holdSeconds / Time.unscaledDeltaTime - 0.001f));
         }
         internal static void Reset() { tapPending = false; over = null; downFrame = upFrame = -1; mousePosition = new Vector3(640, 360, 0); }
 
         public static Vector3 mousePosition { get; set; } = new Vector3(640, 360, 0);
         public static bool GetMouseButtonDown(int button) { return button == 0 && downFrame == Time.frameCount; }
-        public static bool GetMouseButton(int button) { return button == 0 && downFrame == Time.frameCount; }
+        public static bool GetMouseButton(int button) { return button == 0 && downFrame <= Time.frameCount && Time.frameCount < upFrame; }
         public static bool GetMouseButtonUp(int button) { return button == 0 && upFrame == Time.frameCount; }
-        public static int touchCount { get { return downFrame == Time.frameCount ? 1 : 0; } }   // a tap is a touch
+        public static int touchCount { get { return GetMouseButton(0) ? 1 : 0; } }   // a tap is a touch
         public static Touch GetTouch(int index) { return new Touch(); }
         public static bool GetButtonDown(string name) { return false; }
         public static bool GetButtonUp(string name) { return false; }

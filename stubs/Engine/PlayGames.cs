@@ -1,4 +1,5 @@
-// Stand-in for Google Play Games (GooglePlayGames) and Unity's Social API: nobody is signed in, so sign-in answers false on the next frame.
+// Stand-in for Google Play Games (GooglePlayGames) and Unity's Social API: nobody is signed in unless the environment
+// variable GOOGLE_PLAY_ACCOUNT names an account, which Google Play sign-in then signs in (Social.localUser stays nobody).
 using System;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
@@ -33,11 +34,21 @@ namespace GooglePlayGames
     {
         public static PlayGamesPlatform Instance { get; } = new PlayGamesPlatform();
         public static PlayGamesPlatform Activate() { return Instance; }
-        /// <summary>Nobody signs in: the callback gets false on the next frame.</summary>
-        public void Authenticate(Action<bool> callback) { EngineLoop.Later(() => callback?.Invoke(false)); }
-        public bool IsAuthenticated() { return false; }
-        public string GetUserId() { return ""; }
-        public string GetUserDisplayName() { return ""; }
-        public void SignOut() { }
+        static string account = "";   // the account signed in, "" for nobody
+        internal static void Reset() { account = ""; }
+
+        /// <summary>The account named by the environment variable GOOGLE_PLAY_ACCOUNT signs in; without it nobody does. The callback answers on the next frame.</summary>
+        public void Authenticate(Action<bool> callback)
+        {
+            EngineLoop.Later(() =>
+            {
+                account = Environment.GetEnvironmentVariable("GOOGLE_PLAY_ACCOUNT") ?? "";
+                callback?.Invoke(account.Length > 0);
+            });
+        }
+        public bool IsAuthenticated() { return account.Length > 0; }
+        public string GetUserId() { return account; }
+        public string GetUserDisplayName() { return account; }
+        public void SignOut() { account = ""; }
     }
 }

@@ -1,8 +1,12 @@
 // Stand-in for Unity's player: loads scene scLoading (or the scene named as the argument) and runs
-// frames, reading typed commands: tap [PATH], click PATH, send PATH METHOD [ARG], show, wait SECONDS, quit.
+// frames, reading typed commands: tap [PATH] [SECONDS], click PATH, send PATH METHOD [ARG], show, wait SECONDS, quit.
+// A step of a typed PATH may be written name[N]: the N-th of the same-named objects there.
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
+using System.Text.RegularExpressions;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -56,27 +60,73 @@ public static class Program
             case "quit":
                 return false;
             case "tap":
-                if (p.Length > 1) Input.tap(GameObject.Find(p[1]));
-                else Input.tap();
+                // tap [PATH] [SECONDS]: a lone number is the time to hold the button
+                float seconds;
+                if (p.Length == 1) Input.tap();
+                else if (p.Length == 2 && float.TryParse(p[1], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds)) Input.tap(null, seconds);
+                else
+                {
+                    GameObject target = find(p[1], true);
+                    if (target != null) Input.tap(target, p.Length > 2 ? float.Parse(p[2], CultureInfo.InvariantCulture) : 0);
+                }
                 break;
             case "wait":
-                waitUntil = clock.Elapsed.TotalSeconds + float.Parse(p[1], System.Globalization.CultureInfo.InvariantCulture);
+                waitUntil = clock.Elapsed.TotalSeconds + float.Parse(p[1], CultureInfo.InvariantCulture);
                 break;
             case "click":
-                GameObject.Find(p[1]).GetComponent<Button>().onClick.Invoke();
+                GameObject button = find(p[1]);
+                if (button != null) button.GetComponent<Button>().onClick.Invoke();
                 break;
             case "send":
-                if (p.Length > 3) GameObject.Find(p[1]).SendMessage(p[2], p[3]);
-                else GameObject.Find(p[1]).SendMessage(p[2]);
+                GameObject receiver = find(p[1]);
+                if (receiver == null) break;
+                if (p.Length > 3) receiver.SendMessage(p[2], p[3]);
+                else receiver.SendMessage(p[2]);
                 break;
             case "show":
                 show();
                 break;
             default:
-                Console.WriteLine("commands: tap [PATH] | click PATH | send PATH METHOD [ARG] | show | wait SECONDS | quit");
+                Console.WriteLine("commands: tap [PATH] [SECONDS] | click PATH | send PATH METHOD [ARG] | show | wait SECONDS | quit");
                 break;
         }
         return true;
+    }
+
+    // The object at a typed path, or null with a line saying it is not there. As GameObject.Find, the path starts at an
+    // active object and goes on through its children, but nothing is made for a missing path (for a tap, only a last
+    // step below an object that is there: the part of a prefab that a ray hits, such as a slot's img_empty). A step may
+    // be written name[N]: the N-th (from 1) of the same-named objects there; a plain name is the first that the rest fits.
+    static GameObject find(string path, bool makeLast = false)
+    {
+        string[] steps = path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
+        List<Transform> starts = new List<Transform>();
+        foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
+            if (t.parent == null || !path.StartsWith("/")) starts.Add(t);
+        Transform found = steps.Length > 0 ? walk(starts, steps, 0, steps.Length - 1) : null;
+        if (found == null && makeLast && steps.Length > 1 && !steps[steps.Length - 1].EndsWith("]"))
+        {
+            found = walk(starts, steps, 0, steps.Length - 2);
+            if (found != null) found = found.Find(steps[steps.Length - 1]);
+        }
+        if (found == null) Console.WriteLine(path + ": not there");
+        return found == null ? null : found.gameObject;
+    }
+
+    static Transform walk(List<Transform> here, string[] steps, int i, int last)
+    {
+        Match m = Regex.Match(steps[i], @"^(.*)\[(\d+)\]$");
+        string name = m.Success ? m.Groups[1].Value : steps[i];
+        int n = m.Success ? int.Parse(m.Groups[2].Value) : 0;
+        foreach (Transform t in here)
+        {
+            if (t.name != name || (m.Success && --n > 0)) continue;
+            List<Transform> children = new List<Transform>();
+            for (int c = 0; c < t.childCount; c++) children.Add(t.GetChild(c));
+            Transform found = i == last ? t : walk(children, steps, i + 1, last);
+            if (found != null || m.Success) return found;
+        }
+        return null;
     }
 
     // the texts of the active objects, with their paths

@@ -1,3 +1,4 @@
+using System;
 using Server;
 using UnityEngine;
 using Xunit;
@@ -47,6 +48,32 @@ public class StartTests
         DecisionPopup popup = TestGame.active<DecisionPopup>();
         Assert.NotNull(popup);
         Assert.Equal("unknown action", popup.detail.text);
+    }
+
+    [Fact]
+    public void aSignedInAccountLogsInAndTheOptionsLogoutLeadsBackToTheTitle()
+    {
+        Environment.SetEnvironmentVariable("GOOGLE_PLAY_ACCOUNT", "player01");
+        string sent = null;
+        Func<Req, Reply> login = TestGame.server.actions["auth/Login"];
+        TestGame.server.actions["auth/Login"] = r => { sent = r.S("platform") + " " + r.S("user_data"); return login(r); };
+        TestGame.toTitle();
+        Input.tap();
+        TestGame.runUntil(() => TestGame.active<Page_Main>() != null);
+        Assert.Equal("googlegames {\"id\":\"player01\", \"name\":\"player01\"}", sent);
+        Assert.Contains("Tester", TestGame.screen());
+
+        TestGame.active<Page_Main>().clickOption();
+        TestGame.runUntil(() => TestGame.active<OptionPopup>() != null);
+        OptionPopup option = TestGame.active<OptionPopup>();
+        Assert.Equal("ログアウト", option.textConBtnText.text);
+        option.onClickAccountConnectOrLogout();
+        TestGame.runUntil(() => TestGame.active<DecisionPopup>() != null);
+        Assert.Equal("googlegamesとの連携を解除してログアウトしますか？", TestGame.active<DecisionPopup>().detail.text);
+        TestGame.active<DecisionPopup>().btnOk.onClick.Invoke();
+        TestGame.runUntil(() => TestGame.active<TitleMain>() != null);
+        Assert.Null(TestGame.active<Page_Main>());
+        Assert.Empty(EngineLoop.exceptions);
     }
 
     [Fact]

@@ -17,6 +17,7 @@ static class TestGame
     {
         if (server != null) server.stop();
         Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", Path.Combine(Path.GetTempPath(), "game-tests-playerprefs-" + Environment.ProcessId + ".txt"));
+        Environment.SetEnvironmentVariable("GOOGLE_PLAY_ACCOUNT", null);   // nobody signs in to Google Play unless a test names an account
         EngineLoop.reset();
         restartStatics();
         PlayerPrefs.DeleteAll();
