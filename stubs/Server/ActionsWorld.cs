@@ -37,6 +37,8 @@ namespace Server
         {
             XElement model = stage(r);
             if (model == null) return Reply.error(2, "no such stage");
+            Reply no = Reply.lack(P, "ap", model.I("use_ap"));
+            if (no != null) return no;
             P.Set("ap", P.I("ap") - model.I("use_ap"));
             return new Reply().add(P).add(newCrypt()).add(section(r.I("section_id"))).list("card", st.deckCards(P.I("deck")));
         }
@@ -44,6 +46,10 @@ namespace Server
         Reply doDefenceEnd(Req r)
         {
             XElement model = stage(r);
+            // paid once, for the key that doDefence issued
+            XElement crypt = st.get("defenceCrypt");
+            if (crypt == null || crypt.S("key") != r.S("last_key")) return Reply.error(2, "この戦闘は終了しています。");
+            st.set("defenceCrypt", null);
             var rep = new Reply();
             if (r.I("result") == 1 && model != null)
             {
@@ -95,6 +101,8 @@ namespace Server
         {
             XElement model = stage(r);
             if (model == null) return Reply.error(2, "no such stage");
+            Reply no = Reply.lack(P, "ap", model.I("use_ap")) ?? Reply.lack(P, "instant_ticket", model.I("use_instant"));
+            if (no != null) return no;
             var rep = new Reply();
             P.Set("ap", P.I("ap") - model.I("use_ap")).Set("instant_ticket", P.I("instant_ticket") - model.I("use_instant"));
             st.give("s0*" + model.I("earn_silver") + " e0*" + model.I("earn_exp") + " " + model.S("display_reward"), rep);
@@ -111,6 +119,10 @@ namespace Server
         {
             // the tower's starting money, and one helper buff to pick from three offers ("id*value,...")
             XElement model = st.rows("tower", "towerModel").Find("id", 1);
+            // a join spends the tower's req_key keys (Page_Tower shows those held and needed)
+            Reply no = Reply.lack(tower, "key_point", model == null ? 0 : model.I("req_key"));
+            if (no != null) return no;
+            tower.Inc("key_point", model == null ? 0 : -model.I("req_key"));
             string offers = string.Join(",", st.rows("tower", "towerNpcModel").Take(3).Select(x => x.I("id") + "*" + x.S("max_value")));
             tower.Set("status", 2).Set("start", 1).Set("cur_seq", 0).Set("money", model == null ? 0 : model.I("money")).Set("reward_chk", 0)
                 .Set("npc_count", 1).Set("select_npc", offers);
@@ -184,10 +196,31 @@ namespace Server
                 .list("player_war_stat", st.list("player_war_stat"));
         }
 
+        // new opponents: the stored ones move round by two, the first two become oppo1/oppo2 (the page shows the first two);
+        // free once refresh_at has passed, else at once for ValueRefreshWar gems (Page_Battle); the next free one is ten minutes on
+        Reply refreshOppo(Req r)
+        {
+            XElement pw = st.get("player_war");
+            XElement price = st.list("v").Find("key", "ValueRefreshWar");
+            int gems = pw.L("refresh_at") > now && price != null ? price.I("value") : 0;
+            Reply no = Reply.lack(P, "cash", gems);
+            if (no != null) return no;
+            P.Inc("cash", -gems);
+            XElement stats = st.listOf("player_war_stat");
+            for (int i = 0; i < 2 && stats.HasElements; i++) { XElement first = stats.Elements().First(); first.Remove(); stats.Add(first); }
+            var two = stats.Elements().Take(2).Select(x => x.I("id")).Concat(new[] { 0, 0 }).ToList();
+            pw.Set("oppo1", two[0]).Set("oppo2", two[1]).Set("refresh_at", now + 600);
+            return warInfo(r);
+        }
+
         Reply doWar(Req r)
         {
             XElement oppo = st.list("warOppo").Find("id", r.I("target_id"));
             if (oppo == null) return Reply.error(2, "no such opponent");
+            // a fight uses one BP (bp/max_bp on the page)
+            Reply no = Reply.lack(st.get("player_war"), "bp", 1);
+            if (no != null) return no;
+            st.get("player_war").Inc("bp", -1);
             int deck = st.list("deploy").Find("idx", 3) != null ? 3 : P.I("deck");
             var cards = st.deckCards(deck);
             var theirs = st.list("oppo_card").With("owner", oppo.I("id")).ToList();
@@ -227,13 +260,23 @@ namespace Server
         Reply doGacha(Req r)
         {
             int id = r.I("id");
-            if (st.rows("gacha", "gachaModel").Find("id", id) == null) return Reply.error(2, "no such gacha");
+            XElement model = st.rows("gacha", "gachaModel").Find("id", id);
+            if (model == null) return Reply.error(2, "no such gacha");
+            // free: the tutorial's draw, or a free draw left of the gacha's free_type (free1, free2); else its cost in points or gems
+            XElement g = st.get("player_gacha");
+            bool point = model.S("costType") == "point";
+            string free = "free" + model.I("free_type"), field = point ? "point1" : "cash";
+            if (P.I("tutorial") > 0 && g.I(free) > 0) g.Set(free, 0);
+            else if (P.I("tutorial") > 0)
+            {
+                Reply no = Reply.lack(point ? g : P, field, model.I("value"));
+                if (no != null) return no;
+                (point ? g : P).Inc(field, -model.I("value"));
+            }
             int cardId = st.draw("gacha_pool", id);
             bool owned = st.card(cardId) != null;
             XElement c = st.addCard(cardId);
             c.Set("count", owned ? c.I("count") + 1 : 1);
-            XElement g = st.get("player_gacha");
-            if (g.I("free1") > 0) g.Set("free1", 0);
             var rep = new Reply().list("card", new[] { c.Copy().Set("gacha", "1") }).add(P).add(g);
             st.progressQuests(r.S("quest"), rep);
             return rep;
@@ -272,8 +315,8 @@ namespace Server
             XElement shop = st.list("shop").Find("id", r.I("shop_id"));
             XElement item = shop == null ? null : shop.Element("item_list").Elements().Find("idx", r.I("idx"));
             if (item == null) return Reply.error(2, "no such item");
-            if (item.I("count") <= 0) return Reply.error(2, "sold out");
-            if (!pay(item.S("cost"))) return Reply.error(2, "not enough");
+            if (item.I("count") <= 0) return Reply.error(2, "売り切れです。");
+            if (!pay(item.S("cost"))) return Reply.lack(COSTS[item.S("cost")[0]]);
             var rep = new Reply();
             st.give(item.S("reward"), rep);
             item.Inc("count", -1);
@@ -290,7 +333,7 @@ namespace Server
             // the cost as the client shows it: the row of buy_count, else the dearest (type 1 silver, else cash)
             var costs = st.rows("shop", "shopCostModel").With("id", shop.I("id")).ToList();
             XElement cost = costs.Find("count", shop.I("buy_count")) ?? costs.OrderByDescending(c => c.I("cost")).FirstOrDefault();
-            if (cost != null && !pay((cost.I("type") == 1 ? "s0*" : "g0*") + cost.I("cost"))) return Reply.error(2, "not enough");
+            if (cost != null && !pay((cost.I("type") == 1 ? "s0*" : "g0*") + cost.I("cost"))) return Reply.lack(cost.I("type") == 1 ? "silver" : "cash");
             restock(shop);
             return new Reply().add(P).add(shop);
         }
@@ -325,7 +368,7 @@ namespace Server
                 XElement row = costs.Find("count", P.I(count)) ?? costs.OrderByDescending(c => c.I("cost")).FirstOrDefault();
                 cost = row == null ? 0 : row.I("cost");
             }
-            if (!pay("g0*" + cost)) return Reply.error(2, "not enough");
+            if (!pay("g0*" + cost)) return Reply.lack("cash");
             if (count != null) P.Inc(count, 1);
             if (key == "key1") st.get("player_tower").Inc("key_point", 1);
             return buyIap(iap, new Reply()).add(st.get("player_tower"));
@@ -512,6 +555,9 @@ namespace Server
         {
             XElement model = st.rows("search", "searchModel").Find("id", r.I("sid"));
             if (model == null) return Reply.error(2, "no such area");
+            Reply no = Reply.lack(P, "silver", model.I("silver"));
+            if (no != null) return no;
+            P.Inc("silver", -model.I("silver"));
             search.Set("area", area(r.I("sid"))).Set("army_data", r.S("data")).Set("status", 1)
                 .Set("end_at", now + 60L * model.I("use_time")).Inc("search_count", 1);
             var rep = new Reply().add(P).add(search);
@@ -527,7 +573,17 @@ namespace Server
 
         Reply searchComplete(Req r)
         {
-            if (search.I("status") == 1) search.Set("status", 2).Set("end_at", 0);
+            if (search.I("status") == 1)
+            {
+                // with cash: at once, for a tenth of the area's minutes in gems (Page_Search); else only once end_at has passed
+                XElement model = st.rows("search", "searchModel").Find("id", search.S("area").Split(',')[0]);
+                int gems = r.has("cash") && model != null ? model.I("use_time") / 10 : 0;
+                if (!r.has("cash") && search.L("end_at") > now) return Reply.error(2, "探索はまだ終わっていません。");
+                Reply no = Reply.lack(P, "cash", gems);
+                if (no != null) return no;
+                P.Inc("cash", -gems);
+                search.Set("status", 2).Set("end_at", 0);
+            }
             return new Reply().add(P).add(search);
         }
 
@@ -661,7 +717,7 @@ namespace Server
         Reply guildMake(Req r)
         {
             XElement price = st.list("v").Find("key", "ValueGuildMake");
-            if (price != null && !pay("s0*" + price.I("value"))) return Reply.error(2, "not enough silver");
+            if (price != null && !pay("s0*" + price.I("value"))) return Reply.lack("silver");
             XElement g = Beans.create("guild", "id", st.nextId(), "name", r.S("name"), "image", "guild_1", "type", r.I("type"), "level", 1,
                 "cur_member", 1, "max_member", 15, "master_name", P.S("name"), "intro", r.S("intro"), "create_at", now,
                 "is_public", r.I("public"), "next_exp", 100);
@@ -709,11 +765,16 @@ namespace Server
             if (model == null) return Reply.error(2, "no such banquet");
             long end = now + (long)model.F("time");
             XElement pg = st.get("player_guild");
+            // its use_point in play points; the next one once open_banquet_at has passed (BanqPopup counts down to it)
+            if (pg != null && pg.L("open_banquet_at") > now) return Reply.error(2, "次の宴会はまだ開けません。");
+            Reply no = Reply.lack(st.get("player_gacha"), "point1", model.I("use_point"));
+            if (no != null) return no;
+            st.get("player_gacha").Inc("point1", -model.I("use_point"));
             XElement banq = Beans.create("banq", "id", st.nextId(), "buf_id", model.I("id"), "grade", pg == null ? 1 : pg.I("grade"), "name", P.S("name"), "count", 1,
                 "max_count", Math.Max(1, model.I("count")), "join_list", P.I("id"), "end_at", end, "level", model.I("req_level"));
             st.listOf("banq").Add(banq);
             XElement buf = addBuf(model, end);
-            if (pg != null) pg.Set("open_banquet_at", now);
+            if (pg != null) pg.Set("open_banquet_at", end);
             var rep = new Reply().add(banq).add(buf).add(P).add(st.get("player_gacha")).add(pg);
             st.progressQuests(r.S("quest"), rep);
             return rep;
@@ -724,7 +785,7 @@ namespace Server
             XElement banq = st.list("banq").Find("id", r.I("bid"));
             if (banq == null) return Reply.error(2, "no such banquet");
             XElement model = st.rows("buf", "bufModel").Find("id", banq.I("buf_id"));
-            if (!pay("s0*" + model.I("silver"))) return Reply.error(2, "not enough silver");
+            if (!pay("s0*" + model.I("silver"))) return Reply.lack("silver");
             banq.Inc("count", 1).Set("join_list", banq.S("join_list") + (banq.S("join_list").Length > 0 ? "," : "") + P.I("id"));
             var rep = new Reply().add(addBuf(model, banq.L("end_at"))).add(P).list("banq", st.list("banq")).add(st.get("player_guild"));
             st.progressQuests(r.S("quest"), rep);

@@ -65,6 +65,23 @@ namespace Server
             return r;
         }
 
+        // the player's fields that a cost is taken from, by name; silver, ap and cash get the client's codes 5, 6 and 7 (its OK opens the shop)
+        static readonly Dictionary<string, string> NAMES = new Dictionary<string, string> {
+            { "silver", "シルバー" }, { "ap", "AP" }, { "cash", "ダイヤ" }, { "point1", "プレイポイント" }, { "medal", "メダル" },
+            { "tower_medal", "塔メダル" }, { "instant_ticket", "即時完了券" }, { "key_point", "塔の鍵" }, { "bp", "BP" }, { "powder", "魔法の粉" },
+            { "atk_scroll", "攻撃の書" }, { "def_scroll", "防御の書" }, { "support_scroll", "応援の書" } };
+        static readonly List<string> SHOP = new List<string> { "silver", "ap", "cash" };
+
+        /// <summary>The refusal of a cost that the player's `field` (silver, ap, cash, point1, key_point, ...) is short of.</summary>
+        public static Reply lack(string field)
+        {
+            int code = SHOP.IndexOf(field) + 5;
+            return code >= 5 ? error(code, NAMES[field] + "が足りません。\\nショップへ移動しますか？") : error(2, NAMES[field] + "が足りません。");
+        }
+
+        /// <summary>The refusal when bean's `field` holds less than amount, else null.</summary>
+        public static Reply lack(XElement bean, string field, long amount) { return bean.L(field) < amount ? lack(field) : null; }
+
         public bool isError { get { return root.Element("message") != null; } }
 
         void put(XElement child)

@@ -1,8 +1,9 @@
 using System.Linq;
+using Server;
 using UnityEngine;
 using Xunit;
 
-// Gacha: the list on the gacha page, a draw through a list item into the scGacha scene, the step gacha's retry.
+// Gacha: the list on the gacha page, a draw through a list item into the scGacha scene, its cost, the step gacha's retry.
 public class GachaTests
 {
     public GachaTests()
@@ -32,6 +33,32 @@ public class GachaTests
         gacha.SendMessage("playNextGachaItem");
         TestGame.runUntil(() => gacha.gachaResultObject.activeInHierarchy);
         Assert.Contains("LV 1 張飛", gacha.gachaResultObject.GetComponentInChildren<GachaCardSlot>().textName.text);
+
+        // that was the free draw: the points are kept, the next draw takes its 100
+        Assert.Equal(500, GachaData.getPlayerGacha().point1);
+        gacha.SendMessage("retryGacha");
+        TestGame.runUntil(() => GachaData.getPlayerGacha().point1 == 400);
+        Assert.Empty(EngineLoop.exceptions);
+    }
+
+    [Fact]
+    public void aDrawLowersTheGemsShownAndADrawPastThemOffersTheShop()
+    {
+        TestGame.server.state.player.Set("cash", 300);
+        GachaListItem step = openGachaItem("ステップ召喚");
+        step.SendMessage("onClickGacha");
+        TestGame.runUntil(() => TestGame.active<Gacha>() != null);
+        TestGame.active<Gacha>().exitGacha();
+        TestGame.runUntil(() => TestGame.active<Page_Gacha>() != null);
+        Assert.Equal("100", TestGame.active<Page_Gacha>().GetComponentInChildren<CashPanel>().textValue.text);
+
+        step = Object.FindObjectsOfType<GachaListItem>().First(i => i.textName.text == "ステップ召喚");
+        step.SendMessage("onClickGacha");
+        TestGame.runUntil(() => TestGame.active<DecisionPopup>() != null);
+        Assert.Equal("ダイヤが足りません。\nショップへ移動しますか？", TestGame.active<DecisionPopup>().detail.text);
+        TestGame.active<DecisionPopup>().btnOk.onClick.Invoke();
+        TestGame.runUntil(() => TestGame.active<PayPopup>() != null);
+        Assert.Equal(100, TestGame.server.state.player.I("cash"));
         Assert.Empty(EngineLoop.exceptions);
     }
 
