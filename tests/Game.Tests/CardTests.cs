@@ -34,18 +34,19 @@ public class CardTests
         Assert.Equal("LV 6 諸葛亮", popup.title.text);
         Assert.Equal("レベル 6", popup.txtLevel.text);
         Assert.Equal("6", TestGame.server.state.card(1115).S("level"));
+        Assert.Equal(29500, PlayerData.player.silver);   // its up_cost
         Assert.Empty(EngineLoop.exceptions);
     }
 
     [Fact]
     public void notEnoughSilverOffersTheShop()
     {
+        TestGame.server.state.player.Set("silver", 100);
         CardInfoPopup popup = openCard(1115);
-        TestGame.server.actions["card/doLevelup"] = r => Reply.error(5, "シルバーが足りません");
 
         popup.onLevelup();
         TestGame.runUntil(() => TestGame.active<DecisionPopup>() != null);
-        Assert.Equal("シルバーが足りません", TestGame.active<DecisionPopup>().detail.text);
+        Assert.Equal("シルバーが足りません。\nショップへ移動しますか？", TestGame.active<DecisionPopup>().detail.text);
         TestGame.active<DecisionPopup>().btnOk.onClick.Invoke();
         TestGame.runUntil(() => TestGame.active<PayPopup>() != null);
         Assert.Equal(5, CardData.get(1115).level);

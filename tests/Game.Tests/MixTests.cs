@@ -33,6 +33,7 @@ public class MixTests
         Assert.Equal(0, CardData.get(1050).getRealCount());
         Assert.Equal(0, CardData.get(1080).getRealCount());
         Assert.Null(TestGame.server.state.card(1050));
+        Assert.Equal(29000, PlayerData.player.silver);   // the mix's cost
         Assert.Contains("関羽</color>を獲得しました", TestGame.screen());
         Assert.Empty(EngineLoop.exceptions);
     }
@@ -41,12 +42,16 @@ public class MixTests
     public void aScrollMixGivesScrolls()
     {
         int atk = int.Parse(TestGame.server.state.player.Attribute("atk_scroll").Value);
+        TestGame.server.state.player.SetAttributeValue("powder", 300);
         openMixTab(3, null).SendMessage("onClickMixScroll");
         TestGame.runUntil(() => TestGame.active<MixInfoPopup>() != null);
         EngineLoop.run(1f);
         Assert.Equal("300", TestGame.active<MixInfoPopup>().textPrice.text);
         TestGame.active<MixInfoPopup>().doMixArmy();
         TestGame.runUntil(() => PlayerData.player.atk_scroll == atk + 5);
+        // paid in magic powder and with the material card that the list item shows
+        Assert.Equal(0, PlayerData.player.powder);
+        Assert.Equal(0, CardData.get(1080).getRealCount());
         Assert.Empty(EngineLoop.exceptions);
     }
 

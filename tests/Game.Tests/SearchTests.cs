@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Search (expeditions): the page from the main page, the army, the start, the timer, the reward popup.
+// Search (expeditions): the page from the main page, the army, the start and its silver, the timer, the reward popup.
 public class SearchTests
 {
     public SearchTests()
@@ -31,6 +31,24 @@ public class SearchTests
 
         Assert.Equal("1001,1050,,", TestGame.server.state.get("player_search").Attribute("army_data").Value);
         Assert.Matches(@"^残り 00:0[01]:\d\d$", page.textRemain.text);
+        Assert.Equal("29,950", page.silverPanel.textValue.text);   // the area's 50 silver
+        Assert.Empty(EngineLoop.exceptions);
+    }
+
+    [Fact]
+    public void aStartWithTooLittleSilverOffersTheShop()
+    {
+        TestGame.server.state.player.SetAttributeValue("silver", 10);
+        Page_Search page = openSearch();
+        page.SendMessage("onClickSelectMode");
+        page.SendMessage("onClickSelectArmy");
+        TestGame.runUntil(() => SearchData.playerSearch.army_data.Length > 0);
+        page.SendMessage("onClickStart");
+        TestGame.runUntil(() => TestGame.active<DecisionPopup>() != null);
+        Assert.Equal("シルバーが足りません。\nショップへ移動しますか？", TestGame.active<DecisionPopup>().detail.text);
+        TestGame.active<DecisionPopup>().btnOk.onClick.Invoke();
+        TestGame.runUntil(() => TestGame.active<PayPopup>() != null);
+        Assert.Equal("0", TestGame.server.state.get("player_search").Attribute("status").Value);
         Assert.Empty(EngineLoop.exceptions);
     }
 
@@ -40,9 +58,12 @@ public class SearchTests
         TestGame.server.state.get("player_search").SetAttributeValue("status", 1);
         TestGame.server.state.get("player_search").SetAttributeValue("area", "5,s0*300");
         TestGame.server.state.get("player_search").SetAttributeValue("army_data", "1001,1050,,");
-        TestGame.server.state.get("player_search").SetAttributeValue("end_at", Server.State.now() + 3);
+        long end = Server.State.now() + 3;
+        TestGame.server.state.get("player_search").SetAttributeValue("end_at", end);
         openSearch();
         Assert.DoesNotContain("search/doCompleteSearch", TestGame.server.requests);
+        // the frames run faster than the clock: the server completes a search only once its end_at has passed
+        while (Server.State.now() < end) System.Threading.Thread.Sleep(50);
 
         TestGame.runUntil(() => TestGame.active<SearchRewardPopup>() != null);
         Assert.Contains("search/doCompleteSearch", TestGame.server.requests);

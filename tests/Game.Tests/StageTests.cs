@@ -35,6 +35,7 @@ public class StageTests
         TestGame.runUntil(() => TestGame.screen().Contains("x400"));
         Assert.Equal(4, PlayerData.player.instant_ticket);
         Assert.Equal(4, TestGame.server.state.player.I("instant_ticket"));
+        Assert.Equal(55, PlayerData.player.ap);   // and the stage's AP
         Assert.Empty(EngineLoop.exceptions);
     }
 

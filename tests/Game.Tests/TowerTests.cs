@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The tower: join, pick a helper buff, try a floor through the defence battle, its end won or lost.
+// The tower: join (with a key), pick a helper buff, try a floor through the defence battle, its end won or lost.
 public class TowerTests
 {
     public TowerTests()
@@ -10,15 +10,17 @@ public class TowerTests
         TestGame.start();
     }
 
-    // main page -> tower page -> join
+    // main page -> tower page -> join, with the key it needs
     static Page_Tower joinTheTower()
     {
+        TestGame.server.state.get("player_tower").SetAttributeValue("key_point", 1);
         TestGame.toMain();
         GameObject.Find("page_main").SendMessage("onClickTower");
         TestGame.runUntil(() => TestGame.active<Page_Tower>() != null);
         Page_Tower page = TestGame.active<Page_Tower>();
         page.SendMessage("onClickJoin");
         TestGame.runUntil(() => TowerLogic.playerTower.status == TowerLogic.STATUS_IN);
+        Assert.Equal(0, TowerLogic.playerTower.key_point);
         return page;
     }
 
@@ -66,6 +68,20 @@ public class TowerTests
         Assert.Equal(new[] { "3階", "2階", "1階" }, floors.Select(f => f.textSeq.text));
         Assert.Equal(new[] { false, false, true }, floors.Select(f => f.imgClear.enabled));
         Assert.Equal(new[] { false, true, false }, floors.Select(f => f.imgSelect.enabled));
+        Assert.Empty(EngineLoop.exceptions);
+    }
+
+    [Fact]
+    public void aJoinWithoutAKeyIsRefused()
+    {
+        TestGame.toMain();
+        GameObject.Find("page_main").SendMessage("onClickTower");
+        TestGame.runUntil(() => TestGame.active<Page_Tower>() != null);
+        TestGame.active<Page_Tower>().SendMessage("onClickJoin");
+        TestGame.runUntil(() => TestGame.active<DecisionPopup>() != null);
+        Assert.Equal("塔の鍵が足りません。", TestGame.active<DecisionPopup>().detail.text);
+        Assert.Equal(TowerLogic.STATUS_NONE, TowerLogic.playerTower.status);
+        Assert.Equal("0", TestGame.server.state.get("player_tower").Attribute("status").Value);
         Assert.Empty(EngineLoop.exceptions);
     }
 

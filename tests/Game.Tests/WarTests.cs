@@ -4,7 +4,7 @@ using System.Xml.Linq;
 using UnityEngine;
 using Xunit;
 
-// PvP war and the rankings: a fight runs the defence battle in PvP mode against the opponent's cards.
+// PvP war and the rankings: a fight runs the defence battle in PvP mode against the opponent's cards, for its BP; new opponents.
 public class WarTests
 {
     public WarTests()
@@ -26,6 +26,7 @@ public class WarTests
         Page_Battle page = openWar();
         Assert.Equal("階級 1", page.textMyBattleGradeName.text);
         Assert.Equal("90/100", page.textExp.text);
+        Assert.Equal("5/5", page.textBpCount.text);
 
         page.objSlot1.SendMessage("onClick");
         TestGame.runUntil(() => DefenceMain.state == DefenceMain.DefenceState.Play, 30f);
@@ -45,7 +46,36 @@ public class WarTests
         TestGame.runUntil(() => TestGame.active<Page_Battle>() != null && TestGame.server.requests.Count(r => r == "war/WarInfo") == 2);
         TestGame.runUntil(() => TestGame.active<Page_Battle>().textMyBattleGradeName.text == "階級 2");
         Assert.Equal("0/100", TestGame.active<Page_Battle>().textExp.text);
+        Assert.Equal("4/5", TestGame.active<Page_Battle>().textBpCount.text);   // the fight's BP
         Assert.Equal(60, PlayerData.player.medal);
+        Assert.Empty(EngineLoop.exceptions);
+    }
+
+    [Fact]
+    public void aRefreshDrawsNewOpponentsAndAnInstantOneCostsGems()
+    {
+        TestGame.server.state.player.SetAttributeValue("cash", 150);
+        TestGame.toMain();
+        Page_Battle page = openWar();
+        Func<string> names = () => string.Join(",", new[] { page.objSlot1, page.objSlot2 }.Select(o => o.GetComponent<BattleTargetSlot>().textName.text));
+        Assert.Equal("曹操,孫権", names());
+
+        // the first is free and starts the wait for the next; one before its end is instant, for ValueRefreshWar gems
+        page.onClickSearch();
+        TestGame.runUntil(() => names() == "袁紹,董卓");
+        Assert.Matches(@"^00:(09:5\d|10:00)$", page.textRefresh.text);
+        Assert.Equal("100", page.textUseSearch.text);
+        Assert.Equal(150, PlayerData.player.cash);
+        page.onClickSearch();
+        TestGame.runUntil(() => names() == "曹操,孫権");
+        Assert.Equal(50, PlayerData.player.cash);
+
+        page.onClickSearch();
+        TestGame.runUntil(() => TestGame.active<DecisionPopup>() != null);
+        Assert.Equal("ダイヤが足りません。\nショップへ移動しますか？", TestGame.active<DecisionPopup>().detail.text);
+        TestGame.active<DecisionPopup>().btnOk.onClick.Invoke();
+        TestGame.runUntil(() => TestGame.active<PayPopup>() != null);
+        Assert.Equal("曹操,孫権", names());
         Assert.Empty(EngineLoop.exceptions);
     }
 
