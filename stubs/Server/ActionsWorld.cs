@@ -120,9 +120,8 @@ namespace Server
             // the tower's starting money, and one helper buff to pick from three offers ("id*value,...")
             XElement model = st.rows("tower", "towerModel").Find("id", 1);
             // a join spends the tower's req_key keys (Page_Tower shows those held and needed)
-            Reply no = Reply.lack(tower, "key_point", model == null ? 0 : model.I("req_key"));
+            Reply no = Reply.charge(tower, "key_point", model.I("req_key"));
             if (no != null) return no;
-            tower.Inc("key_point", model == null ? 0 : -model.I("req_key"));
             string offers = string.Join(",", st.rows("tower", "towerNpcModel").Take(3).Select(x => x.I("id") + "*" + x.S("max_value")));
             tower.Set("status", 2).Set("start", 1).Set("cur_seq", 0).Set("money", model == null ? 0 : model.I("money")).Set("reward_chk", 0)
                 .Set("npc_count", 1).Set("select_npc", offers);
@@ -201,15 +200,11 @@ namespace Server
         Reply refreshOppo(Req r)
         {
             XElement pw = st.get("player_war");
-            XElement price = st.list("v").Find("key", "ValueRefreshWar");
-            int gems = pw.L("refresh_at") > now && price != null ? price.I("value") : 0;
-            Reply no = Reply.lack(P, "cash", gems);
+            Reply no = Reply.charge(P, "cash", pw.L("refresh_at") > now ? st.list("v").Find("key", "ValueRefreshWar").I("value") : 0);
             if (no != null) return no;
-            P.Inc("cash", -gems);
             XElement stats = st.listOf("player_war_stat");
-            for (int i = 0; i < 2 && stats.HasElements; i++) { XElement first = stats.Elements().First(); first.Remove(); stats.Add(first); }
-            var two = stats.Elements().Take(2).Select(x => x.I("id")).Concat(new[] { 0, 0 }).ToList();
-            pw.Set("oppo1", two[0]).Set("oppo2", two[1]).Set("refresh_at", now + 600);
+            for (int i = 0; i < 2; i++) { XElement first = stats.Elements().First(); first.Remove(); stats.Add(first); }
+            pw.Set("oppo1", stats.Elements().First().I("id")).Set("oppo2", stats.Elements().ElementAtOrDefault(1).I("id")).Set("refresh_at", now + 600);
             return warInfo(r);
         }
 
@@ -218,9 +213,8 @@ namespace Server
             XElement oppo = st.list("warOppo").Find("id", r.I("target_id"));
             if (oppo == null) return Reply.error(2, "no such opponent");
             // a fight uses one BP (bp/max_bp on the page)
-            Reply no = Reply.lack(st.get("player_war"), "bp", 1);
+            Reply no = Reply.charge(st.get("player_war"), "bp", 1);
             if (no != null) return no;
-            st.get("player_war").Inc("bp", -1);
             int deck = st.list("deploy").Find("idx", 3) != null ? 3 : P.I("deck");
             var cards = st.deckCards(deck);
             var theirs = st.list("oppo_card").With("owner", oppo.I("id")).ToList();
@@ -269,9 +263,8 @@ namespace Server
             if (P.I("tutorial") > 0 && g.I(free) > 0) g.Set(free, 0);
             else if (P.I("tutorial") > 0)
             {
-                Reply no = Reply.lack(point ? g : P, field, model.I("value"));
+                Reply no = Reply.charge(point ? g : P, field, model.I("value"));
                 if (no != null) return no;
-                (point ? g : P).Inc(field, -model.I("value"));
             }
             int cardId = st.draw("gacha_pool", id);
             bool owned = st.card(cardId) != null;
@@ -555,9 +548,8 @@ namespace Server
         {
             XElement model = st.rows("search", "searchModel").Find("id", r.I("sid"));
             if (model == null) return Reply.error(2, "no such area");
-            Reply no = Reply.lack(P, "silver", model.I("silver"));
+            Reply no = Reply.charge(P, "silver", model.I("silver"));
             if (no != null) return no;
-            P.Inc("silver", -model.I("silver"));
             search.Set("area", area(r.I("sid"))).Set("army_data", r.S("data")).Set("status", 1)
                 .Set("end_at", now + 60L * model.I("use_time")).Inc("search_count", 1);
             var rep = new Reply().add(P).add(search);
@@ -577,11 +569,9 @@ namespace Server
             {
                 // with cash: at once, for a tenth of the area's minutes in gems (Page_Search); else only once end_at has passed
                 XElement model = st.rows("search", "searchModel").Find("id", search.S("area").Split(',')[0]);
-                int gems = r.has("cash") && model != null ? model.I("use_time") / 10 : 0;
                 if (!r.has("cash") && search.L("end_at") > now) return Reply.error(2, "探索はまだ終わっていません。");
-                Reply no = Reply.lack(P, "cash", gems);
+                Reply no = Reply.charge(P, "cash", r.has("cash") ? model.I("use_time") / 10 : 0);
                 if (no != null) return no;
-                P.Inc("cash", -gems);
                 search.Set("status", 2).Set("end_at", 0);
             }
             return new Reply().add(P).add(search);
@@ -767,9 +757,8 @@ namespace Server
             XElement pg = st.get("player_guild");
             // its use_point in play points; the next one once open_banquet_at has passed (BanqPopup counts down to it)
             if (pg != null && pg.L("open_banquet_at") > now) return Reply.error(2, "次の宴会はまだ開けません。");
-            Reply no = Reply.lack(st.get("player_gacha"), "point1", model.I("use_point"));
+            Reply no = Reply.charge(st.get("player_gacha"), "point1", model.I("use_point"));
             if (no != null) return no;
-            st.get("player_gacha").Inc("point1", -model.I("use_point"));
             XElement banq = Beans.create("banq", "id", st.nextId(), "buf_id", model.I("id"), "grade", pg == null ? 1 : pg.I("grade"), "name", P.S("name"), "count", 1,
                 "max_count", Math.Max(1, model.I("count")), "join_list", P.I("id"), "end_at", end, "level", model.I("req_level"));
             st.listOf("banq").Add(banq);

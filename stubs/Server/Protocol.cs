@@ -82,6 +82,14 @@ namespace Server
         /// <summary>The refusal when bean's `field` holds less than amount, else null.</summary>
         public static Reply lack(XElement bean, string field, long amount) { return bean.L(field) < amount ? lack(field) : null; }
 
+        /// <summary>Takes amount from bean's `field`; when it holds less, takes nothing and gives the refusal (else null).</summary>
+        public static Reply charge(XElement bean, string field, long amount)
+        {
+            Reply no = lack(bean, field, amount);
+            if (no == null) bean.Inc(field, -amount);
+            return no;
+        }
+
         public bool isError { get { return root.Element("message") != null; } }
 
         void put(XElement child)
