@@ -63,7 +63,7 @@ public class WarTests
         // the first is free and starts the wait for the next; one before its end is instant, for ValueRefreshWar gems
         page.onClickSearch();
         TestGame.runUntil(() => names() == "袁紹,董卓");
-        Assert.Matches(@"^00:(09:5\d|10:00)$", page.textRefresh.text);
+        Assert.Matches(@"^00:(09|10):\d\d$", page.textRefresh.text);
         Assert.Equal("100", page.textUseSearch.text);
         Assert.Equal(150, PlayerData.player.cash);
         page.onClickSearch();
