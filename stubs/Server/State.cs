@@ -156,6 +156,7 @@ namespace Server
                     type = pr[0];
                     player.Inc(pr[1], amount);
                     reward(r, pr[2], amount);
+                    if (t == 'e') levelUp();
                 }
                 else if (t == 'D' && id >= 1 && id <= 3)
                 {
@@ -204,6 +205,13 @@ namespace Server
                 }
                 r.rewardItems.Add(Beans.create("reward_item", "type", type, "id", id, "amount", amount));
             }
+        }
+
+        /// <summary>The player's level rises while exp reaches next_exp; the next level asks 100 × that level more.</summary>
+        void levelUp()
+        {
+            while (player.I("next_exp") > 0 && player.I("exp") >= player.I("next_exp"))
+                player.Inc("level", 1).Set("prev_exp", player.I("next_exp")).Set("next_exp", player.I("next_exp") + 100 * (player.I("level") + 1));
         }
 
         static void reward(Reply r, string field, int amount)

@@ -68,9 +68,7 @@ public class QuestDialogueTests
     [Fact]
     public void daysAttendanceRewardIsTaken()
     {
-        TestGame.server.state.get("player_attendance").Set("atype_able", 1);
-        TestGame.toMain();
-        TestGame.runUntil(() => TestGame.active<AttendancePopup>() != null);
+        TestGame.toMain(attendance: true);
         find<AttendanceSlot>(s => s.textName.text == "DAY.2").onClick();
         TestGame.runUntil(() => AttendanceLogic.getAttendance(1, 2) != null);
         Assert.Equal(90, PlayerData.player.ap);

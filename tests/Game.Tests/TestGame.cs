@@ -68,14 +68,18 @@ static class TestGame
         EngineLoop.run(0.5f);
     }
 
-    // from scLoading through the title (sign-in refused, go on without it) to the main page
-    public static void toMain()
+    // from scLoading through the title (sign-in refused, go on without it) to the main page; the stock data's start is the
+    // day's first, so the attendance popup opens there: left open with `attendance`, else closed as a user would
+    public static void toMain(bool attendance = false)
     {
         toTitle();
         Input.tap();
         runUntil(() => active<DecisionPopup>() != null);
         active<DecisionPopup>().btnNo.onClick.Invoke();
         runUntil(() => active<Page_Main>() != null);
+        runUntil(() => active<AttendancePopup>() != null);
+        EngineLoop.run(1.5f);
+        if (!attendance) active<AttendancePopup>().onClose();
     }
 
     public static T active<T>() where T : UnityEngine.Object
