@@ -26,12 +26,16 @@ public class StageTests
     [Fact]
     public void instantClearSpendsTheTicketAndShowsTheRewards()
     {
+        TestGame.server.state.player.Set("exp", 1990);   // 10 short of level 13: the clear's 20 exp raise the level
         Page_Stage page = openStage(2, 1);
         Assert.Contains("2-1 汜水関 1", TestGame.screen());
         page.SendMessage("onClickAttackByInstant");
         TestGame.runUntil(() => TestGame.active<DecisionPopup>() != null);
         TestGame.active<DecisionPopup>().btnOk.onClick.Invoke();
 
+        TestGame.runUntil(() => TestGame.active<LevelupEffect>() != null);
+        Assert.Equal(13, PlayerData.player.level);
+        Assert.Equal(2000, PlayerData.player.prev_exp);
         TestGame.runUntil(() => TestGame.screen().Contains("x400"));
         Assert.Equal(4, PlayerData.player.instant_ticket);
         Assert.Equal(4, TestGame.server.state.player.I("instant_ticket"));
