@@ -218,8 +218,9 @@ namespace Server
 
         Reply rankList(Req r)
         {
-            // type 1 = war ranking, 2 = tower ranking: the same players, as stored (the client sorts them by rank)
-            return new Reply().list("rank_player", st.list("rank_player"));
+            // type 1 = war ranking, 2 = tower ranking, as stored (the client sorts them by rank); ladder packs the record as RankSlot reads it:
+            // war wins * 10^13 + losses * 10^8, tower highest floor * 10^15 + rebirths * 10^10 + clears * 10^7
+            return new Reply().list("rank_player", st.list(r.I("type") == 2 ? "tower_rank" : "war_rank"));
         }
 
         // ---- gacha ---------------------------------------------------------------------------

@@ -50,11 +50,11 @@ public class WarTests
     }
 
     [Fact]
-    public void theRankingIsSortedByRankAndSplitIntoPages()
+    public void theRankingsAreSortedByRankSplitIntoPagesAndShowTheirRecords()
     {
-        XElement stored = TestGame.server.state.listOf("rank_player");
-        stored.RemoveAll();
-        foreach (int rank in Enumerable.Range(1, 25).OrderBy(r => (r * 7) % 25))
+        // the war ranking: the stock three, then 22 more players
+        XElement stored = TestGame.server.state.listOf("war_rank");
+        foreach (int rank in Enumerable.Range(4, 22).OrderBy(r => (r * 7) % 25))
         {
             stored.Add(new XElement("rank_player", new XAttribute("id", 100 + rank), new XAttribute("name", "P" + rank),
                 new XAttribute("level", 10), new XAttribute("rank", rank)));
@@ -64,18 +64,25 @@ public class WarTests
         TestGame.runUntil(() => TestGame.active<RankPopup>() != null);
         RankPopup popup = TestGame.active<RankPopup>();
         Func<string[]> ranks = () => popup.trContent.GetComponentsInChildren<RankSlot>().Select(s => s.textRank.text).ToArray();
+        Func<RankSlot> first = () => popup.trContent.GetComponentsInChildren<RankSlot>().First();
 
         Assert.Equal(Enumerable.Range(1, 20).Select(r => r.ToString()), ranks());
+        Assert.Equal("LV 18 馬超", first().textName.text);
+        Assert.Equal("25勝 5敗 勝率83%", first().textDetail.text);
+        Assert.Equal("3位", popup.textWarRank.text);
+        Assert.Equal("1勝 0敗 勝率100%", popup.textWarDetail.text);
         Assert.True(popup.btnNext.interactable);
         popup.SendMessage("onClickNext");
         Assert.Equal(Enumerable.Range(21, 5).Select(r => r.ToString()), ranks());
         Assert.False(popup.btnNext.interactable);
         Assert.True(popup.btnPrev.interactable);
 
-        // the tower tab asks for type 2 and starts again from the first page
+        // the tower tab asks for type 2: its own ranking, from the first page
         popup.SendMessage("onClickTab", 2);
         TestGame.runUntil(() => RankLogic.towerRankList != null);
-        Assert.Equal(Enumerable.Range(1, 20).Select(r => r.ToString()), ranks());
+        Assert.Equal(new[] { "1", "2", "3" }, ranks());
+        Assert.Equal("LV 20 趙雲", first().textName.text);
+        Assert.Equal("最高3階 クリア2回", first().textDetail.text);
         Assert.Empty(EngineLoop.exceptions);
     }
 }
