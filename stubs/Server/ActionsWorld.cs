@@ -176,12 +176,30 @@ namespace Server
 
         Reply warInfo(Req r)
         {
-            // the war's first half runs now (time1 .. time2), so the page counts down to its end
+            // a war without times in the data: its first half runs now (time1 .. time2), so the page counts down to its end
             XElement war = st.get("war");
-            if (war.I("state") == 1 && war.L("time2") <= now)
+            if (war.I("state") == 1 && war.L("time1") == 0)
                 war.Set("time1", now - 86400).Set("time2", now + 2 * 86400).Set("time3", now + 3 * 86400).Set("time4", now + 5 * 86400);
-            return new Reply().add(P).add(st.get("war")).add(st.get("player_war")).add(st.get("player_war_stat"))
+            var rep = new Reply();
+            nextHalf(war, rep);
+            rep.add(P).add(st.get("war")).add(st.get("player_war")).add(st.get("player_war_stat"))
                 .list("player_war_stat", st.list("player_war_stat"));
+            st.get("player_war").Set("status_changed", 0);   // told once
+            return rep;
+        }
+
+        // state 1 the first half (to time2), 2 the pause (to time3), 3 the second half (to time4), 4 the end: each moves on when its
+        // end time has passed; the second half's start tells the first's result (status_changed), the end gives the grade's medals
+        void nextHalf(XElement war, Reply rep)
+        {
+            XElement pw = st.get("player_war");
+            while (war.I("state") < 4 && war.L("time" + (war.I("state") + 1)) <= now)
+            {
+                war.Inc("state", 1);
+                if (war.I("state") == 3) pw.Set("status", 2).Set("status_changed", 1);
+                XElement grade = st.rows("war", "war_grade").Find("grade", pw.I("grade2"));
+                if (war.I("state") == 4 && grade != null) st.give("m0*" + grade.I("medal"), rep);
+            }
         }
 
         Reply doWar(Req r)
