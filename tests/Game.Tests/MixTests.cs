@@ -53,9 +53,7 @@ public class MixTests
     [Fact]
     public void synthesisSendsTheChosenCardsAndShowsTheRewardCard()
     {
-        TestGame.server.state.addCard(1062);
-        TestGame.server.state.addCard(2001);
-        TestGame.server.state.addCard(1084).SetAttributeValue("exp", 3);
+        TestGame.server.state.addCard(1062);   // no exp in its level: used up whole
         string code = null;
         var handler = TestGame.server.actions["card/doSynthesis"];
         TestGame.server.actions["card/doSynthesis"] = r => { code = r.S("code"); return handler(r); };
@@ -66,15 +64,18 @@ public class MixTests
 
         Object.FindObjectsOfType<SynthesisSlot>().First(s => s.gameObject.name.StartsWith("synthesis_slot")).onClickThis();
         ArmyInfoSlot[] materials = Object.FindObjectsOfType<ArmyInfoSlot>().Where(s => s.gameObject.name.StartsWith("army_slot")).ToArray();
-        foreach (int id in new[] { 1062, 2001, 1084, 1084 }) materials.First(m => m.getCardInfo() == id).onClick();
+        // the points as the client counts them: 200 for 剣兵 whole, 625 for one exp of the stock 投石車 (in no deck); 100 a card
+        foreach (int id in new[] { 1062, 1116 }) materials.First(m => m.getCardInfo() == id).onClick();
+        Assert.Contains("継承(8)", TestGame.screen());
         page.selectSlot.onClickSynthesis();
         TestGame.runUntil(() => page.synResult.gameObject.activeInHierarchy);
 
-        Assert.Equal("1062,2,0_2001,2,0_1084,0,2", code);
+        Assert.Equal("1062,2,0_1116,0,1", code);
         Assert.Null(CardData.get(1062));
-        Assert.Equal(1, CardData.get(1084).exp);
+        Assert.Equal(599, CardData.get(1116).exp);
         Assert.Contains("★3合成", page.synResult.textResultName.text);
-        Assert.Contains("劉備", string.Join(" ", page.synResult.GetComponentsInChildren<UnityEngine.UI.Text>().Select(t => t.text)));
+        Assert.Equal(8, page.synResult.GetComponentsInChildren<UnityEngine.UI.Text>().Count(t => t.text.Contains("劉備")));
+        Assert.Equal(9, CardData.get(1001).count);
         Assert.Empty(EngineLoop.exceptions);
     }
 }
