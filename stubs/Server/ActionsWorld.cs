@@ -598,14 +598,14 @@ namespace Server
             return new Reply().add(p);
         }
 
-        /// <summary>The members of the player's guild: the player and the world's members.</summary>
+        /// <summary>The members of the player's guild: the player and the world's members of that guild.</summary>
         List<XElement> members()
         {
             var l = new List<XElement>();
             XElement own = st.get("player_guild");
             if (myGuild == null || own == null) return l;
             l.Add(own.Set("player_name", P.S("name")).Set("player_level", P.I("level")).Set("player_main", P.I("main")));
-            foreach (XElement m in st.list("member")) l.Add(m.Set("guild_id", P.I("guild_id")));
+            foreach (XElement m in st.list("member").With("guild_id", P.I("guild_id"))) l.Add(m);
             return l;
         }
 
@@ -638,6 +638,7 @@ namespace Server
         {
             if (myGuild == null) return Reply.error(2, "no guild");
             myGuild.Set("master_name", P.S("name"));
+            foreach (XElement m in members().With("grade", 3)) m.Set("grade", 1);   // the old master steps down
             st.get("player_guild").Set("grade", 3);
             return new Reply().add(myGuild).add(P).add(st.get("player_guild")).list("player_guild", members());
         }
@@ -648,8 +649,8 @@ namespace Server
             if (q != null)
             {
                 q.Remove();
-                st.listOf("member").Add(Beans.create("player_guild", "player_id", q.I("player_id"), "player_name", q.S("sender"),
-                    "player_level", 1, "grade", 1, "join_at", now));
+                st.listOf("member").Add(Beans.create("player_guild", "player_id", q.I("player_id"), "guild_id", P.I("guild_id"), "player_name", q.S("sender"),
+                    "player_level", 1, "player_main", 1001, "grade", 1, "join_at", now));
                 if (myGuild != null) myGuild.Inc("cur_member", 1);
             }
             return new Reply().add(P).list("guild_req", st.list("guild_req"));

@@ -106,22 +106,30 @@ public class GuildTests
     [Fact]
     public void theMasterRaisesAMemberAndExilesAnother()
     {
+        // a new guild has only its maker; a request accepted brings in 黄忠
         Page_Guild page = makeGuild("新蜀");
+        page.onClickTab(4);
+        TestGame.runUntil(() => TestGame.active<GuildReqListItem>() != null && TestGame.active<GuildReqListItem>().textName.text == "黄忠");
+        TestGame.active<GuildReqListItem>().onClickOk();
+        TestGame.runUntil(() => GuildData.getGuildReqList().Count == 0);
+        EngineLoop.run(0.5f);
+        TestGame.active<BasePopup>().btnOk.onClick.Invoke();
         page.onClickTab(3);
-        TestGame.runUntil(() => Object.FindObjectsOfType<GuildMemberListItem>().Any(i => i.textName.text == "LV 20 趙雲"));
-        Object.FindObjectsOfType<GuildMemberListItem>().First(i => i.textName.text == "LV 20 趙雲").onClickThis();
-        TestGame.runUntil(() => TestGame.active<GuildMemberInfoPopup>() != null && TestGame.active<GuildMemberInfoPopup>().textName.text == "趙雲");
+        TestGame.runUntil(() => Object.FindObjectsOfType<GuildMemberListItem>().Any(i => i.textName.text == "LV 1 黄忠"));
+        Assert.Equal(2, GuildData.getGuildMemberList().Count);
+        Object.FindObjectsOfType<GuildMemberListItem>().First(i => i.textName.text == "LV 1 黄忠").onClickThis();
+        TestGame.runUntil(() => TestGame.active<GuildMemberInfoPopup>() != null && TestGame.active<GuildMemberInfoPopup>().textName.text == "黄忠");
         GuildMemberInfoPopup popup = TestGame.active<GuildMemberInfoPopup>();
         Assert.True(popup.btnUp.interactable);
 
         popup.onClickPrivUp();
-        TestGame.runUntil(() => GuildData.getMember(2).grade == 2);
+        TestGame.runUntil(() => GuildData.getMember(4).grade == 2);
         TestGame.runUntil(() => popup.textGrade.text == L.get("ID_COMMON_CONST_MSG_GUILD_GRADE_SUB"));
         Assert.False(popup.btnUp.interactable);
 
         popup.onClickPrivSuc();
         TestGame.runUntil(() => TestGame.active<GuildMemberInfoPopup>() == null);
-        Assert.DoesNotContain(GuildData.getGuildMemberList(), m => m.player_id == 2);
+        Assert.DoesNotContain(GuildData.getGuildMemberList(), m => m.player_id == 4);
         Assert.Empty(EngineLoop.exceptions);
     }
 
