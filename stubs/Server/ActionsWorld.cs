@@ -450,6 +450,7 @@ namespace Server
             {
                 st.give(group ? q.S("group_reward") : q.S("reward"), rep);
                 q.Set("state", group ? 4 : 3);   // 3: the quest's reward taken, 4: the group's
+                if (!group && q.S("type") == "repeat") q.Set("state", 1).Set("count", 0);   // a repeat quest starts again
                 XElement pq = st.get("player_quest2");
                 string counter = q.S("type") == "daily" ? "daily_count" : q.S("type") == "repeat" ? "repeat_count" : "normal_count";
                 if (!group) pq.Inc(counter, 1);

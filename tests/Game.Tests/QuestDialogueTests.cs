@@ -34,7 +34,8 @@ public class QuestDialogueTests
         TestGame.runUntil(() => TestGame.screen().Contains("x300"));
         Input.tap();
         TestGame.runUntil(() => TestGame.screen().Contains("30,300"));
-        Assert.Equal(3, Quest2Data.getQuest2(104).state);
+        Assert.Equal(1, Quest2Data.getQuest2(104).state);   // a repeat quest starts again
+        Assert.Equal(0, Quest2Data.getQuest2(104).count);
         Assert.Empty(EngineLoop.exceptions);
     }
 
