@@ -43,6 +43,23 @@ public class StageTests
     }
 
     [Fact]
+    public void hardModeListsItsChapterAndStages()
+    {
+        TestGame.toMain();
+        TestGame.active<Page_Main>().SendMessage("clickMenu", "stage");
+        TestGame.runUntil(() => TestGame.active<Page_Stage>() != null);
+        Page_Stage page = TestGame.active<Page_Stage>();
+        page.changeMode();
+        EngineLoop.run(1f);
+        page.SendMessage("onClickChap", 1001);
+        EngineLoop.run(0.5f);
+        Assert.Contains("textStageDesc: 涿郡（難）", TestGame.screen());
+        page.SendMessage("onClickStage", 1);
+        Assert.Contains("1-1 涿郡（難）", TestGame.screen());
+        Assert.Empty(EngineLoop.exceptions);
+    }
+
+    [Fact]
     public void attackWithTooLittleApOpensTheDecisionAndSendsNothing()
     {
         TestGame.server.state.player.Set("ap", 2);
