@@ -48,7 +48,11 @@ public class RelationTests
         Assert.Equal("激励", page.textInspireName.text);
         Assert.True(PlayerData.getBufCard(1001).timer.count > 0);
 
+        // every relation card has its line: 関羽's
         page.goRight();
+        page.onClickSay();
+        TestGame.runUntil(() => PlayerData.getBufCard(1099) != null);
+        Assert.Equal("義のため、この関雲長に続け！", page.textDialog.text);
         page.onClickMainCard();
         TestGame.runUntil(() => PlayerData.player.main == 1099);
         Assert.Equal("関羽", page.textName.text);
