@@ -156,6 +156,10 @@ public class QuestDialogueTests
         Assert.Equal("玄徳", TestGame.server.state.player.S("name"));
         Assert.Contains("玄徳", TestGame.screen());
         Assert.True(DataDic.chkFirstStory("OP"));
+        // the tutorial's first quest opens its window
+        TestGame.runUntil(() => TestGame.active<TutoPopup>() != null);
+        EngineLoop.run(1f);
+        Assert.Equal("チュートリアル", TestGame.active<TutoPopup>().textTitle.text);
         Assert.Empty(EngineLoop.exceptions);
     }
 }
