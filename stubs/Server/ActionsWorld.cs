@@ -187,12 +187,30 @@ namespace Server
 
         Reply warInfo(Req r)
         {
-            // the war's first half runs now (time1 .. time2), so the page counts down to its end
+            // a war without times in the data: its first half runs now (time1 .. time2), so the page counts down to its end
             XElement war = st.get("war");
-            if (war.I("state") == 1 && war.L("time2") <= now)
+            if (war.I("state") == 1 && war.L("time1") == 0)
                 war.Set("time1", now - 86400).Set("time2", now + 2 * 86400).Set("time3", now + 3 * 86400).Set("time4", now + 5 * 86400);
-            return new Reply().add(P).add(st.get("war")).add(st.get("player_war")).add(st.get("player_war_stat"))
+            var rep = new Reply();
+            nextHalf(war, rep);
+            rep.add(P).add(st.get("war")).add(st.get("player_war")).add(st.get("player_war_stat"))
                 .list("player_war_stat", st.list("player_war_stat"));
+            st.get("player_war").Set("status_changed", 0);   // told once
+            return rep;
+        }
+
+        // state 1 the first half (to time2), 2 the pause (to time3), 3 the second half (to time4), 4 the end: each moves on when its
+        // end time has passed; the second half's start tells the first's result (status_changed), the end gives the grade's medals
+        void nextHalf(XElement war, Reply rep)
+        {
+            XElement pw = st.get("player_war");
+            while (war.I("state") < 4 && war.L("time" + (war.I("state") + 1)) <= now)
+            {
+                war.Inc("state", 1);
+                if (war.I("state") == 3) pw.Set("status", 2).Set("status_changed", 1);
+                XElement grade = st.rows("war", "war_grade").Find("grade", pw.I("grade2"));
+                if (war.I("state") == 4 && grade != null) st.give("m0*" + grade.I("medal"), rep);
+            }
         }
 
         // new opponents: the stored ones move round by two, the first two become oppo1/oppo2 (the page shows the first two);
@@ -245,8 +263,9 @@ namespace Server
 
         Reply rankList(Req r)
         {
-            // type 1 = war ranking, 2 = tower ranking: the same players, as stored (the client sorts them by rank)
-            return new Reply().list("rank_player", st.list("rank_player"));
+            // type 1 = war ranking, 2 = tower ranking, as stored (the client sorts them by rank); ladder packs the record as RankSlot reads it:
+            // war wins * 10^13 + losses * 10^8, tower highest floor * 10^15 + rebirths * 10^10 + clears * 10^7
+            return new Reply().list("rank_player", st.list(r.I("type") == 2 ? "tower_rank" : "war_rank"));
         }
 
         // ---- gacha ---------------------------------------------------------------------------
@@ -467,6 +486,7 @@ namespace Server
             {
                 st.give(group ? q.S("group_reward") : q.S("reward"), rep);
                 q.Set("state", group ? 4 : 3);   // 3: the quest's reward taken, 4: the group's
+                if (!group && q.S("type") == "repeat") q.Set("state", 1).Set("count", 0);   // a repeat quest starts again
                 XElement pq = st.get("player_quest2");
                 string counter = q.S("type") == "daily" ? "daily_count" : q.S("type") == "repeat" ? "repeat_count" : "normal_count";
                 if (!group) pq.Inc(counter, 1);
@@ -625,14 +645,14 @@ namespace Server
             return new Reply().add(p);
         }
 
-        /// <summary>The members of the player's guild: the player and the world's members.</summary>
+        /// <summary>The members of the player's guild: the player and the world's members of that guild.</summary>
         List<XElement> members()
         {
             var l = new List<XElement>();
             XElement own = st.get("player_guild");
             if (myGuild == null || own == null) return l;
             l.Add(own.Set("player_name", P.S("name")).Set("player_level", P.I("level")).Set("player_main", P.I("main")));
-            foreach (XElement m in st.list("member")) l.Add(m.Set("guild_id", P.I("guild_id")));
+            foreach (XElement m in st.list("member").With("guild_id", P.I("guild_id"))) l.Add(m);
             return l;
         }
 
@@ -665,6 +685,7 @@ namespace Server
         {
             if (myGuild == null) return Reply.error(2, "no guild");
             myGuild.Set("master_name", P.S("name"));
+            foreach (XElement m in members().With("grade", 3)) m.Set("grade", 1);   // the old master steps down
             st.get("player_guild").Set("grade", 3);
             return new Reply().add(myGuild).add(P).add(st.get("player_guild")).list("player_guild", members());
         }
@@ -675,8 +696,8 @@ namespace Server
             if (q != null)
             {
                 q.Remove();
-                st.listOf("member").Add(Beans.create("player_guild", "player_id", q.I("player_id"), "player_name", q.S("sender"),
-                    "player_level", 1, "grade", 1, "join_at", now));
+                st.listOf("member").Add(Beans.create("player_guild", "player_id", q.I("player_id"), "guild_id", P.I("guild_id"), "player_name", q.S("sender"),
+                    "player_level", 1, "player_main", 1001, "grade", 1, "join_at", now));
                 if (myGuild != null) myGuild.Inc("cur_member", 1);
             }
             return new Reply().add(P).list("guild_req", st.list("guild_req"));

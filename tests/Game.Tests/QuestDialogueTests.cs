@@ -34,7 +34,8 @@ public class QuestDialogueTests
         TestGame.runUntil(() => TestGame.screen().Contains("x300"));
         Input.tap();
         TestGame.runUntil(() => TestGame.screen().Contains("30,300"));
-        Assert.Equal(3, Quest2Data.getQuest2(104).state);
+        Assert.Equal(1, Quest2Data.getQuest2(104).state);   // a repeat quest starts again
+        Assert.Equal(0, Quest2Data.getQuest2(104).count);
         Assert.Empty(EngineLoop.exceptions);
     }
 
@@ -68,9 +69,7 @@ public class QuestDialogueTests
     [Fact]
     public void daysAttendanceRewardIsTaken()
     {
-        TestGame.server.state.get("player_attendance").Set("atype_able", 1);
-        TestGame.toMain();
-        TestGame.runUntil(() => TestGame.active<AttendancePopup>() != null);
+        TestGame.toMain(attendance: true);
         find<AttendanceSlot>(s => s.textName.text == "DAY.2").onClick();
         TestGame.runUntil(() => AttendanceLogic.getAttendance(1, 2) != null);
         Assert.Equal(90, PlayerData.player.ap);
@@ -157,6 +156,10 @@ public class QuestDialogueTests
         Assert.Equal("玄徳", TestGame.server.state.player.S("name"));
         Assert.Contains("玄徳", TestGame.screen());
         Assert.True(DataDic.chkFirstStory("OP"));
+        // the tutorial's first quest opens its window
+        TestGame.runUntil(() => TestGame.active<TutoPopup>() != null);
+        EngineLoop.run(1f);
+        Assert.Equal("チュートリアル", TestGame.active<TutoPopup>().textTitle.text);
         Assert.Empty(EngineLoop.exceptions);
     }
 }

@@ -26,16 +26,37 @@ public class StageTests
     [Fact]
     public void instantClearSpendsTheTicketAndShowsTheRewards()
     {
+        TestGame.server.state.player.Set("exp", 1990);   // 10 short of level 13: the clear's 20 exp raise the level
         Page_Stage page = openStage(2, 1);
         Assert.Contains("2-1 汜水関 1", TestGame.screen());
         page.SendMessage("onClickAttackByInstant");
         TestGame.runUntil(() => TestGame.active<DecisionPopup>() != null);
         TestGame.active<DecisionPopup>().btnOk.onClick.Invoke();
 
+        TestGame.runUntil(() => TestGame.active<LevelupEffect>() != null);
+        Assert.Equal(13, PlayerData.player.level);
+        Assert.Equal(2000, PlayerData.player.prev_exp);
         TestGame.runUntil(() => TestGame.screen().Contains("x400"));
         Assert.Equal(4, PlayerData.player.instant_ticket);
         Assert.Equal(4, TestGame.server.state.player.I("instant_ticket"));
         Assert.Equal(55, PlayerData.player.ap);   // and the stage's AP
+        Assert.Empty(EngineLoop.exceptions);
+    }
+
+    [Fact]
+    public void hardModeListsItsChapterAndStages()
+    {
+        TestGame.toMain();
+        TestGame.active<Page_Main>().SendMessage("clickMenu", "stage");
+        TestGame.runUntil(() => TestGame.active<Page_Stage>() != null);
+        Page_Stage page = TestGame.active<Page_Stage>();
+        page.changeMode();
+        EngineLoop.run(1f);
+        page.SendMessage("onClickChap", 1001);
+        EngineLoop.run(0.5f);
+        Assert.Contains("textStageDesc: 涿郡（難）", TestGame.screen());
+        page.SendMessage("onClickStage", 1);
+        Assert.Contains("1-1 涿郡（難）", TestGame.screen());
         Assert.Empty(EngineLoop.exceptions);
     }
 
