@@ -311,15 +311,13 @@ namespace Server
 
         static readonly Dictionary<char, string> COSTS = new Dictionary<char, string> { { 's', "silver" }, { 'g', "cash" }, { 'm', "medal" }, { 'w', "tower_medal" } };
 
-        /// <summary>Takes a cost "t0*N" (s silver, g cash, m medal, w tower medal) from the player; false when it is short.</summary>
-        bool pay(string cost)
+        /// <summary>Takes a cost "t0*N" (s silver, g cash, m medal, w tower medal) from the player; the refusal when it is short, else null.</summary>
+        Reply pay(string cost)
         {
             int star = cost.IndexOf('*'), amount;
             string field;
-            if (star < 1 || !COSTS.TryGetValue(cost[0], out field) || !int.TryParse(cost.Substring(star + 1), out amount)) return true;
-            if (P.I(field) < amount) return false;
-            P.Inc(field, -amount);
-            return true;
+            if (star < 1 || !COSTS.TryGetValue(cost[0], out field) || !int.TryParse(cost.Substring(star + 1), out amount)) return null;
+            return Reply.charge(P, field, amount);
         }
 
         Reply shopBuy(Req r)
@@ -328,7 +326,8 @@ namespace Server
             XElement item = shop == null ? null : shop.Element("item_list").Elements().Find("idx", r.I("idx"));
             if (item == null) return Reply.error(2, "no such item");
             if (item.I("count") <= 0) return Reply.error(2, "売り切れです。");
-            if (!pay(item.S("cost"))) return Reply.lack(COSTS[item.S("cost")[0]]);
+            Reply no = pay(item.S("cost"));
+            if (no != null) return no;
             var rep = new Reply();
             st.give(item.S("reward"), rep);
             item.Inc("count", -1);
@@ -345,7 +344,8 @@ namespace Server
             // the cost as the client shows it: the row of buy_count, else the dearest (type 1 silver, else cash)
             var costs = st.rows("shop", "shopCostModel").With("id", shop.I("id")).ToList();
             XElement cost = costs.Find("count", shop.I("buy_count")) ?? costs.OrderByDescending(c => c.I("cost")).FirstOrDefault();
-            if (cost != null && !pay((cost.I("type") == 1 ? "s0*" : "g0*") + cost.I("cost"))) return Reply.lack(cost.I("type") == 1 ? "silver" : "cash");
+            Reply no = cost == null ? null : pay((cost.I("type") == 1 ? "s0*" : "g0*") + cost.I("cost"));
+            if (no != null) return no;
             restock(shop);
             return new Reply().add(P).add(shop);
         }
@@ -380,7 +380,8 @@ namespace Server
                 XElement row = costs.Find("count", P.I(count)) ?? costs.OrderByDescending(c => c.I("cost")).FirstOrDefault();
                 cost = row == null ? 0 : row.I("cost");
             }
-            if (!pay("g0*" + cost)) return Reply.lack("cash");
+            Reply no = pay("g0*" + cost);
+            if (no != null) return no;
             if (count != null) P.Inc(count, 1);
             if (key == "key1") st.get("player_tower").Inc("key_point", 1);
             return buyIap(iap, new Reply()).add(st.get("player_tower"));
@@ -728,7 +729,8 @@ namespace Server
         Reply guildMake(Req r)
         {
             XElement price = st.list("v").Find("key", "ValueGuildMake");
-            if (price != null && !pay("s0*" + price.I("value"))) return Reply.lack("silver");
+            Reply no = price == null ? null : pay("s0*" + price.I("value"));
+            if (no != null) return no;
             XElement g = Beans.create("guild", "id", st.nextId(), "name", r.S("name"), "image", "guild_1", "type", r.I("type"), "level", 1,
                 "cur_member", 1, "max_member", 15, "master_name", P.S("name"), "intro", r.S("intro"), "create_at", now,
                 "is_public", r.I("public"), "next_exp", 100);
@@ -795,7 +797,8 @@ namespace Server
             XElement banq = st.list("banq").Find("id", r.I("bid"));
             if (banq == null) return Reply.error(2, "no such banquet");
             XElement model = st.rows("buf", "bufModel").Find("id", banq.I("buf_id"));
-            if (!pay("s0*" + model.I("silver"))) return Reply.lack("silver");
+            Reply no = pay("s0*" + model.I("silver"));
+            if (no != null) return no;
             banq.Inc("count", 1).Set("join_list", banq.S("join_list") + (banq.S("join_list").Length > 0 ? "," : "") + P.I("id"));
             var rep = new Reply().add(addBuf(model, banq.L("end_at"))).add(P).list("banq", st.list("banq")).add(st.get("player_guild"));
             st.progressQuests(r.S("quest"), rep);
