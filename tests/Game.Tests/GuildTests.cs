@@ -104,7 +104,7 @@ public class GuildTests
     }
 
     [Fact]
-    public void theMasterRaisesAMemberAndExilesAnother()
+    public void theMasterAcceptsARequestThenRaisesAndExilesTheMember()
     {
         // a new guild has only its maker; a request accepted brings in 黄忠
         Page_Guild page = makeGuild("新蜀");
@@ -113,6 +113,8 @@ public class GuildTests
         TestGame.active<GuildReqListItem>().onClickOk();
         TestGame.runUntil(() => GuildData.getGuildReqList().Count == 0);
         EngineLoop.run(0.5f);
+        Assert.Equal(L.get("ID_COMMON_CONST_MSG_GUILD_REQ_OK"), TestGame.active<BasePopup>().detail.text);
+        Assert.NotNull(TestGame.server.state.list("member").Find("player_id", 4));
         TestGame.active<BasePopup>().btnOk.onClick.Invoke();
         page.onClickTab(3);
         TestGame.runUntil(() => Object.FindObjectsOfType<GuildMemberListItem>().Any(i => i.textName.text == "LV 1 黄忠"));
@@ -130,22 +132,6 @@ public class GuildTests
         popup.onClickPrivSuc();
         TestGame.runUntil(() => TestGame.active<GuildMemberInfoPopup>() == null);
         Assert.DoesNotContain(GuildData.getGuildMemberList(), m => m.player_id == 4);
-        Assert.Empty(EngineLoop.exceptions);
-    }
-
-    [Fact]
-    public void aJoinRequestIsAccepted()
-    {
-        Page_Guild page = makeGuild("新蜀");
-        page.onClickTab(4);
-        TestGame.runUntil(() => TestGame.active<GuildReqListItem>() != null && TestGame.active<GuildReqListItem>().textName.text == "黄忠");
-
-        TestGame.active<GuildReqListItem>().onClickOk();
-        TestGame.runUntil(() => GuildData.getGuildReqList().Count == 0);
-        EngineLoop.run(0.5f);
-
-        Assert.Equal(L.get("ID_COMMON_CONST_MSG_GUILD_REQ_OK"), TestGame.active<BasePopup>().detail.text);
-        Assert.NotNull(TestGame.server.state.list("member").Find("player_id", 4));
         Assert.Empty(EngineLoop.exceptions);
     }
 
