@@ -420,6 +420,7 @@ public class DefenceTest : MonoBehaviour
 
             foreach (string tmpUpgrade in tmpResearch)
             {
+                if (i >= upgradeLevel.Length) break;
                 upgradeLevel[i].text = tmpUpgrade;
                 i++;
             }
