@@ -95,9 +95,10 @@ public class EventPopup: MonoBehaviour
         if (listData.Count <= 0)
             return false;
         int idx = 1;
+        curIdx = 1;
         foreach (GameEvent geVent in listData)
         {
-            if (geVent.id == selectEvent.id)
+            if (selectEvent != null && geVent.id == selectEvent.id)
                 curIdx = idx;
             tabDict.Add(idx, geVent);
             idx++;
