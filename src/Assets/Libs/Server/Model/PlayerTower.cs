@@ -190,7 +190,7 @@ class PlayerTower : Bean {
 			string[] prog2 = Regex.Split(prog, "[*]");
 			
 			int idx = int.Parse(prog2[0]);
-			float value = float.Parse(prog2[1]);
+			float value = float.Parse(prog2[1], System.Globalization.CultureInfo.InvariantCulture);
 			
 			TowerNpcModel model = TowerLogic.getTowerNpcModel(idx);
 			
