@@ -393,6 +393,9 @@ public class Page_Shop : MonoBehaviour
 		if (t < 300) {
 			builder.Append("<color=#FF3A00>").Append(Number.TwoDigitInt(min)).Append(":").Append(Number.TwoDigitInt(temp_min_t)).Append("</color>");
 		} else {
+			if (hour > 0) {
+				builder.Append(Number.TwoDigitInt(hour)).Append(":");
+			}
 			builder.Append(Number.TwoDigitInt(min)).Append(":").Append(Number.TwoDigitInt(temp_min_t));
 		}
 		textRefreshRemain.text = L.get("ID_PAGE_SHOP_MSG_REMAIN_TIME_NOTICE_TITLE", new string[]{builder.ToString()});
