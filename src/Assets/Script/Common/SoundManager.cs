@@ -103,6 +103,7 @@ public class SoundManager
 	public static void unInit()
 	{
 		instance = null;
+		isInit = false;
 	}
 	
 	public static bool isAlive()
