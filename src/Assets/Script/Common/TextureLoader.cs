@@ -300,7 +300,7 @@ public class TextureLoader
 		
 		if (spineObj == null)
 		{
-			spineObj = Resources.Load<SkeletonDataAsset>(key1);
+			spineObj = Resources.Load<SkeletonDataAsset>(key1 + spineName + "_SkeletonData");
 			if (spineObj == null)
 				mb.StartCoroutine(requestOnCoroutineSpine(mainPath, key2, callback, identifier));
 		}
@@ -372,7 +372,7 @@ public class TextureLoader
 		
 		if (spineObj == null)
 		{
-			spineObj = Resources.Load<SkeletonDataAsset>(key1);
+			spineObj = Resources.Load<SkeletonDataAsset>(key1 + spineName + "_SkeletonData");
 			if (spineObj == null)
 				mb.StartCoroutine(requestOnCoroutineGacha(mainPath, key2, callback, identifier));
 		}
