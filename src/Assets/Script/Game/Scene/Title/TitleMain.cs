@@ -378,7 +378,8 @@ public class TitleMain : MonoBehaviour
                 if (www.error != null)
                 {
                     Log.i("error message : " + www.error);
-                    throw new Exception("WWW download has fucking failed : " + www.error);
+                    this.reSetFlag();
+                    yield break;
                 }
 
                 PlayerPrefs.SetInt("assetbundle_" + key, Game.AssetBundleVer[key]);
