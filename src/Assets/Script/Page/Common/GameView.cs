@@ -132,7 +132,7 @@ public class GameView
 			if (basePopupMap.ContainsKey(key))	{ pt = basePopupMap[key]; pt.go = go; }
 			else								{ pt = new ViewData(go, key, 0); basePopupMap.Add(key, pt); }
 
-			popupTypeMap.Add(key, 1);
+			popupTypeMap[key] = 1;
 
 			return pt;
 		}
