@@ -296,8 +296,8 @@ internal class Page_Main : MonoBehaviour {
             return;
         }
         if(lastCharOne != null) {
-            if(chat.idx != lastCharOne.idx && chat.name != lastCharOne.name && chat.msg != lastCharOne.msg
-           && chat.type != lastCharOne.type && chat.player_id != lastCharOne.player_id) {
+            if(chat.idx != lastCharOne.idx || chat.name != lastCharOne.name || chat.msg != lastCharOne.msg
+           || chat.type != lastCharOne.type || chat.player_id != lastCharOne.player_id) {
                 lastCharOne = chat;
                 StartCoroutine(hideEffectCardGet());
             }
