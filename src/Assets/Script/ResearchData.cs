@@ -56,7 +56,7 @@ public class ResearchData {
     }
     
     public static ResearchModel getResearchModel(int researchId, int level) {
-        if(researchLevelDict.ContainsKey(researchId)){
+        if(researchLevelDict.ContainsKey(researchId) && researchLevelDict[researchId].ContainsKey(level)){
             return researchLevelDict[researchId][level];
         }
         return null;
