@@ -35,7 +35,7 @@ class SearchData {
 		if (playerSearch == null) {
 			remainTimer.setCompleteCallback(SearchLogic.completeSearch);
 		}
-		if(playerSearch != null && playerSearch.dictReward.Count > 0){
+		if(pSearch != null && playerSearch != null && playerSearch.dictReward.Count > 0){
 			// 기존 계산값 보존
 			Dictionary<int, string> dictReward = playerSearch.dictReward;
 			playerSearch = pSearch;
