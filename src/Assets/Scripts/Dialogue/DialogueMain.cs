@@ -224,8 +224,8 @@ public class DialogueMain {
 					portData[ 0 ] = name1;
 					portData[ 2 ] = name2;
 
-					dic.Add( name1, name1 );
-					dic.Add( name2, name2 );
+					dic[ name1 ] = name1;
+					dic[ name2 ] = name2;
 
 					array.Add( name1 );
 					array.Add( name2 );
@@ -239,7 +239,7 @@ public class DialogueMain {
 
 					portData[ 1 ] = w[ 1 ];
 
-					dic.Add( w[ 1 ], w[ 1 ] );
+					dic[ w[ 1 ] ] = w[ 1 ];
 
 					d.addAction( DScript.DAction.DActionType.mid_in, w[ 1 ] );
 
