@@ -609,6 +609,7 @@ class SynthesisSlot : MonoBehaviour
             yield return null;
         }
 
+        drawGauge(newPer, difference <= 0);
         textGauge.text = newPer + "%";
         curPercent = newPer;
     }
