@@ -518,6 +518,7 @@ public class GuildLogic
 	}
 	private static void loadAddMsg(Response res)
 	{
+		if (GameData.chkErrorMsg(res)) return;
 		PlayerData.set(res.data["player"] as Player);
 		
 		if (res.data.ContainsKey("chat_list"))
