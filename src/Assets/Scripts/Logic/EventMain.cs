@@ -123,7 +123,7 @@ class EventMain
 			if (questList.Count > 0 && Quest2Data.firstQuestChk)
 			{
 				List<Quest2> l = Quest2Data.getEventQuestList();
-				if (eventList == null || eventList.Count <= 0)
+				if (l == null || l.Count <= 0)
 				{
 					QuestLogic2.doGetQuest2ListOnly();
 				}
