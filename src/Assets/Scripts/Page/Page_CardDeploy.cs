@@ -685,7 +685,7 @@ public class Page_CardDeploy : MonoBehaviour
 		{
 			foreach (string card_id in cardList)
 			{
-				int card_py_id = int.Parse(card_id);
+				int card_py_id = card_id.Length > 0 ? int.Parse(card_id) : 0;
 				// 0 이상일 때만
 				if(card_py_id > 0)
 				{
@@ -1079,6 +1079,7 @@ public class Page_CardDeploy : MonoBehaviour
 							if(paramSlot.deployIdx > 0 && paramSlot.getCardInfo() > 0 && paramSlot.getCardInfoObj().model.type.Equals("army") )
 							{
 								GameView.loadNotice(L.get("ID_PAGE_DEPLOY_MSG_SKILL_DEPLOY_ONLY_ERROR"));
+								return;
 							}
 						}
 					}
