@@ -122,9 +122,9 @@ public class QuestPopup : MonoBehaviour
 
     int compareQuest(Quest2 one, Quest2 two)
     {
-        if (two.state == 2)
+        if (two.state == 2 && one.state != 2)
             return 1;
-        if (one.state == 2)
+        if (one.state == 2 && two.state != 2)
             return -1;
 
         return one.group_id.CompareTo(two.group_id);
