@@ -164,7 +164,7 @@ public class BanqPopup : MonoBehaviour {
             curBufType = 1;
         } 
 
-        procStatus();
+        Build();
     }
 
     public void onClickOpen() {
