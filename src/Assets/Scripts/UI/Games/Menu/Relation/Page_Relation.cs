@@ -421,7 +421,7 @@ public class Page_Relation : MonoBehaviour
 		if (curCard != null) {
 			List<ScriptModel> dialogList = new List<ScriptModel>();
 			ScriptModel basicModel = CardData.getModel (curCard.card_id).scriptMan.getGiftDialog (0);
-			if ( prevScriptId != basicModel.card_id || prevScriptType != basicModel.type || prevScriptIdx != basicModel.idx) {
+			if (basicModel != null && (prevScriptId != basicModel.card_id || prevScriptType != basicModel.type || prevScriptIdx != basicModel.idx)) {
 				dialogList.Add (basicModel);
 			}
 
@@ -434,17 +434,17 @@ public class Page_Relation : MonoBehaviour
 				}
 			} else if (curCard.relation_level <= 8) {
 				ScriptModel giftModel = CardData.getModel (curCard.card_id).scriptMan.getGiftDialog (6);
-				if ( prevScriptId != giftModel.card_id || prevScriptType != giftModel.type || prevScriptIdx != giftModel.idx) {
+				if (giftModel != null && (prevScriptId != giftModel.card_id || prevScriptType != giftModel.type || prevScriptIdx != giftModel.idx)) {
 					dialogList.Add (giftModel);
 				}
 			} else if (curCard.relation_level <= 12) {
 				ScriptModel giftModel = CardData.getModel (curCard.card_id).scriptMan.getGiftDialog (7);
-				if ( prevScriptId != giftModel.card_id || prevScriptType != giftModel.type || prevScriptIdx != giftModel.idx) {
+				if (giftModel != null && (prevScriptId != giftModel.card_id || prevScriptType != giftModel.type || prevScriptIdx != giftModel.idx)) {
 					dialogList.Add (giftModel);
 				}
 			} else {
 				ScriptModel giftModel = CardData.getModel (curCard.card_id).scriptMan.getGiftDialog (8);
-				if ( prevScriptId != giftModel.card_id || prevScriptType != giftModel.type || prevScriptIdx != giftModel.idx) {
+				if (giftModel != null && (prevScriptId != giftModel.card_id || prevScriptType != giftModel.type || prevScriptIdx != giftModel.idx)) {
 					dialogList.Add (giftModel);
 				}
 			}
@@ -479,6 +479,12 @@ public class Page_Relation : MonoBehaviour
 
 		string type = curCard.getArmyType ();
 		RelationModel curRelation = RelationData.getRelationModel (type, curCard.relation_level);
+		if (curRelation == null) {
+			foreach (GiftSlot slot in this.slots) {
+				slot.Clear ();
+			}
+			return;
+		}
 
 		List<GiftModel> reqGifts = curRelation.reqGiftList;
 		string giftImg = curRelation.gift;
@@ -601,7 +607,7 @@ public class Page_Relation : MonoBehaviour
 
 		curCardIdx++;
 		if (curCardIdx >= viewCardList.Count - 1) {
-			curCardIdx = viewCardList.Count - 1;
+			curCardIdx = Math.Max (0, viewCardList.Count - 1);
 		}
 
 		Build ();
