@@ -68,6 +68,7 @@ public class GuildMakePopup : MonoBehaviour {
 	}
 
 	private void Build() {
+		procType();
 		procPublic();
 
 		Player player = PlayerData.get();
