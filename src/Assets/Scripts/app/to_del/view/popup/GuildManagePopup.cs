@@ -97,6 +97,7 @@ public class GuildManagePopup : MonoBehaviour {
 		curPublic = guild.is_public+1;
 		curImageIdx = GuildData.getImageIdx(guild.image);
 
+		procType();
 		procPublic();
 		procImg();
 
