@@ -283,6 +283,9 @@ class Page_Search : MonoBehaviour
 			//중앙 하나 
 			objMainSlotMid.gameObject.SetActive(true); 
 			searchSlotMid.Build(dict[curSearchIdx].id);
+			textTitle.text = dict[curSearchIdx].name;
+			BuildReadyDown(dict[curSearchIdx]);
+			curModel = dict[curSearchIdx];
 		}
 		else
 		{
