@@ -25,6 +25,7 @@ public class CharCG : MonoBehaviour
         {
             imgCharCG.enabled = false;
             imgLock.enabled = false;
+            return;
         }
 
         if(true == flag)
