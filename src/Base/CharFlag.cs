@@ -22,7 +22,7 @@ public class CharFLag : MonoBehaviour
     public void setData(int imgId)
     {
         int idx = 0;
-        if(imgId >= charFlagImages.Length - 1)
+        if(imgId >= charFlagImages.Length)
         {
             imgFlag.enabled = false;
             return;
