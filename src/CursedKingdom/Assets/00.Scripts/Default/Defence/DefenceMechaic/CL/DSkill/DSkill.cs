@@ -50,11 +50,15 @@ internal class DSkill
             int unitcount = targetBase.getUnitCount();
             for (int i = 0; i < skill.target_num; i++)
             {
-                DUnit tempTargetUnit = targetBase.getUnitByNum(UnityEngine.Random.Range(0, unitcount -1));
+                DUnit tempTargetUnit = targetBase.getUnitByNum(UnityEngine.Random.Range(0, unitcount));
+                if (tempTargetUnit != null && tempTargetUnit.hp <= 0 && !hasLiveUnit(unitcount))
+                {
+                    break;
+                }
 
                 while(tempTargetUnit != null && tempTargetUnit.hp <= 0)
                 {
-                    tempTargetUnit = targetBase.getUnitByNum(UnityEngine.Random.Range(0, unitcount - 1));
+                    tempTargetUnit = targetBase.getUnitByNum(UnityEngine.Random.Range(0, unitcount));
                 }
 
                 DSkillEff eff = new DSkillEff(ally, skill, card, tempTargetUnit);
@@ -67,7 +71,7 @@ internal class DSkill
         }
         else if (skill.effect == "SummonUnit")
         {
-            if (skill.effect_range > 1)
+            if (skill.effect_range >= 1)
             {
                 for (int i = 0; i < skill.effect_range; i++)
                 {
@@ -116,5 +120,18 @@ internal class DSkill
         }
 
         
+    }
+
+    private bool hasLiveUnit(int unitcount)
+    {
+        for (int n = 0; n < unitcount; n++)
+        {
+            DUnit u = targetBase.getUnitByNum(n);
+            if (u != null && u.hp > 0)
+            {
+                return true;
+            }
+        }
+        return false;
     }
 }
