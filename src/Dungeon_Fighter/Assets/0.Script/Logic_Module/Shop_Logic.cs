@@ -46,7 +46,7 @@ public class ShopLogic
 		PlayerData.set(player);
 		Shop updataShop = res.data["shop"] as Shop;
 		Shop shop = ShopData.getShop(updataShop.id);
-		int preLevel = shop.level;
+		int preLevel = (shop != null) ? shop.level : updataShop.level;
 		int postLevel = updataShop.level;
 		ShopItem boughtItem = res.data["item"] as ShopItem;
 		if (shop != null)
