@@ -21,6 +21,10 @@ public class Deploy : Bean
 
     public int getDeployCardCount()
     {
+        if (card_list == null || card_list.Length <= 0)
+        {
+            return 0;
+        }
         string[] data1 = Regex.Split(card_list, ",");
         int count = 0;
         foreach (string data2 in data1)
@@ -37,6 +41,11 @@ public class Deploy : Bean
     public List<int> getDeployCardList()
     {
         List<int> list = new List<int>();
+
+        if (card_list == null || card_list.Length <= 0)
+        {
+            return list;
+        }
 
         string[] data1 = Regex.Split(card_list, ",");
 
