@@ -40,6 +40,10 @@ public class DTowerEnemySlot : MonoBehaviour
 
 	public void updateEnemyCount()
 	{
+		if(enemyCount < 0)
+		{
+			return;
+		}
 		enemyCount -- ;
 		
 		this.textCount.text = "x" + enemyCount.ToString();
