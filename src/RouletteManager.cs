@@ -42,6 +42,16 @@ public class RouletteManager : MonoBehaviour
         return result;
     }
 
+    private bool hasReplaceableSlot(List<RewardItem> rewards)
+    {
+        for (int i = 1; i < ITEM_NUM; i++)
+        {
+            if (rewards[i].type != "Puzzle" && !checkSpecialReward(rewards[i]))
+                return true;
+        }
+        return false;
+    }
+
     /*룰렛 아이템을 설정한다. 특별한 보상이 없을 경우는 무지개로 대체 됨.
         targetNum : 특별한 보상이 위치하는 룰렛의 칸.*/
     public void initRouletteItem(List<RewardItem> rewards, int targetNum = 0)
@@ -52,7 +62,7 @@ public class RouletteManager : MonoBehaviour
         //체크 1. 특별보상 2개가 있는지 검사. 2개가 없으면 다시 뽑는다
         //2개의 보상이 있으면 나머지 3개는 루트에서 뽑힌걸로 표기.
         int j = 0;  //리워드 리스트 순서.
-        while (getSpecialCount(rewards) < (displayRewardSize > SPECIAL_REWARD_NUM ? SPECIAL_REWARD_NUM : displayRewardSize))
+        while (getSpecialCount(rewards) < (displayRewardSize > SPECIAL_REWARD_NUM ? SPECIAL_REWARD_NUM : displayRewardSize) && hasReplaceableSlot(rewards))
         {
             int index = UnityEngine.Random.Range(1, ITEM_NUM);
 
