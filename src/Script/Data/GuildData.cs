@@ -84,7 +84,9 @@ internal class GuildData
 	}
 	
 	public static void guildListUpdate(){
-		guildListUpdater();
+		if(guildListUpdater != null){
+			guildListUpdater();
+		}
 	}
 	
 	public static void setPlayerGuild(PlayerGuild playerGuild){
