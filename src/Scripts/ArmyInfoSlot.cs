@@ -174,6 +174,10 @@ public class ArmyInfoSlot : MonoBehaviour
 
 		curCardId = cardId;
 		curCard = CardData.get( cardId );
+		if( curCard == null )
+		{
+			return;
+		}
 
 		StringBuilder sb = new StringBuilder();
 		if (curCard.level > 0) {
