@@ -290,9 +290,9 @@ public class SceneControl {
     }
 
     public static void closeCurLoadTitle() {
-        if (sceneName.Equals("scLoading"))
+        if (sceneName == null || sceneName == "scLoading")
             return;
-        if (sceneName.Equals("scTitle")) {
+        if (sceneName == "scTitle") {
             GameView.isReloadFirstTitle = true;
             return;
         }
