@@ -30,7 +30,7 @@ public class SpriteEffect : MonoBehaviour
 		animator = GetComponent<Animator>();
 		animName = name;
 		
-		animator = Resources.Load("Defence/Animation/카드사용효과") as Animator;
+		animator.runtimeAnimatorController = Resources.Load("Defence/Animation/카드사용효과") as RuntimeAnimatorController;
 		anim = Resources.Load("Defence/Animation/" + name) as Animation;
 
 		Log.i (animator, anim);

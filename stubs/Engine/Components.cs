@@ -49,6 +49,7 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
+        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
         public void Rebind() { }
         public void SetTrigger(string name) { }
         public void Stop() { }
