@@ -170,12 +170,15 @@ internal class CardData
 			
 			if (model.awake > 0)
 			{
-				skillModelDict[model.id].Add (0, model);
-				skillModelDict[model.id].Add (model.awake, model);
+				if (!skillModelDict[model.id].ContainsKey(0))
+				{
+					skillModelDict[model.id].Add (0, model);
+				}
+				skillModelDict[model.id][model.awake] = model;
 			}
 			else
 			{
-				skillModelDict[model.id].Add (model.awake, model);
+				skillModelDict[model.id][model.awake] = model;
 			}
 		}
 	}
@@ -730,7 +733,10 @@ internal class CardData
 				{
 					if (type1 == null)
 					{
-						tempList.Add (card);
+						if (type2.Equals (chkType2))
+						{
+							tempList.Add (card);
+						}
 					}
 					else
 					{
