@@ -79,7 +79,7 @@ public class NumberEffect : MonoBehaviour {
 		if (fl == 0) {
 			numberStr = num.ToString ();
 		} else {
-			numberStr = num.ToString ("N1");
+			numberStr = num.ToString ("F1");
 		}
 
 
