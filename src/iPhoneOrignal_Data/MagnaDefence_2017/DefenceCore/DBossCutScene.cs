@@ -146,8 +146,7 @@ public class DBossCutScene : MonoBehaviour {
         iTween.MoveFrom(cg.transform.Find("보스 이름").gameObject, cg.transform.Find("보스 이름").position - new Vector3(1280.0f, 0.0f, 0.0f), 0.5f);
         iTween.MoveFrom(cg.transform.Find("이름백판").gameObject, cg.transform.Find("이름백판").position - new Vector3(1280.0f, 0.0f, 0.0f), 0.5f);
         iTween.MoveFrom(cg.transform.Find("보스헤더").gameObject, cg.transform.Find("보스헤더").position - new Vector3(1280.0f, 0.0f, 0.0f), 0.5f);
-        iTween.MoveFrom(cg.transform.Find("이미지").gameObject, iTween.Hash("position", cg.transform.Find("이미지").position + new Vector3(1280.0f, 0.0f, 0.0f), "time", 0.5f,
-                                    "oncomplete", "playCutScene1", "oncompletetarget", DBossCutScene.instance, "oncompleteparams", cg));
+        iTween.MoveFrom(cg.transform.Find("이미지").gameObject, iTween.Hash("position", cg.transform.Find("이미지").position + new Vector3(1280.0f, 0.0f, 0.0f), "time", 0.5f));
 
 
         showColorEffect(getColorIdx(army.image));
