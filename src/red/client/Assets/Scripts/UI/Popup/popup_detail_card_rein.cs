@@ -534,7 +534,7 @@ public class CardInfoPopup : MonoBehaviour
         else {
             btnLevelup.gameObject.SetActive(true);
         }
-        if(selectCard.link == 100)
+        if(selectCard.link == 100 || info > 0)
         {
             btnLevelup.gameObject.SetActive(false);
         }
