@@ -312,18 +312,17 @@ public class DSkillEff {
                     for (DUnit u = targetBase.headUnit; u.nextUnit != null; u = u.nextUnit)
                     {
                         if (u.isBuildingType()) { continue; }
-                        for (int i = 0; i < target_num; i++)
+                        if (Array.IndexOf(unitArray, u) >= 0) { continue; }
+                        int maxIdx = 0;
+                        for (int i = 1; i < target_num; i++)
                         {
-                            if (u == unitArray[i])
-                                break;
-                            float u_hpP = u.hp / u.maxHp;
-                            float ua_hpP = unitArray[i].hp / unitArray[i].maxHp;
-                            if (u_hpP < ua_hpP)
-                            {
-                                unitArray[i] = u;
-                                break;
-                            }
+                            if (unitArray[i].hp / unitArray[i].maxHp > unitArray[maxIdx].hp / unitArray[maxIdx].maxHp)
+                                maxIdx = i;
                         }
+                        float u_hpP = u.hp / u.maxHp;
+                        float ua_hpP = unitArray[maxIdx].hp / unitArray[maxIdx].maxHp;
+                        if (u_hpP < ua_hpP)
+                            unitArray[maxIdx] = u;
                     }
 
                         for (int i = 0; i < unitArray.Length; i++)
@@ -604,7 +603,7 @@ public class DSkillEff {
 
     public void doSkillEffect()
     {
-        if (skill.type == "attack")
+        if (skill.type == "attack" || skill.type == "attackAll")
         {
             DUnit u = targetBase.headUnit;
             if (skill.effect == "AttackAll")
