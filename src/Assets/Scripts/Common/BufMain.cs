@@ -79,7 +79,7 @@ class BufMain : MonoBehaviour {
 				bufObj.buf_name = L.get("ID_COMMON_BUF_MSG_DUNGEON_EXP_NAME");
 				bufObj.buf_type = 2;
 				if(obj.value1 != null && obj.value1.Length > 0) {
-					bufObj.value = float.Parse(obj.value1);
+					bufObj.value = float.Parse(obj.value1, System.Globalization.CultureInfo.InvariantCulture);
 				} else {
 					bufObj.value = 0;
 				}
@@ -95,7 +95,7 @@ class BufMain : MonoBehaviour {
 				bufObj.buf_name = L.get("ID_COMMON_BUF_MSG_DUNGEON_SILVER_NAME");
 				bufObj.buf_type = 113;
 				if (obj.value1 != null && obj.value1.Length > 0) {
-					bufObj.value = float.Parse(obj.value1);
+					bufObj.value = float.Parse(obj.value1, System.Globalization.CultureInfo.InvariantCulture);
 				} else {
 					bufObj.value = 0;
 				}
@@ -112,7 +112,7 @@ class BufMain : MonoBehaviour {
                 bufObj.buf_name = Value.getValueString("ValuePointName");
                 bufObj.buf_type = 201;
                 if (obj.value1 != null && obj.value1.Length > 0) {
-                    bufObj.value = float.Parse(obj.value1);
+                    bufObj.value = float.Parse(obj.value1, System.Globalization.CultureInfo.InvariantCulture);
                 } else {
                     bufObj.value = 0;
                 }
