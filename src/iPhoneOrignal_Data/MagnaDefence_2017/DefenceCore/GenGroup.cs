@@ -97,8 +97,8 @@ public class GenGroup {
     private void initGenTerm(string code) {
         string[] values = code.Split(',');
         int sep = values[0].IndexOf('~');
-        genTerm1 = float.Parse(values[0].Substring(1, sep - 1));
-        genTerm2 = float.Parse(values[0].Substring(sep + 1));
+        genTerm1 = float.Parse(values[0].Substring(1, sep - 1), System.Globalization.CultureInfo.InvariantCulture);
+        genTerm2 = float.Parse(values[0].Substring(sep + 1), System.Globalization.CultureInfo.InvariantCulture);
         maxNum = int.Parse(values[1]);
         entryStock = int.Parse(values[2]);
     }
@@ -107,8 +107,8 @@ public class GenGroup {
         foreach (string cond in code.Split('|')) {
             string[] values = cond.Split(',');
             int sep = values[1].IndexOf('~');
-            float first = float.Parse(values[1].Substring(0, sep));
-            float second = float.Parse(values[1].Substring(sep + 1));
+            float first = float.Parse(values[1].Substring(0, sep), System.Globalization.CultureInfo.InvariantCulture);
+            float second = float.Parse(values[1].Substring(sep + 1), System.Globalization.CultureInfo.InvariantCulture);
             firstValueDic.Add(getTriggerTypeByHeader(values[0]), first);
             secondValueDic.Add(getTriggerTypeByHeader(values[0]), second);
         }
