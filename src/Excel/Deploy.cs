@@ -29,7 +29,7 @@ public class Deploy : Bean
         int count = 0;
         foreach (string data2 in data1)
         {
-            int cardId = int.Parse(data2);
+            int cardId = data2.Length > 0 ? int.Parse(data2) : 0;
             if (cardId > 0)
             {
                 count++;
@@ -51,7 +51,7 @@ public class Deploy : Bean
 
         foreach (string data2 in data1)
         {
-            int cardId = int.Parse(data2);
+            int cardId = data2.Length > 0 ? int.Parse(data2) : 0;
             if (cardId > 0)
             {
                 list.Add(cardId);
@@ -68,7 +68,7 @@ public class Deploy : Bean
         }
 
         string[] data = Regex.Split(card_list, ",");
-        return int.Parse(data[idx - 1]);
+        return data[idx - 1].Length > 0 ? int.Parse(data[idx - 1]) : 0;
     }
 
 }
