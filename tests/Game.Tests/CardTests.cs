@@ -39,6 +39,17 @@ public class CardTests
     }
 
     [Fact]
+    public void aLevelUpGainOfAThousandOrMoreIsShown()
+    {
+        CardInfoPopup popup = openCard(1115);
+        CardData.getArmyModel(1115).hp_base = 20000;
+        popup.onLevelup();
+        TestGame.runUntil(() => CardData.get(1115).level == 6);
+        EngineLoop.run(2f);
+        Assert.Empty(EngineLoop.exceptions);
+    }
+
+    [Fact]
     public void awakenOpenedFromTheCardPopupIsSentAndShowsTheNewGrade()
     {
         // 劉備 awakens at level 10 with 張飛 (card.xml: req_awake="10|1041*1")

@@ -59,6 +59,19 @@ public class GuildTests
     }
 
     [Fact]
+    public void leavingTheGuildPageBeforeItsRepliesComeThrowsNothing()
+    {
+        TestGame.server.state.player.Set("guild_id", 501);
+        PlayerData.player.guild_id = 501;
+        GameObject.Find("/page_main").SendMessage("clickMenu", "guild");
+        TestGame.runUntil(() => TestGame.active<Page_Guild>() != null);
+        TestGame.active<Page_Guild>().onBack();
+        TestGame.runUntil(() => TestGame.active<Page_Main>() != null);
+        EngineLoop.run(3f);
+        Assert.Empty(EngineLoop.exceptions);
+    }
+
+    [Fact]
     public void aChatLineSentComesBackInTheChatListAndOthersArriveWithThePoll()
     {
         Page_Guild page = makeGuild("新蜀");
@@ -169,6 +182,18 @@ public class GuildTests
         Assert.NotNull(PlayerData.getBuf(3));
         Assert.False(page.btnJoin.interactable);
         Assert.Empty(EngineLoop.exceptions);
+    }
+
+    [Fact]
+    public void theBanquetTypeButtonShowsThatTypesBuffs()
+    {
+        makeGuild("新蜀").onClickOpenBanq();
+        TestGame.runUntil(() => TestGame.active<BanqPopup>() != null);
+        EngineLoop.run(1f);
+        TestGame.active<BanqPopup>().onClickType();
+        EngineLoop.run(0.5f);
+        Assert.Contains(Object.FindObjectsOfType<GuildBufSlot>(), s => s.gameObject.activeInHierarchy && s.textEffect.text.Contains("経験値"));
+        Assert.DoesNotContain(Object.FindObjectsOfType<GuildBufSlot>(), s => s.gameObject.activeInHierarchy && s.textEffect.text.Contains("攻撃力"));
     }
 
     [Fact]

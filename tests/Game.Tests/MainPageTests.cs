@@ -72,4 +72,15 @@ public class MainPageTests
         TestGame.runUntil(() => TestGame.server.requests.Contains("player/BufList"), 30f);
         Assert.Empty(EngineLoop.exceptions);
     }
+
+    [Fact]
+    public void aNewCardGetLineReplacesTheTicker()
+    {
+        TestGame.toMain();
+        Page_Main main = TestGame.active<Page_Main>();
+        TestGame.runUntil(() => main.textCardGet.text.Contains("趙雲"));
+        TestGame.server.state.listOf("card_log").Add(Beans.create("chat", "idx", 2, "player_id", 2, "name", "馬超", "grade", 0, "type", 2, "msg", "shop_1099"));
+        TestGame.runUntil(() => main.textCardGet.text.Contains("馬超"), 15f);
+        Assert.Empty(EngineLoop.exceptions);
+    }
 }

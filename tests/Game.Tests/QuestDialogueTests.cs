@@ -92,6 +92,20 @@ public class QuestDialogueTests
     }
 
     [Fact]
+    public void aBannerOfAnEventWithoutQuestsOpensThePopup()
+    {
+        TestGame.server.state.list("event").Find("id", 1).Set("banner1", "img/event/banner_welcome.png");
+        TestGame.toMain();
+        TestGame.runUntil(() => EventMain.getBannerEvents().Count > 1);
+        EngineLoop.run(1f);
+        Input.tap(GameObject.Find("/page_main/eventMain/event_mask"));
+        TestGame.runUntil(() => TestGame.active<EventPopup>() != null);
+        EngineLoop.run(1f);
+        Assert.Contains("召喚キャンペーン", TestGame.screen());
+        Assert.Empty(EngineLoop.exceptions);
+    }
+
+    [Fact]
     public void storyScriptYieldsItsCharactersAndLinesInOrder()
     {
         InterDialogue.textName = "OP";
@@ -161,5 +175,20 @@ public class QuestDialogueTests
         EngineLoop.run(1f);
         Assert.Equal("チュートリアル", TestGame.active<TutoPopup>().textTitle.text);
         Assert.Empty(EngineLoop.exceptions);
+    }
+
+    [Fact]
+    public void doneQuestsComeFirstInGroupOrder()
+    {
+        TestGame.server.state.list("quest2").Find("qcode", 101).SetAttributeValue("state", 2);
+        TestGame.server.state.list("quest2").Find("qcode", 101).SetAttributeValue("group_id", 12);
+        toMainWithQuests();
+        TestGame.active<Page_Main>().SendMessage("clickQuest");
+        TestGame.runUntil(() => TestGame.active<QuestPopup>() != null);
+        TestGame.active<QuestPopup>().onClickTab(1);
+        EngineLoop.run(0.5f);
+        Transform content = TestGame.active<QuestPopup>().scrollContent;
+        string[] titles = Enumerable.Range(0, content.childCount).Select(i => content.GetChild(i).GetComponent<QuestListItem>().textTitle.text).ToArray();
+        Assert.Equal(new[] { "ログイン", "召喚してみよう" }, titles.Take(2).ToArray());
     }
 }

@@ -58,4 +58,14 @@ public class RelationTests
         Assert.Equal("関羽", page.textName.text);
         Assert.Empty(EngineLoop.exceptions);
     }
+
+    [Fact]
+    public void aTapOnTheCardSaysALine()
+    {
+        Page_Relation page = openRelation();
+        EngineLoop.run(1f);
+        page.onNewDialogeMsg();   // what a tap (Fire1 up, no swipe) calls in Update
+        EngineLoop.run(0.5f);
+        Assert.Empty(EngineLoop.exceptions);
+    }
 }

@@ -71,4 +71,17 @@ public class SearchTests
         TestGame.runUntil(() => PlayerData.player.silver == 30300);
         Assert.Empty(EngineLoop.exceptions);
     }
+
+    [Fact]
+    public void aSingleAreaIsShownAndSelected()
+    {
+        foreach (string a in new[] { "search_area2", "search_area3", "search_area4" })
+            TestGame.server.state.get("player_search").SetAttributeValue(a, "");
+        Page_Search page = openSearch();
+        Assert.Equal("物見櫓", page.textTitle.text);
+        page.SendMessage("onClickSelectMode");
+        EngineLoop.run(0.5f);
+        Assert.Empty(EngineLoop.exceptions);
+        Assert.Equal("物見櫓", page.textTitle.text);
+    }
 }
