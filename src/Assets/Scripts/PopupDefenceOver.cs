@@ -379,12 +379,12 @@ public class PopupDefenceOver : MonoBehaviour
                 TextureLoader.request("BattleGrade", userOrgGrade.ToString(), setGradeImage, warGradeImage, "png");
                 warGradeText.GetComponent<Text>().text = userOrgGrade.ToString();
 
-                int currentExp = WarData.getPrevExp(userGrade);
+                int prevExp = WarData.getPrevExp(userGrade);
                 int needExp = WarData.getNextExp(userGrade);
-                int prevExp = WarData.player_war.point1;
+                int currentExp = WarData.player_war.point1;
 
-                userCurExp = prevExp - currentExp;
-                userNeedExp = needExp - currentExp;
+                userCurExp = currentExp - prevExp;
+                userNeedExp = needExp - prevExp;
                 userGainExp = WarData.player_war.point1 - WarData.player_war.prev_point1;
                 warTextExp.GetComponent<Text>().text = userCurExp + "/" + userNeedExp;
                 warExpNotice.GetComponent<Text>().text = "+" + userGainExp;
@@ -396,12 +396,12 @@ public class PopupDefenceOver : MonoBehaviour
                 TextureLoader.request("BattleGrade", userOrgGrade.ToString(), setGradeImage, warGradeImage, "png");
                 warGradeText.GetComponent<Text>().text = userOrgGrade.ToString();
 
-                int currentExp = WarData.getPrevExp(userGrade);
+                int prevExp = WarData.getPrevExp(userGrade);
                 int needExp = WarData.getNextExp(userGrade);
-                int prevExp = WarData.player_war.point2;
+                int currentExp = WarData.player_war.point2;
 
-                userCurExp = prevExp - currentExp;
-                userNeedExp = needExp - currentExp;
+                userCurExp = currentExp - prevExp;
+                userNeedExp = needExp - prevExp;
                 userGainExp = WarData.player_war.point2 - WarData.player_war.prev_point2;
                 warTextExp.GetComponent<Text>().text = userCurExp + "/" + userNeedExp;
                 warExpNotice.GetComponent<Text>().text = "+" + userGainExp;
