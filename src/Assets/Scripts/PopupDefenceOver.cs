@@ -246,7 +246,7 @@ public class PopupDefenceOver : MonoBehaviour
                     float need = (WarData.getNextExp(userOrgGrade) - WarData.getPrevExp(userOrgGrade));
                     if (need == 0) need = WarData.player_war.next_grade_point1;
 
-                    ratio = (float)current / (float)need;
+                    ratio = current / need;
                 }
                 else if (WarData.war.state == 3)
                 {
@@ -254,7 +254,7 @@ public class PopupDefenceOver : MonoBehaviour
                     float need = (WarData.getNextExp(userOrgGrade) - WarData.getPrevExp(userOrgGrade));
                     if (need == 0) need = WarData.player_war.next_grade_point2;
 
-                    ratio = (float)current / (float)need;
+                    ratio = current / need;
                 }
 
                 if (ratio < 0) ratio = 0;
@@ -999,7 +999,7 @@ public class PopupDefenceOver : MonoBehaviour
             warExpObj.SetActive(true);
             warImageExp.SetActive(true);
 
-            float ratio = ((float)userCurExp / userNeedExp) % 1 + (userGrade - userOrgGrade);
+            float ratio = (userCurExp / userNeedExp) % 1 + (userGrade - userOrgGrade);
             
             if (WarData.getNextExp(userGrade) == -1)
             {

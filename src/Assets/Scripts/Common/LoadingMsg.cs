@@ -30,7 +30,7 @@ class LoadingMsg : MonoBehaviour {
 		while(isActive) {
 			count++;
 
-			int chkCount = (int)count / 25;
+			int chkCount = count / 25;
 
 			string plus = string.Empty;
 			if (chkCount <= 3) {

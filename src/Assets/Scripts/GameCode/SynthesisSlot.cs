@@ -256,7 +256,7 @@ class SynthesisSlot : MonoBehaviour
             imgRate = 1f;
         }
 
-        int imgSize = (int)((float)710f * imgRate);
+        int imgSize = (int)(710f * imgRate);
         rectGauge1.sizeDelta = new Vector2(imgSize, rectGauge1.sizeDelta.y);
 
         btnSynthesis.GetComponent<Image>().material = ImageLoader.grayMaterial;
@@ -668,7 +668,7 @@ class SynthesisSlot : MonoBehaviour
         }
         else
         {
-            gauge2Vecter.x = (((float)((int)(temp)) / 100f * 710f));
+            gauge2Vecter.x = (((float)temp / 100f * 710f));
         }
         
         imgGauge2.sprite = AtlasMgr.getAtlasSprite("card_main", spName);

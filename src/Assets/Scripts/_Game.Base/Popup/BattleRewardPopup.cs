@@ -55,7 +55,7 @@ public class BattleRewardPopup : MonoBehaviour
 
     public void onClose()
     {
-        SoundManager.playSound((int)SoundManager.Ch.UI, "click_back");
+        SoundManager.playSound(SoundManager.Ch.UI, "click_back");
         onEnd();
 
         basePopup.closePopup();
@@ -142,6 +142,6 @@ public class BattleRewardPopup : MonoBehaviour
 
     public void openHelp()
     {
-        SoundManager.playSound((int)SoundManager.Ch.UI, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
     }
 }
