@@ -163,15 +163,14 @@ public class AttendancePopup : MonoBehaviour {
 
         rewardItem.onBuild(new RewardItem(curModel.reward), false);
         int period = curModel.period;
-        int curidx = curIdx;
 
-        textRewardRemain.text = new System.Text.StringBuilder().Append(curidx).Append("/").Append(period).ToString();
+        textRewardRemain.text = new System.Text.StringBuilder().Append(curIdx).Append("/").Append(period).ToString();
 
         float rate = 0f;
-        if (curidx <= 0) {
+        if (curIdx <= 0) {
             rate = 0;
         } else {
-            rate = (curidx * 1.0f) / period;
+            rate = (curIdx * 1.0f) / period;
         }
 
         if (rate >= 1) {
@@ -184,7 +183,7 @@ public class AttendancePopup : MonoBehaviour {
         textModelTitle.text = curModel.title;
         textDetail.text = curModel.detail;
 
-        int remain = period - curidx;
+        int remain = period - curIdx;
 
         textRewardNotice.text = L.get("ID_POPUP_ATTENDANCE_MSG_LAST_REWARD_MSG_NOTICE", new string[] { remain.ToString() });
 
