@@ -549,7 +549,7 @@ public class DefenceMain {
                 }
                 else if (InterDefence.stageModel != null && InterDefence.stageModel.map_time > 0)
                 {
-                    maxTime = (float)InterDefence.stageModel.map_time;
+                    maxTime = InterDefence.stageModel.map_time;
                     curTime = 0;
                     DefenceUI.curTime = (int)maxTime;
                 }
@@ -620,7 +620,7 @@ public class DefenceMain {
                 // 본진 초기화
                 base1.initMPS(cardList.Count);
 
-                SoundManager.playDefenceEffect((int)SoundManager.Ch.BGM, "title");
+                SoundManager.playDefenceEffect(SoundManager.Ch.BGM, "title");
                 DefenceUI.initCard();
                 DefenceUI.playerMoneyBar.GetComponent<DefenceMoneyBar>().init(InterDefence.type,
                                                                           base1.money, base1.getMaxMoney());
@@ -1372,7 +1372,7 @@ public class DefenceMain {
 
         if (card.isArmy)
         {
-            SoundManager.playDefenceEffect((int)SoundManager.Ch.UI, "summon");
+            SoundManager.playDefenceEffect(SoundManager.Ch.UI, "summon");
             DMBase targetBase = isLeft ? base1 : base2;
 
             // 실체 유닛 생성
@@ -1398,7 +1398,7 @@ public class DefenceMain {
         }
         else
         {
-            SoundManager.playDefenceEffect((int)SoundManager.Ch.UI, "use_card");
+            SoundManager.playDefenceEffect(SoundManager.Ch.UI, "use_card");
             SkillModel skillInfo = CardData.getSkillModel(card.targetId, 0);
             DMBase targetBase = isLeft ? base1 : base2;
             DSkill skill = new DSkill(targetBase, skillInfo, card);
@@ -1473,7 +1473,7 @@ public class DefenceMain {
                         un.calcUnitPosition(true);
                         un.initAuraEffect("boss");
                         DSkillEff skillEff = new DSkillEff(un.getBase(), 0);
-                        SoundManager.playDefenceEffect((int)SoundManager.Ch.UI, "boss");
+                        SoundManager.playDefenceEffect(SoundManager.Ch.UI, "boss");
                         skillEff.playEffectInstant(un.spineObject.transform.position + new Vector3(0, 0, -2), "boss_appear");
                         
                         //보스 등장시 상대 유닛들 넉백
@@ -1565,7 +1565,7 @@ public class DefenceMain {
                     DTutorialControl.tutorialAction(DTutorialControl.ActionType.Upgrade);
                 }
 
-                SoundManager.playDefenceEffect((int)SoundManager.Ch.UI, "use_moneyspeed");
+                SoundManager.playDefenceEffect(SoundManager.Ch.UI, "use_moneyspeed");
                 targetBase.money -= targetBase.getUpgradeCost();
                 targetBase.castleLevel++;
                 DefenceUI.updateUpgradeCost(targetBase);

@@ -53,7 +53,7 @@ public class ImgTwo : MonoBehaviour {
 			this.n2.viewNum(num);
 		}else{
 			this.mainRect.transform.position = new Vector3(this.basePos,    this.mainRect.transform.position.y ,this.mainRect.transform.position.z);
-			int sub1 = (int)(num / 10);
+			int sub1 = (num / 10);
 			int sub2 = (num % 10);
 
 			this.n1.viewNum(sub1);

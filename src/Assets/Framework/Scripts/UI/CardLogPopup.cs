@@ -90,7 +90,7 @@ public class CardLogPopup : MonoBehaviour
 
     public void onClose()
     {
-        SoundManager.playSound((int)SoundManager.Ch.UI, "click_back");
+        SoundManager.playSound(SoundManager.Ch.UI, "click_back");
         basePopup.closePopup();
     }
 }

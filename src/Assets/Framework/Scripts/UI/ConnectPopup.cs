@@ -56,14 +56,14 @@ public class ConnectPopup : MonoBehaviour
 
     public void onClose()
     {
-        SoundManager.playSound((int)SoundManager.Ch.UI, "click_back");
+        SoundManager.playSound(SoundManager.Ch.UI, "click_back");
         onEnd();
         basePopup.closePopup();
     }
 
     public void onClickConnect()
     {
-        SoundManager.playSound((int)SoundManager.Ch.UI, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
 
         SceneControl.closeCurLoadTitle();
     }

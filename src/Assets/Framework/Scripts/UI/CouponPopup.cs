@@ -38,7 +38,7 @@ public class CouponPopup : MonoBehaviour
 
     public void onClose()
     {
-        SoundManager.playSound((int)SoundManager.Ch.UI, "click_back");
+        SoundManager.playSound(SoundManager.Ch.UI, "click_back");
         onEnd();
         if (callback != null)
         {
@@ -49,7 +49,7 @@ public class CouponPopup : MonoBehaviour
 
     public void onClickCoupon()
     {
-        SoundManager.playSound((int)SoundManager.Ch.UI, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
 
         if (inputCoupon.text == null || inputCoupon.text.Equals(string.Empty) || inputCoupon.text.Length < 1)
         {

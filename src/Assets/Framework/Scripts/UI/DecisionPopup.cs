@@ -54,7 +54,7 @@ public class DecisionPopup : MonoBehaviour
 
 	void onYes()
 	{
-		SoundManager.playSound((int)SoundManager.Ch.UI, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 		basePopup.closePopup();
 		if(callback != null)
 		{
@@ -64,7 +64,7 @@ public class DecisionPopup : MonoBehaviour
 
 	void onNo()
 	{
-		SoundManager.playSound((int)SoundManager.Ch.UI, "click_back");
+		SoundManager.playSound(SoundManager.Ch.UI, "click_back");
 		basePopup.closePopup();
 		if(callback2 != null)
 		{

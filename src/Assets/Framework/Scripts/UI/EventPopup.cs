@@ -200,7 +200,7 @@ public class EventPopup: MonoBehaviour
 
             textDateSe.text = tempDate.ToString();
 
-            trContentNest.anchoredPosition = new Vector2(trContentNest.anchoredPosition.x, (float)-430);
+            trContentNest.anchoredPosition = new Vector2(trContentNest.anchoredPosition.x, -430f);
         }
         else
         {
@@ -216,7 +216,7 @@ public class EventPopup: MonoBehaviour
 
             textDate.text = tempDate.ToString();
 
-            trContentNest.anchoredPosition = new Vector2(trContentNest.anchoredPosition.x, (float)-302);
+            trContentNest.anchoredPosition = new Vector2(trContentNest.anchoredPosition.x, -302f);
         }
         
         initQuestSlot();
@@ -321,7 +321,7 @@ public class EventPopup: MonoBehaviour
 
     public void onClose()
     {
-        SoundManager.playSound((int)SoundManager.Ch.UI, "click_back");
+        SoundManager.playSound(SoundManager.Ch.UI, "click_back");
         basePopup.closePopup();
     }
 }

@@ -36,7 +36,7 @@ public class GachaDetail : MonoBehaviour
 
     public void onClose()
     {
-        SoundManager.playSound((int)SoundManager.Ch.UI, "click_back");
+        SoundManager.playSound(SoundManager.Ch.UI, "click_back");
         basePopup.closePopup();
     }
 }

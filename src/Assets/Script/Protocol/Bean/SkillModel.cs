@@ -42,7 +42,7 @@ public class SkillModel : Bean
 	public float getDuration(int level)
 	{
 		float weight1 = (w_duration == 0) ? 1 : CardData.getWeightValue (w_duration, level);
-		float ret1 = (float)duration * weight1;
+		float ret1 = duration * weight1;
 
 		return ret1;
 	}
