@@ -137,7 +137,7 @@ public class CardCollectionListItem : MonoBehaviour
             return;
         }
 
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
         CardLogic.doGetCollectionRewardOne(model.idx);
     }
 }

@@ -343,7 +343,7 @@ public class Page_CardInfo : MonoBehaviour {
 
 	public void onClose()
 	{
-		SoundManager.playSound (2, "click_back");
+		SoundManager.playSound (SoundManager.Ch.UI, "click_back");
 
 		if (MapData.prev_page_key != null && MapData.prev_page_key.Length > 0) {
 			GameView.loadPage (MapData.prev_page_key, true);
@@ -377,7 +377,7 @@ public class Page_CardInfo : MonoBehaviour {
 			return;
 		}
 
-		SoundManager.playSound (2, "click");
+		SoundManager.playSound (SoundManager.Ch.UI, "click");
 
 		curTab = tabNum;
 
@@ -401,7 +401,7 @@ public class Page_CardInfo : MonoBehaviour {
 			}
 		}
 
-		SoundManager.playSound (2, "click");
+		SoundManager.playSound (SoundManager.Ch.UI, "click");
 
 		GameView.loadPage ("card_deploy", true);
 	}

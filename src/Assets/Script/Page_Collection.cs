@@ -313,7 +313,7 @@ public class Page_Collection : MonoBehaviour
 
     public void onClickTab(int tab)
     {
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
 
 		if (tab != 1 && tab != 3 && tab != 6) {
 			GameView.loadBasePopupDev();
@@ -327,7 +327,7 @@ public class Page_Collection : MonoBehaviour
 
     public void onClickBack()
     {
-        SoundManager.playSound(2, "click_back");
+        SoundManager.playSound(SoundManager.Ch.UI, "click_back");
 
 		GameView.loadPage ("main", true);
     }

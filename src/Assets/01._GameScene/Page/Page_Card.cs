@@ -93,7 +93,7 @@ public class Page_Card : MonoBehaviour {
 		
 	public void close() {
 
-		SoundManager.playSound(2, "click_back");
+		SoundManager.playSound(SoundManager.Ch.UI, "click_back");
 
 		if(MapData.prev_page_key != null && MapData.prev_page_key.Length > 0){
 			GameView.loadPage(MapData.prev_page_key, true);
@@ -101,7 +101,7 @@ public class Page_Card : MonoBehaviour {
 			MapData.pvp_mode = 0;
 
 		} else {
-			SoundManager.playSound(2, "click");
+			SoundManager.playSound(SoundManager.Ch.UI, "click");
 			if(PlayerData.player.tutorial <= 0){
 				Quest2 quest2 = null;
 				if(Quest2Data.mainQuestQcode > 0){
@@ -637,7 +637,7 @@ public class Page_Card : MonoBehaviour {
 	/// </summary>
 	public void clickTab(int idx) {
 
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 		
 		if(PlayerData.player.tutorial <= 0){
 			GameView.loadNotice (L.get("ID_COMMON_CONST_MSG_TUTORIAL_NO_ACT"));
@@ -665,7 +665,7 @@ public class Page_Card : MonoBehaviour {
 
 	public void clickSort() {
 
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 
 		releaseDeployStatus ();
 		onClearSelect();

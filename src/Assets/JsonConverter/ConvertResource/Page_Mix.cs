@@ -125,7 +125,7 @@ public class Page_Mix : MonoBehaviour {
     }
 
     public void clickTab(int idx) {
-		SoundManager.playSound(2, "click"); // 소리 - 터치------------------------------
+		SoundManager.playSound(SoundManager.Ch.UI, "click"); // 소리 - 터치------------------------------
         if (idx == tabIdx) return;
 		TextureLoader.startLoading(0f); //다시 읽으려면 초기화 해줘야 함
         tabIdx = idx;
@@ -221,7 +221,7 @@ public class Page_Mix : MonoBehaviour {
     }
 
     public void onClickBack(){
-		SoundManager.playSound(2, "click_back"); // 소리 - 뒤로가기------------------------------
+		SoundManager.playSound(SoundManager.Ch.UI, "click_back"); // 소리 - 뒤로가기------------------------------
         GameView.loadPage("main", true);
     }
 }

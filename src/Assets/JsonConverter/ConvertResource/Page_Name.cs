@@ -49,7 +49,7 @@ public class Page_Name : MonoBehaviour
 
     public void onClick()
     {
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 		if(InputName.text==null || InputName.text.Length <=0)
 		{
 			GameView.loadNotice(L.get("ID_COMMON_CONST_MSG_GAME_ID_ERROR"));

@@ -187,7 +187,7 @@ public class Page_Post : MonoBehaviour {
     }
 
     public void onClickTab(int tab) {
-		SoundManager.playSound(2, "click"); // 소리 - 터치------------------------------
+		SoundManager.playSound(SoundManager.Ch.UI, "click"); // 소리 - 터치------------------------------
 		if(tab == 2){
 			TextureLoader.startLoading(0f); //다시 읽으려면 초기화 해줘야 함
 			MailLogic.reqMailListReward();
@@ -202,12 +202,12 @@ public class Page_Post : MonoBehaviour {
     }
 
     public void onBack() {
-		SoundManager.playSound(2, "click_back"); // 소리 - 뒤로가기------------------------------
+		SoundManager.playSound(SoundManager.Ch.UI, "click_back"); // 소리 - 뒤로가기------------------------------
         GameView.loadPage("main", true);
     }
 
     public void onCLickBtnG() {
-		SoundManager.playSound(2, "click"); // 소리 - 일반 버튼------------------------------
+		SoundManager.playSound(SoundManager.Ch.UI, "click"); // 소리 - 일반 버튼------------------------------
         if (curTab == 1) {
             GameView.loadPopupSimple("mail_write");
         }

@@ -160,7 +160,7 @@ public class SoundManager
 		
 		AudioSource audioSource;
 		
-		if (type == 2)
+		if (type == Ch.UI)
 		{
 			if (instance.is_effect == 0)
 			{
@@ -188,7 +188,7 @@ public class SoundManager
 		
 		string key = sb.ToString();
 
-        if (type == 1)
+        if (type == Ch.BGM)
         {
             if (_sounds.ContainsKey(key))
             {
@@ -205,7 +205,7 @@ public class SoundManager
                 audioSource.Play();
             }
         }
-        else if (type == 2)
+        else if (type == Ch.UI)
         {
             if (_sounds.ContainsKey(key))
             {
@@ -248,7 +248,7 @@ public class SoundManager
 
         AudioSource audioSource;
 
-        if (type == 2)
+        if (type == Ch.UI)
         {
             if (instance.is_effect == 0)
             {
@@ -276,7 +276,7 @@ public class SoundManager
 
         string key = sb.ToString();
 
-        if (type == 1)
+        if (type == Ch.BGM)
         {
 
             if (_sounds.ContainsKey(key))
@@ -294,7 +294,7 @@ public class SoundManager
                 audioSource.Play();
             }
         }
-        else if (type == 2)
+        else if (type == Ch.UI)
         {
             if (_sounds.ContainsKey(key))
             {

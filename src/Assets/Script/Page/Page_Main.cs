@@ -86,7 +86,7 @@ internal class Page_Main : MonoBehaviour {
     public CanvasGroup cvGroupCardGet;
 
     public void clickMenu(string key) {
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
 
         if(key == "quest") {
             if(PlayerData.player.tutorial <= 0) {
@@ -547,7 +547,7 @@ internal class Page_Main : MonoBehaviour {
         if(count <= 1) {
             return;
         }        
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
         curCardIdx--;
         if(curCardIdx < 0) {
             curCardIdx = (viewCardList.Count-1);
@@ -560,7 +560,7 @@ internal class Page_Main : MonoBehaviour {
         if(count <= 1) {            
             return;
         }      
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
         curCardIdx++;
         if(curCardIdx > (viewCardList.Count-1)) {
             curCardIdx = 0;
@@ -810,7 +810,7 @@ internal class Page_Main : MonoBehaviour {
                         objOverChar.SetActive(true);
                         ViewDialoge();
                         isChange = true;
-                        SoundManager.playSound(2, "click");
+                        SoundManager.playSound(SoundManager.Ch.UI, "click");
                     }            
                 }
             }            
@@ -867,7 +867,7 @@ internal class Page_Main : MonoBehaviour {
         if(selectMode == true) {
             return;
         }                
-		SoundManager.playSound (2, "click");
+		SoundManager.playSound (SoundManager.Ch.UI, "click");
 		onDialog ();
 	}
 	void onDialog () {
@@ -905,7 +905,7 @@ internal class Page_Main : MonoBehaviour {
 	}
 
     public void onClickTutorialBtn () {  
-        SoundManager.playSound(2, "click");      
+        SoundManager.playSound(SoundManager.Ch.UI, "click");      
         StartCoroutine(onStartTutoBtn());
     }
 
@@ -943,7 +943,7 @@ internal class Page_Main : MonoBehaviour {
     }
 
     public void onViewBattle () {
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
 		objBattleMain.SetActive (true);
         StartCoroutine (onViewBtn ());
     }
@@ -1029,7 +1029,7 @@ internal class Page_Main : MonoBehaviour {
     }
 
     public void onCloseBattle () {
-        SoundManager.playSound(2, "click_back");
+        SoundManager.playSound(SoundManager.Ch.UI, "click_back");
         objTower.SetActive(false);
         objSearch.SetActive(false);
         objPvp.SetActive(false);
@@ -1038,7 +1038,7 @@ internal class Page_Main : MonoBehaviour {
     }
 
     public void onClickTower () {   
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
         if(PlayerData.player.last_section < 3) {
             GameView.loadNotice(L.get("ID_COMMON_ERROR_MSG_BATTLE_IN_TOWER"));
             return;
@@ -1051,7 +1051,7 @@ internal class Page_Main : MonoBehaviour {
     }
 
     public void onClickSearch () {   
-        SoundManager.playSound(2, "click");                
+        SoundManager.playSound(SoundManager.Ch.UI, "click");                
         if(PlayerData.player.last_section < 3) {
             GameView.loadNotice(L.get("ID_COMMON_ERROR_MSG_BATTLE_IN_SEARCH"));
             return;
@@ -1063,16 +1063,16 @@ internal class Page_Main : MonoBehaviour {
     }
 
     public void onClickRaid() {
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
         GameView.loadPopupSimple("Base", L.get("ID_COMMON_CONST_MSG_POPUP_TITLE_ERROR_NAME"), L.get("ID_GAME_COMMON_MSG_READY_ERROR"), null);
     }
     public void onClickNotice () {
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
         GameView.loadPopupSimple ("notice");
     }
 
     public void onClickBattle () {
-        SoundManager.playSound (2, "click");
+        SoundManager.playSound (SoundManager.Ch.UI, "click");
         InterDefence.onDefence = true;
     }
 	public void clickDevPopup () {
@@ -1080,7 +1080,7 @@ internal class Page_Main : MonoBehaviour {
 	}
 
 	public void clickOption () {
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
 		GameView.loadPopupSimple ("option");
 	}
 
@@ -1088,7 +1088,7 @@ internal class Page_Main : MonoBehaviour {
 	}
 
     public void clickPost (){
-        SoundManager.playSound(2, "click");       
+        SoundManager.playSound(SoundManager.Ch.UI, "click");       
         if(PlayerData.player.tutorial <= 0) {
             GameView.loadNotice(L.get("ID_COMMON_TUTORIAL_MSG_ERROR_CONST"));
             return;
@@ -1096,7 +1096,7 @@ internal class Page_Main : MonoBehaviour {
         MailLogic.reqMailPopup();
     }
     public void clickQuest () {
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
         if(PlayerData.player.tutorial <= 0) {
             GameView.loadNotice(L.get("ID_COMMON_TUTORIAL_MSG_ERROR_CONST"));
             return;
@@ -1108,13 +1108,13 @@ internal class Page_Main : MonoBehaviour {
     }
 
     public void openEtc () {
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
         GameView.loadPopupSimple("resource", PlayerData.getResourceList());
     }
 
     
     public void onClickTutorial () {
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
         GameView.loadPopupSimple ("tutorial");
     }
     
@@ -1175,7 +1175,7 @@ internal class Page_Main : MonoBehaviour {
     #region Card get notice
 
     public void onClickCardGetPopup() {
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
         if(cvGroupCardGet.alpha <= 0.0f) {                        
             StartCoroutine(hideEffectCardGet());
         }else {
@@ -1189,7 +1189,7 @@ internal class Page_Main : MonoBehaviour {
         if(PlayerData.player.tutorial <= 0) {            
             return;
         }
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
         RankLogic.requestWarRankOpen();
     }
 }

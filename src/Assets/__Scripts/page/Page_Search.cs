@@ -709,7 +709,7 @@ class Page_Search : MonoBehaviour
 
 	public void onClickBack()
 	{
-		SoundManager.playSound(2, "click_back");
+		SoundManager.playSound(SoundManager.Ch.UI, "click_back");
 
 		if(mode == 2)
 		{
@@ -727,7 +727,7 @@ class Page_Search : MonoBehaviour
 
 	public void onClickSelectArmy()
 	{
-		SoundManager.playSound(2, "click_back");
+		SoundManager.playSound(SoundManager.Ch.UI, "click_back");
 		SearchLogic.doReqSelectArmy(curModel.id, BuildSelect);
 	}
 
@@ -852,13 +852,13 @@ class Page_Search : MonoBehaviour
 
 	public void onClickRefresh()
 	{
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 		SearchLogic.refreshSearchArea();
 	}
 
 	public void onClickSelectMode()
 	{
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 		mode = 2;
 		curSearchIdx = 1;
 		Build();
@@ -866,13 +866,13 @@ class Page_Search : MonoBehaviour
 
 	public void onClickStart()
 	{
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 		SearchLogic.doReqStart(curModel.id, SearchData.playerSearch.army_data);
 	}
 
 	public void onClickCancel()
 	{
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 		GameView.loadPopupSimple("Decision", new object[] {L.get("ID_PAGE_SEARCH_MSG_CANCEL_POPUP_TITLE"), L.get("ID_PAGE_SEARCH_MSG_CANCEL_POPUP_DESC"), new Action(cancelSearch)});
 
 	}
@@ -887,7 +887,7 @@ class Page_Search : MonoBehaviour
 
 	public void onClickCashComplete()
 	{
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 
 		int cashCost =  curModel.use_time / 10; 
 		GameView.loadPopupSimple("Decision", new object[] {L.get("ID_PAGE_SEARCH_MSG_CASH_COMPLETE_TITLE"), L.get("ID_PAGE_SEARCH_MSG_CASH_COMPLETE_DESC", cashCost.ToString()), new Action(cashComplete)});

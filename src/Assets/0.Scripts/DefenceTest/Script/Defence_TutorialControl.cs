@@ -297,7 +297,7 @@ public class DTutorialControl : MonoBehaviour
                     setArrowActive(2);
                     DefenceMain.base1.curAtkCool = -1;
                     DefenceUI.checkCastleAttack(DefenceMain.base1);
-                    SoundManager.playDefenceEffect(2, "use_rainofarrow");
+                    SoundManager.playDefenceEffect(SoundManager.Ch.UI, "use_rainofarrow");
 
                     DefenceUI.castleAttackEnable.SetActive(true);
                     DefenceUI.castleAtkPrepareText.SetActive(false);

@@ -57,7 +57,7 @@ internal class NpcSlot : MonoBehaviour
             return;
         }
 
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
 
         TowerLogic.doTowerNpc(this.model.id);
     }

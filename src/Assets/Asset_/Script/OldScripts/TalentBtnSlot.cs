@@ -62,7 +62,7 @@ public class TalentBtnSlot : MonoBehaviour
 
     public void onClickThis()
     {
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
 
         if (CardData.onSelectMainModelCallback != null && model != null)
         {

@@ -185,7 +185,7 @@ public class TalentSlot : MonoBehaviour
 
     public void onClickUnLock()
     {
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
 
         if (CardData.onUnLockCallback != null)
         {

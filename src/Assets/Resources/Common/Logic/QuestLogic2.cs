@@ -152,7 +152,7 @@ class QuestLogic2
 		sendQuestCode = 0;
 		
 		//완료 효과음
-		SoundManager.playSound(2, "good1");
+		SoundManager.playSound(SoundManager.Ch.UI, "good1");
 		
 		//보상, 업데이트 연출, 퀘스트 업데이트
 		if(prevLevel < nextLevel)
@@ -410,7 +410,7 @@ class QuestLogic2
 		}
 		
 		//완료 효과음
-		SoundManager.playSound(2, "good1");
+		SoundManager.playSound(SoundManager.Ch.UI, "good1");
 		
 		if(ccompleteCallback != null)
 		{

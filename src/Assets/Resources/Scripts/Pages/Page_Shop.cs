@@ -355,7 +355,7 @@ public class Page_Shop : MonoBehaviour
 	}
 
 	public void clickTab(int tab){
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 
 		TextureLoader.startLoading(0f);
 		this.curTab = tab;
@@ -363,7 +363,7 @@ public class Page_Shop : MonoBehaviour
 	}
 
 	public void onBack() {
-		SoundManager.playSound(2, "click_back");
+		SoundManager.playSound(SoundManager.Ch.UI, "click_back");
 
 		GameView.loadPage("main", true);
 	}
@@ -402,7 +402,7 @@ public class Page_Shop : MonoBehaviour
 	}
 
 	public void onClickPay() {
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 		
 		if (PlayerData.player.tutorial <= 0) {
 			GameView.loadNotice (L.get("ID_COMMON_CONST_MSG_TUTORIAL_NO_ACT"));
@@ -417,7 +417,7 @@ public class Page_Shop : MonoBehaviour
 		if (shop_model == null) {
 			return;
 		}
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 		
 		ShopCostModel model = ShopData.getShopCostModel (shop_model.id, shop_model.buy_count);
 		if (model == null) {
@@ -449,7 +449,7 @@ public class Page_Shop : MonoBehaviour
 			return;
 		}
 
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 		GameView.loadPopupSimple("gacha_detail", new object[]{Value.getValueString (shop_model.detail_link)});
 	}
 }

@@ -174,7 +174,7 @@ class Page_Tower : MonoBehaviour
 	}
 
 	public void onClickRank(){
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 		RankLogic.requestWarRankOpen();
 	}
 
@@ -645,7 +645,7 @@ class Page_Tower : MonoBehaviour
 	}
 
 	public void onClickBack(){
-		SoundManager.playSound(2, "click_back");
+		SoundManager.playSound(SoundManager.Ch.UI, "click_back");
 		MapData.prev_page_key = string.Empty;
 		GameView.loadPage("main", true);
 	}
@@ -655,12 +655,12 @@ class Page_Tower : MonoBehaviour
 	}
 	
 	public void onClickJoin(){
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 		TowerLogic.doTowerJoin();
 	}
 	
 	public void onClickCard(){
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 		setPrevSet();
 		GameView.loadPage("card_deploy", true);
 	}
@@ -677,7 +677,7 @@ class Page_Tower : MonoBehaviour
 	}
 
 	public void onClickTry(){
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 		if(!CardData.isAbleStory()){
 			GameView.loadNotice(L.get("ID_PAGE_STAGE_MSG_NEW_DEFENCE_COND_DEPLOY_ERROR"));
 			return;
@@ -687,17 +687,17 @@ class Page_Tower : MonoBehaviour
 	}
 
 	public void onClickInit(){
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 		TowerLogic.doTowerInit();
 	}
 
 	public void onClickReward(){
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 		TowerLogic.doTowerReward();
 	}
 
 	public void onClickDis(){
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 		GameView.loadPopupSimple("Decision",new object[]{L.get("ID_PAGE_TOWER_DIS_TITLE_NAME"), L.get("ID_PAGE_TOWER_DIS_DETAIL_NOTICE"), new Action(onInit)});
 	}
 
@@ -707,7 +707,7 @@ class Page_Tower : MonoBehaviour
 
 	// 찬스버프 관련.
 	public void openBuffSelect(){
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 		PlayerTower pTower = TowerLogic.playerTower;
 		if(pTower.select_npc == null || pTower.select_npc.Length <= 0){
 			return;
@@ -727,7 +727,7 @@ class Page_Tower : MonoBehaviour
 	}
 
 	public void closeBuffSelect(){
-		SoundManager.playSound(2, "click_back");
+		SoundManager.playSound(SoundManager.Ch.UI, "click_back");
 		objSelectNpc.SetActive(false);
 	}
 }

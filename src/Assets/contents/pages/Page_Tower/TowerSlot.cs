@@ -115,7 +115,7 @@ class TowerSlot : MonoBehaviour
 			return;
 		}
 
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 		if (TowerLogic.onSlotCallBack != null)
 		{
 			TowerLogic.onSlotCallBack(model.seq);

@@ -59,7 +59,7 @@ public class TitleMain : MonoBehaviour
             this.imgBgJp.enabled = true;
             this.imgBgKor.enabled = false;
         }
-        SoundManager.playSound(1, "title");
+        SoundManager.playSound(SoundManager.Ch.BGM, "title");
 
         this.Clear();
         
@@ -83,7 +83,7 @@ public class TitleMain : MonoBehaviour
 
     void reStart()
     {
-        SoundManager.playSound(1, "title");
+        SoundManager.playSound(SoundManager.Ch.BGM, "title");
 
         this.Clear();
 

@@ -150,7 +150,7 @@ class CardSlot : MonoBehaviour {
 
     public void onClick(){
         if(this.ownCard == null){ return; }
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
         CardModel model = CardData.getModel(this.ownCard.model.id);
         Card card = CardData.get(this.ownCard.model.id);
         if(card == null){ 

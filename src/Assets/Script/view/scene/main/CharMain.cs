@@ -345,7 +345,7 @@ public class CharMain : MonoBehaviour
 			return;
 		}
 
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 
 		if (statusDeploy)
 		{
@@ -375,7 +375,7 @@ public class CharMain : MonoBehaviour
 			return;
 		}
 
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 		callback(-10, this);
 	}
 
@@ -389,7 +389,7 @@ public class CharMain : MonoBehaviour
 			return;
 		}
 
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 		callback(-22, this);
 	}
 
@@ -403,7 +403,7 @@ public class CharMain : MonoBehaviour
 			return;
 		}
 
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 
 		CardModel model = CardData.getModel(card.card_id);
 		if (model.type == "army")
