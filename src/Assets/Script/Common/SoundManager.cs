@@ -218,8 +218,7 @@ public class SoundManager
                 AudioClip clip = Resources.Load<AudioClip>(key);
                 _sounds.Add(key, clip);
 
-                AudioClip play = clip;
-                audioSource.PlayOneShot(play);
+                audioSource.PlayOneShot(clip);
             }
         }
 		
@@ -306,8 +305,7 @@ public class SoundManager
                 AudioClip clip = Resources.Load<AudioClip>(key);
                 _sounds.Add(key, clip);
 
-                AudioClip play = clip;
-                audioSource.PlayOneShot(play);
+                audioSource.PlayOneShot(clip);
             }
 
         }

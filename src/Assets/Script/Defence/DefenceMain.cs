@@ -1417,10 +1417,8 @@ public class DefenceMain {
         {
             return;
         }
-        int targetId = id;
-        int targetLevel = level;
-        DefenceCard card = new DefenceCard(targetId, targetLevel, 0);
-        ArmyModel armyModel = CardData.getArmyModel(targetId);
+        DefenceCard card = new DefenceCard(id, level, 0);
+        ArmyModel armyModel = CardData.getArmyModel(id);
         string image = armyModel.image;
         GameObject sp = DefenceObject.produceUnit(baseUnit.getBase(), image,
                                                   baseUnit.spineObject.transform.position.x + 0.1f);
