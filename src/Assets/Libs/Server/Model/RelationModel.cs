@@ -121,31 +121,31 @@ public class RelationModel : Bean {
 		}
 		
 		if (!hasEffect) {
-			int respondAtk = 0;
-			int respondDef = 0;
-			int respondHpIncrease = 0;
+			int lastAtk = 0;
+			int lastDef = 0;
+			int lastHp = 0;
 			
-			RelationModel the_model = RelationData.getRelationModelLast(type);
+			RelationModel lastModel = RelationData.getRelationModelLast(type);
 			
-			respondAtk = the_model.inc_atk;
-			respondDef = the_model.inc_def;
-			respondHpIncrease = the_model.inc_hp;
+			lastAtk = lastModel.inc_atk;
+			lastDef = lastModel.inc_def;
+			lastHp = lastModel.inc_hp;
 			
-			if (respondAtk > 0) {
+			if (lastAtk > 0) {
 				StringBuilder buf = new StringBuilder();
 				buf.Append(L.get("ID_PAGE_RELATION_MSG_RELATION_STAT_NAME_ATK"));
 				buf.Append("<color=#b61717>+").Append(0).Append("</color>");
 				strList.Add(buf.ToString());
 			}
 			
-			if (respondDef > 0) {
+			if (lastDef > 0) {
 				StringBuilder buf = new StringBuilder();
 				buf.Append(L.get("ID_PAGE_RELATION_MSG_RELATION_STAT_NAME_DEF"));
 				buf.Append("<color=#b61717>+").Append(0).Append("</color>");
 				strList.Add(buf.ToString());			
 			}
 			
-			if (respondHpIncrease > 0) {
+			if (lastHp > 0) {
 				StringBuilder buf = new StringBuilder();
 				buf.Append(L.get("ID_PAGE_RELATION_MSG_RELATION_STAT_NAME_HP"));
 				buf.Append("<color=#b61717>+").Append(0).Append("</color>");
