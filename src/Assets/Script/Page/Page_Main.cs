@@ -879,7 +879,7 @@ internal class Page_Main : MonoBehaviour {
 	}
 
 	public void onClickFade () {
-		StartCoroutine (onAAAA (2f));
+		StartCoroutine (slideInChar (2f));
 	}
 	IEnumerator onFadein (float time) {
 		CanvasGroup canvasGroup = charView.gameObject.GetComponent<CanvasGroup>();
@@ -927,19 +927,19 @@ internal class Page_Main : MonoBehaviour {
         yield return null;
     }
 
-    IEnumerator onAAAA (float time) {
-        RectTransform aaa = charView.gameObject.GetComponent<RectTransform>();
-        float cc = aaa.anchoredPosition.x;
-        float aa = aaa.anchoredPosition.x - 600f;
-        aaa.anchoredPosition = new Vector2 (aaa.anchoredPosition.x - 600f, aaa.anchoredPosition.y);
+    IEnumerator slideInChar (float time) {
+        RectTransform charRect = charView.gameObject.GetComponent<RectTransform>();
+        float baseX = charRect.anchoredPosition.x;
+        float curX = charRect.anchoredPosition.x - 600f;
+        charRect.anchoredPosition = new Vector2 (charRect.anchoredPosition.x - 600f, charRect.anchoredPosition.y);
         float tmpNum = 0;
         while (tmpNum < 1.0f) {
             tmpNum += Time.deltaTime*time;
-            aa += Time.deltaTime*600f*time;            
-            aaa.anchoredPosition = new Vector2 (aa, aaa.anchoredPosition.y);;
+            curX += Time.deltaTime*600f*time;            
+            charRect.anchoredPosition = new Vector2 (curX, charRect.anchoredPosition.y);;
             yield return null;
         }
-        aaa.anchoredPosition = new Vector2 (cc, aaa.anchoredPosition.y);
+        charRect.anchoredPosition = new Vector2 (baseX, charRect.anchoredPosition.y);
     }
 
     public void onViewBattle () {

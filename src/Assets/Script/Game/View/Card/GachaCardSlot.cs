@@ -239,10 +239,10 @@ public class GachaCardSlot : MonoBehaviour
             width = 140;
 
 
-        StartCoroutine(this.onAAAA(width, 1f));
+        StartCoroutine(this.growGauge(width, 1f));
     }
 
-    IEnumerator onAAAA(float lastSize, float time)
+    IEnumerator growGauge(float lastSize, float time)
     {
         RectTransform rectTr = this.imgGauge.gameObject.GetComponent<RectTransform>();
         float prevSizr = rectTr.sizeDelta.x;
