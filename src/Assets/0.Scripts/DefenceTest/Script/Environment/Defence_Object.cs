@@ -47,7 +47,7 @@ public class DefenceObject
         procArmySpine(DefenceMain.SpineDict[skeletonKey], obj);
 
         obj.transform.localScale /= 2.0f;
-        float posY = UnityEngine.Random.Range(2.0f, 3.5f);
+        float posY = UnityEngine.Random.Range(minUnitY, maxUnitY);
         obj.transform.SetParent(unitLayer.transform);
         if (isCastle)
         {
@@ -57,7 +57,7 @@ public class DefenceObject
         else
         {
             obj.transform.localPosition = new Vector3(targetBase.genPoint + UnityEngine.Random.Range(-0.25f, 0.25f), posY
-                , -(3.5f - posY) / 1.5f);
+                , -(maxUnitY - posY) / (maxUnitY - minUnitY));
         }
 
         if (!targetBase.isLeft)
@@ -73,8 +73,8 @@ public class DefenceObject
         procArmySpine(DefenceMain.SpineDict[skeletonKey], obj);
 
         obj.transform.localScale /= 2.0f;
-        float posY = UnityEngine.Random.Range(2.0f, 3.5f);
-        obj.transform.position = new Vector3(posX + UnityEngine.Random.Range(-0.25f, 0.25f), posY, -(3.5f - posY) / 1.5f);
+        float posY = UnityEngine.Random.Range(minUnitY, maxUnitY);
+        obj.transform.position = new Vector3(posX + UnityEngine.Random.Range(-0.25f, 0.25f), posY, -(maxUnitY - posY) / (maxUnitY - minUnitY));
 
         if (!targetBase.isLeft)
         {
