@@ -436,7 +436,7 @@ public class DefenceTest : MonoBehaviour
 
     public void cardListExport()
     {
-        string arrCity = string.Empty;
+        string exportText = string.Empty;
 
         string[] cardLine = cardListText.text.Split('\n');
         string[] levelLine = levelListText.text.Split('\n');
@@ -447,30 +447,30 @@ public class DefenceTest : MonoBehaviour
 
         for (int i = 0; i < cardLine.Length; i++)
         {
-            arrCity += cardLine[i] + "," + levelLine[i] + "," + rfLine[i] + "," + trait1[i] + "," + trait2[i] + "," + trait3[i];
+            exportText += cardLine[i] + "," + levelLine[i] + "," + rfLine[i] + "," + trait1[i] + "," + trait2[i] + "," + trait3[i];
             if (i != cardLine.Length - 1)
             {
-                arrCity += '\n';
+                exportText += '\n';
             }
         }
 
-        File.WriteAllText(unitExportPath.text, arrCity);
+        File.WriteAllText(unitExportPath.text, exportText);
     }
 
     public void researchLevelExport()
     {
-        string arrCity = string.Empty;
+        string exportText = string.Empty;
 
         for (int i = 0; i < upgradeLevel.Length; i++)
         {
-            arrCity += upgradeLevel[i].text;
+            exportText += upgradeLevel[i].text;
             if (i != upgradeLevel.Length - 1)
             {
-                arrCity += '\n';
+                exportText += '\n';
             }
         }
 
-        File.WriteAllText(researchExportPath.text, arrCity);
+        File.WriteAllText(researchExportPath.text, exportText);
     }
 
     public void setModelData()

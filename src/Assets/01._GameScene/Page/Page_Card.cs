@@ -598,17 +598,17 @@ public class Page_Card : MonoBehaviour {
 
 	//카드레벨
 	private int compareLevel(Card one, Card two) {
-		int gradeOne = one.level;
-		int gradeTwo = two.level;
+		int levelOne = one.level;
+		int levelTwo = two.level;
 		
-		return gradeOne.CompareTo(gradeTwo) * -1;
+		return levelOne.CompareTo(levelTwo) * -1;
 	}	
 
 	//카드 코스트
 	private int compareCost(Card one, Card two) {
-		int ccc = one.model.getCost().CompareTo(two.model.getCost());
-		ccc *= -11;
-		return ccc;
+		int order = one.model.getCost().CompareTo(two.model.getCost());
+		order *= -11;
+		return order;
 	}	
 
 	//컨텐츠 사이즈 업데이트

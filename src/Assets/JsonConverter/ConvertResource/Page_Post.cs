@@ -16,7 +16,7 @@ public class Page_Post : MonoBehaviour {
     private Transform scrollContent;
     private GameObject listitem;
 	private RectTransform scrollRect;
-    private Vector3 posPuzzle;
+    private Vector3 posList;
 
     public Text textNotice;
     public Text textCurCount;
@@ -52,7 +52,7 @@ public class Page_Post : MonoBehaviour {
 	    
 		MailData.onMailUpdater += Build;
 
-        scrollContent.transform.position = new Vector3(posPuzzle.x,posPuzzle.y,posPuzzle.z);
+        scrollContent.transform.position = new Vector3(posList.x,posList.y,posList.z);
     }
 
     void OnDisable() {
@@ -146,7 +146,7 @@ public class Page_Post : MonoBehaviour {
             scrollContent = transform.Find("스크롤/마스크/내용");
             listitem = Resources.Load("UI/ListItem/PostListItem") as GameObject;
 			scrollRect = scrollContent.GetComponent <RectTransform>();
-            posPuzzle = new Vector3(scrollContent.transform.position.x, scrollContent.transform.position.y, scrollContent.transform.position.z);
+            posList = new Vector3(scrollContent.transform.position.x, scrollContent.transform.position.y, scrollContent.transform.position.z);
         }
     }
 

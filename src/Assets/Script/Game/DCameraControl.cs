@@ -216,13 +216,13 @@ public class DCameraControl : MonoBehaviour
         StartCoroutine (cameraMoveAuto (movePos, 1f));
     }
 
-    IEnumerator cameraMoveAuto (Vector3 moveX, float duration)
+    IEnumerator cameraMoveAuto (Vector3 movePos, float duration)
     {
         lockCamera();
 
         Vector3 v = camera.transform.position;
 
-        Vector3 diffPos = moveX - v;
+        Vector3 diffPos = movePos - v;
 
         float time = 0f;
 
