@@ -58,7 +58,7 @@ class NoticeSlot : MonoBehaviour
         if (model == null)
             return;
 
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
 
 
         StringBuilder build     = new StringBuilder();

@@ -175,7 +175,7 @@ class Page_Synthesis : MonoBehaviour {
 	// click tab
 	// --------------------------------------------
 	public void clickTab( int idx ) {
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 
         // 현재와 동일 탭 선택시 로딩 하지 않음
         if (idx == tabIdx) return;
@@ -387,7 +387,7 @@ class Page_Synthesis : MonoBehaviour {
 	// on activity Back
 	// = = = = = = = = = = = = = = = = = = = = 
 	public void onClickBack() {
-		SoundManager.playSound(2, "click_back");
+		SoundManager.playSound(SoundManager.Ch.UI, "click_back");
 
 		if( viewMode == 1 ) {
 			// 합성 리스트일때 :: 뒤로가기 없음 . mainPage로
@@ -419,7 +419,7 @@ class Page_Synthesis : MonoBehaviour {
 	// 합성 결과 처리 
 	// -------------------------------------------- 
 	public void onCloseBaseEffect() {
-		SoundManager.playSound(2, "click_back");
+		SoundManager.playSound(SoundManager.Ch.UI, "click_back");
 
 		if(synBaseEffect.gameObject.activeSelf) synBaseEffect.gameObject.SetActive(false);
 
@@ -430,7 +430,7 @@ class Page_Synthesis : MonoBehaviour {
 		}
 	}
 	public void onCloseResult() {
-		SoundManager.playSound(2, "click_back");
+		SoundManager.playSound(SoundManager.Ch.UI, "click_back");
 
 		if(synResult.gameObject.activeSelf) synResult.gameObject.SetActive(false);
 
@@ -463,7 +463,7 @@ class Page_Synthesis : MonoBehaviour {
 	// -------------------------------------------- 
 	private IEnumerator onEffectPre( Synthesis synBean, List<Card> resultList) {
 		// 최초 이펙트
-		SoundManager.playSound(2, "light");
+		SoundManager.playSound(SoundManager.Ch.UI, "light");
 		objEffectMain.SetActive(true);
 		yield return new WaitForSeconds(1f);
 

@@ -127,7 +127,7 @@ public class RouletteManager : MonoBehaviour
 
             iTween.MoveTo(aimObj, iTween.Hash("position", targetVector, "delay", (curMoveCount == 0 ? 0f : 0.1f), "time", 0f, "easetype", iTween.EaseType.linear,
                 "oncompletetarget", gameObject, "oncomplete", "rollingAim"));
-            SoundManager.playDefenceEffect(2, "roulette");
+            SoundManager.playDefenceEffect(SoundManager.Ch.UI, "roulette");
             curMoveCount++;
         }
         else

@@ -726,7 +726,7 @@ public class ShopListItem : MonoBehaviour
 	{
 		if (curItem != null)
 		{
-			SoundManager.playSound(2, "click");
+			SoundManager.playSound(SoundManager.Ch.UI, "click");
 			GameView.loadPopupSimple(
 					"shop_buy",
 					curShop,
@@ -744,7 +744,7 @@ public class ShopListItem : MonoBehaviour
 		{
 			return;
 		}
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 		if(curRewarddItem.type == "Card")
 		{
 			var model = CardData.getModel(curRewarddItem.id);

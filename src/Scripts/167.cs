@@ -579,7 +579,7 @@ public class Page_Stage : MonoBehaviour
 
 	public void close()
 	{
-		SoundManager.playSound(2, "click_back");
+		SoundManager.playSound(SoundManager.Ch.UI, "click_back");
 
 		if(isPopupOpen){
 			stageWindow.SetActive(false); 
@@ -605,7 +605,7 @@ public class Page_Stage : MonoBehaviour
 	}
 
 	public void onClickChap(int sectionId){
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 		curSectionId = sectionId;
 		curSectionModel = MapData.getSectionModel(sectionId);
 		mode = 2;
@@ -619,7 +619,7 @@ public class Page_Stage : MonoBehaviour
 	}
 
 	public void onClickStage(int stageIdx){
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 		curStageIdx = stageIdx;
 		curStageModel = MapData.getStageModel(1, curSectionId, stageIdx);
 		BuildOpenStageDetail();
@@ -825,14 +825,14 @@ public class Page_Stage : MonoBehaviour
 
 	public void onClickBack()
 	{
-		SoundManager.playSound(2, "click_back");
+		SoundManager.playSound(SoundManager.Ch.UI, "click_back");
 		secAni = false;
 		curStageModel = null;
 		curStageIdx = 0; 
 		Build();
 	}
 	public void onClickAttackByInstant(){
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 		if(PlayerData.player.tutorial > 0 && !CardData.isAbleStory()){
 			GameView.loadNotice(L.get("ID_PAGE_STAGE_MSG_NEW_DEFENCE_COND_DEPLOY_ERROR"));
 			return;
@@ -886,7 +886,7 @@ public class Page_Stage : MonoBehaviour
 	
 	public void onClickAttack()
 	{
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 		if(PlayerData.player.tutorial > 0 && !CardData.isAbleStory()){
 			GameView.loadNotice(L.get("ID_PAGE_STAGE_MSG_NEW_DEFENCE_COND_DEPLOY_ERROR"));
 			return;
@@ -917,7 +917,7 @@ public class Page_Stage : MonoBehaviour
 	}
 	public void onClickCard()
 	{
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 		if(PlayerData.player.tutorial <= 0){
 			GameView.loadNotice(L.get("ID_COMMON_TUTORIAL_MSG_ERROR_CONST"));
 			return;
@@ -951,7 +951,7 @@ public class Page_Stage : MonoBehaviour
 	}
 
 	public void changeMode(){
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 		if(PlayerData.player.tutorial <= 0){
 			GameView.loadNotice(L.get("ID_COMMON_TUTORIAL_MSG_ERROR_CONST"));
 			return;

@@ -44,7 +44,7 @@ public class AgreePopup : MonoBehaviour
     // 동의 하기
     public void onClickAgree()
     {
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
 
         DataDic.setAgree1(true);
         DataDic.setAgree2(true);
@@ -64,7 +64,7 @@ public class AgreePopup : MonoBehaviour
             return;
         }
 
-        SoundManager.playSound(2, "click_back");
+        SoundManager.playSound(SoundManager.Ch.UI, "click_back");
         basePopup.closePopup();
     }
 }

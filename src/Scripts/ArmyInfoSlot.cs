@@ -538,7 +538,7 @@ public class ArmyInfoSlot : MonoBehaviour
 
 		if( !isSynthesis )
 		{
-			SoundManager.playSound( 2, "click" );
+			SoundManager.playSound( SoundManager.Ch.UI, "click" );
 			if (this.curCard != null ) {
 
 				if (this.curCard.model.type == "army") {

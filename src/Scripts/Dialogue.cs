@@ -456,13 +456,13 @@ public class Dialogue : MonoBehaviour
                             textName.text = string.Empty;
                             break;
                         case DScript.DAction.DActionType.bgm_on:
-                            SoundManager.playSound(1, action.c);
+                            SoundManager.playSound(SoundManager.Ch.BGM, action.c);
                             break;
                         case DScript.DAction.DActionType.bgm_off:
                             SoundManager.stopBgm();
                             break;
                         case DScript.DAction.DActionType.effect:
-                            SoundManager.playSound(2, action.c);
+                            SoundManager.playSound(SoundManager.Ch.UI, action.c);
                             break;
                         case DScript.DAction.DActionType.flame_on:
                             flameEffect.SetActive(true);
@@ -501,7 +501,7 @@ public class Dialogue : MonoBehaviour
                 nextArrow.SetActive(false);
                 while (tIdx < ds.text.Length) {
                     if(!isClick && Input.GetMouseButtonDown(0)) {
-                        SoundManager.playSound(2, "click");
+                        SoundManager.playSound(SoundManager.Ch.UI, "click");
                         textContents.text = ds.text;
                         isClick = true;
                         break;
@@ -524,7 +524,7 @@ public class Dialogue : MonoBehaviour
                 nextArrow.SetActive(true);
                 while (true) {
                     if (!isClick && Input.GetMouseButtonDown(0)) {
-                        SoundManager.playSound(2, "click");
+                        SoundManager.playSound(SoundManager.Ch.UI, "click");
                         isClick = true;
                         break;
                     }

@@ -197,7 +197,7 @@ public class GuildMemberInfoPopup : MonoBehaviour {
     }
 
     public void onClose() {
-        SoundManager.playSound(2, "click_back");
+        SoundManager.playSound(SoundManager.Ch.UI, "click_back");
         onEnd();
         basePopup.closePopup();
     }
@@ -212,7 +212,7 @@ public class GuildMemberInfoPopup : MonoBehaviour {
         if (paramPlayer == null) {
             return;
         }
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
         GuildLogic.reqPrivAuth(paramPlayer.id, Build);
     }
 
@@ -220,7 +220,7 @@ public class GuildMemberInfoPopup : MonoBehaviour {
         if (paramPlayer == null) {
             return;
         }
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
         GuildLogic.reqPrivUp(paramPlayer.id, Build);
     }
 
@@ -228,7 +228,7 @@ public class GuildMemberInfoPopup : MonoBehaviour {
         if (paramPlayer == null) {
             return;
         }
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
         GuildLogic.reqPrivDown(paramPlayer.id, Build);
     }
 
@@ -236,7 +236,7 @@ public class GuildMemberInfoPopup : MonoBehaviour {
         if (paramPlayer == null) {
             return;
         }
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
         GuildLogic.doExile(paramPlayer.id, onClose);
     }
 }

@@ -151,7 +151,7 @@ public class ItemInfoPopup : MonoBehaviour {
 	}
 		
     public void onClose() {
-		SoundManager.playSound(2, "click_back");
+		SoundManager.playSound(SoundManager.Ch.UI, "click_back");
         onEnd();
         basePopup.closePopup();
     }

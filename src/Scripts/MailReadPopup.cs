@@ -42,7 +42,7 @@ public class MailReadPopup : MonoBehaviour {
     }
 	
 	public void onClose() {
-		SoundManager.playSound(2, "click_back");
+		SoundManager.playSound(SoundManager.Ch.UI, "click_back");
         onEnd();
 		if (callback != null) {
 			callback();
@@ -74,7 +74,7 @@ public class MailReadPopup : MonoBehaviour {
 		if (mail == null) {
 			return;
 		}
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 		MailLogic.doDelOne(mail);
 		onClose();
 	}
@@ -83,7 +83,7 @@ public class MailReadPopup : MonoBehaviour {
 		if (mail == null) {
 			return;
 		}
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 		GameView.loadPopupSimple("mail_write", mail.sender);
     }
 }

@@ -70,7 +70,7 @@ public class MailWritePopup : MonoBehaviour {
     }
     
     public void onClose() {
-		SoundManager.playSound(2, "click_back");
+		SoundManager.playSound(SoundManager.Ch.UI, "click_back");
         onEnd();
 		if (callback != null) {
 			callback();

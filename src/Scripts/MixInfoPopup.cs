@@ -62,7 +62,7 @@ public class MixInfoPopup : MonoBehaviour {
     }
 
     public void doMixArmy() {
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
         if (model.result_type == 1) {
             CardLogic.doMix(model.id, null, paramStr);
         } else {
@@ -72,7 +72,7 @@ public class MixInfoPopup : MonoBehaviour {
     }
 	
 	public void onClose() {
-		SoundManager.playSound(2, "click_back");
+		SoundManager.playSound(SoundManager.Ch.UI, "click_back");
         basePopup.closePopup();
     }
 }

@@ -72,7 +72,7 @@ class NoticePopup : MonoBehaviour
 
     public void onClose()
     {
-        SoundManager.playSound(2, "click_back");
+        SoundManager.playSound(SoundManager.Ch.UI, "click_back");
         basePopup.closePopup();
     }
 

@@ -152,7 +152,7 @@ public class OptionPopup : MonoBehaviour
 
     public void onClose()
     {
-        SoundManager.playSound(2, "click_back");
+        SoundManager.playSound(SoundManager.Ch.UI, "click_back");
         onEnd();
         if (callback != null)
         {
@@ -165,7 +165,7 @@ public class OptionPopup : MonoBehaviour
     // 음악 - 온 오프
     public void onClickBgm()
     {
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
         if (SoundManager.getBgm() == 1)
         {
             SoundManager.setBgm(0);
@@ -181,7 +181,7 @@ public class OptionPopup : MonoBehaviour
     // 핑 드모니 - 온 오프
     public void onClickNotice()
     {
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
 
         if (DataDic.chkPushState())
         {
@@ -211,7 +211,7 @@ public class OptionPopup : MonoBehaviour
         {
             SoundManager.setEffect(1);
 
-            SoundManager.playSound(2, "click");
+            SoundManager.playSound(SoundManager.Ch.UI, "click");
         }
         Build();
 
@@ -221,7 +221,7 @@ public class OptionPopup : MonoBehaviour
     public void onClickStory()
     { 
 
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
 
         if (DataDic.chkStorySkip()) // story
         {
@@ -237,7 +237,7 @@ public class OptionPopup : MonoBehaviour
     // 로그인 및 로그아웃 
     public void onClickAccountConnectOrLogout()
     {
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
 
         if (Setting.userData.Length > 0)
         {
@@ -261,7 +261,7 @@ public class OptionPopup : MonoBehaviour
     // 쿠폰 등록
     public void onClickCoupon()
     { 
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
 
         GameView.loadPopupSimple("coupon");
     }
@@ -269,7 +269,7 @@ public class OptionPopup : MonoBehaviour
     // 동의 하기
     public void onClickAgree()
     {
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
 
         GameView.loadPopupSimple("agree", new Action(afterAgree), 1);
     }
@@ -281,7 +281,7 @@ public class OptionPopup : MonoBehaviour
     // 출석 체크
     public void onClickAttendance()
     {
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
 
         PlayerAttendance pat = AttendanceLogic.getPlayerAttendance();
         if (pat != null && pat.btype_id > 0 && pat.btype_idx > 0)
@@ -307,7 +307,7 @@ public class OptionPopup : MonoBehaviour
     // 게임사 이동하기 
     public void onClickGoCafe()
     {
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
 
         string goUrl = Value.getValueString("ValueCafeUrl");
         if (goUrl == null || goUrl.Length <= 0)
@@ -320,7 +320,7 @@ public class OptionPopup : MonoBehaviour
     // 게임 종료하기 
     public void onClickGameExit()
     {
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
         GameView.loadPopupSimple("exit");
     }
 

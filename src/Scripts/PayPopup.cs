@@ -200,14 +200,14 @@ public class PayPopup : MonoBehaviour
 
     public void onClickTab(int tab)
     {
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
         curTab = tab;
         BuildMain();
     }
 
     public void onClose()
     {
-        SoundManager.playSound(2, "click_back");
+        SoundManager.playSound(SoundManager.Ch.UI, "click_back");
         basePopup.closePopup();
     }
 

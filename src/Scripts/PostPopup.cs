@@ -104,7 +104,7 @@ public class PostPopup : MonoBehaviour
     }
 
 	public void onClose() {
-        SoundManager.playSound(2, "click_back");
+        SoundManager.playSound(SoundManager.Ch.UI, "click_back");
         basePopup.closePopup();
 	}
 
@@ -161,7 +161,7 @@ public class PostPopup : MonoBehaviour
 
     public void onClickTab(int tab)
     {
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
         if (tab == 2)
         {
             closeViewObj();
@@ -303,7 +303,7 @@ public class PostPopup : MonoBehaviour
 
     public void onCLickBtnG()
     {
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
 
         if (curTab == 1)
         {
@@ -322,7 +322,7 @@ public class PostPopup : MonoBehaviour
         {
             return;
         }
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
         MailLogic.doDelOne(curMail);
         closeViewObj();
     }
@@ -334,7 +334,7 @@ public class PostPopup : MonoBehaviour
             return;
         }
 
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
 
         GameView.loadPopupSimple("mail_write",curMail.sender);
     }

@@ -157,7 +157,7 @@ public class RewardManager {
             return;
         }
 
-        SoundManager.playSound(2, "good1");
+        SoundManager.playSound(SoundManager.Ch.UI, "good1");
 
         if ((level2 > level)) {
             expList.AddRange(itemList);

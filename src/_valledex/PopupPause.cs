@@ -58,7 +58,7 @@ public class PopupPause : MonoBehaviour {
 	public void gotoMain(){
 		if(InterDefence.type== InterDefence.DefenceType.DEFENCE){
 			Time.timeScale = 1;
-			SoundManager.playDefenceEffect(2, "click_button1");
+			SoundManager.playDefenceEffect(SoundManager.Ch.UI, "click_button1");
 			if(InterDefence.isTestMode){
 				SceneControl.loadDefenceTest(); 
 			}else{
@@ -68,7 +68,7 @@ public class PopupPause : MonoBehaviour {
 			}
 		}else if(InterDefence.type== InterDefence.DefenceType.PVP){
 			Time.timeScale = 1;
-			SoundManager.playDefenceEffect(2, "click_button1");
+			SoundManager.playDefenceEffect(SoundManager.Ch.UI, "click_button1");
 			if(InterDefence.isTestMode){
 				SceneControl.loadDefenceTest(); 
 			}else{
@@ -77,11 +77,11 @@ public class PopupPause : MonoBehaviour {
 			}
 		}else if(InterDefence.type== InterDefence.DefenceType.TOWER){
 			Time.timeScale = 1;
-			SoundManager.playDefenceEffect(2, "click_button1");
+			SoundManager.playDefenceEffect(SoundManager.Ch.UI, "click_button1");
 			if(InterDefence.isTestMode){
 				SceneControl.loadDefenceTest(); 
 			}else{
-				SoundManager.playDefenceEffect(2, "click_button1");
+				SoundManager.playDefenceEffect(SoundManager.Ch.UI, "click_button1");
 				showPause(false);
 				DefenceMain.setGameover(DefenceMain.DefenceResult.Lose);
 			}
@@ -91,7 +91,7 @@ public class PopupPause : MonoBehaviour {
 	//재시도.
 	public void doRetry(){
 		Time.timeScale = 1;
-		SoundManager.playDefenceEffect(2, "click_button1");
+		SoundManager.playDefenceEffect(SoundManager.Ch.UI, "click_button1");
 		DefenceLogic.isRetry = true;
 		DefenceLogic.defenceStart(InterDefence.DefenceType.DEFENCE, 0);
 	}
@@ -103,14 +103,14 @@ public class PopupPause : MonoBehaviour {
 	
 	public void togglePause(){
 		if (DefenceMain.state == DefenceMain.DefenceState.Play) {
-			SoundManager.playDefenceEffect(2, "click_button1");
+			SoundManager.playDefenceEffect(SoundManager.Ch.UI, "click_button1");
 			DefenceMain.state = DefenceMain.DefenceState.Pause;
 			Time.timeScale = 0;
 			showPause(true);
 		} else if (DefenceMain.state == DefenceMain.DefenceState.Pause) {
 			DefenceMain.state = DefenceMain.DefenceState.Play;
 			Time.timeScale = DefenceStage.timeScale;
-			SoundManager.playDefenceEffect(2, "click_button1");
+			SoundManager.playDefenceEffect(SoundManager.Ch.UI, "click_button1");
 			showPause(false);
 		}
 	}

@@ -167,7 +167,7 @@ public class DSkillEff {
             ArmyModel m = CardData.getArmyModel(skill.summon_unit);
             if (skill.effect == "SummonBarrack")
             {
-                SoundManager.playDefenceEffect(2, "drop");
+                SoundManager.playDefenceEffect(SoundManager.Ch.UI, "drop");
                 ally.checkAllTrait(DTrait.CheckType.SummonObj, null);
                 GameObject obj = DefenceObject.makeObject(ally, m.image);
                 obj.transform.position = setPosition();
@@ -179,7 +179,7 @@ public class DSkillEff {
             }
             else if (skill.effect == "SummonTotem")
             {
-                SoundManager.playDefenceEffect(2, "drop2");
+                SoundManager.playDefenceEffect(SoundManager.Ch.UI, "drop2");
                 ally.checkAllTrait(DTrait.CheckType.SummonObj, null);
                 GameObject obj = DefenceObject.makeObject(ally, m.image);
                 obj.transform.position = setPosition();
@@ -192,7 +192,7 @@ public class DSkillEff {
             }
             else if (skill.effect == "SummonWall")
             {
-                SoundManager.playDefenceEffect(2, "drop2");
+                SoundManager.playDefenceEffect(SoundManager.Ch.UI, "drop2");
                 ally.checkAllTrait(DTrait.CheckType.SummonObj, null);
                 GameObject obj = DefenceObject.makeObject(ally, m.image);
                 obj.transform.position = setPosition();
@@ -206,7 +206,7 @@ public class DSkillEff {
 
             }
             else if (skill.effect == "SummonUnit") {
-                SoundManager.playDefenceEffect(2, "summon");
+                SoundManager.playDefenceEffect(SoundManager.Ch.UI, "summon");
                 GameObject obj = DefenceObject.make(ally, m.image, false);
                 obj.transform.position = setPosition();
                 DUnit u = new DUnit(m, obj, ally, card, DUnit.UnitType.ProdUnit);
@@ -214,7 +214,7 @@ public class DSkillEff {
                 ally.addUnit(u);
             }
             else if (skill.effect == "SummonTrap") {
-                SoundManager.playDefenceEffect(2, "drop2");
+                SoundManager.playDefenceEffect(SoundManager.Ch.UI, "drop2");
                 ally.checkAllTrait(DTrait.CheckType.SummonObj, null);
                 GameObject obj = DefenceObject.make(ally, m.image, false);
                 obj.transform.position = setPosition();
@@ -228,7 +228,7 @@ public class DSkillEff {
         }
         else if (type == "buff" || type == "debuff")
         {
-            SoundManager.playDefenceEffect(2, type);
+            SoundManager.playDefenceEffect(SoundManager.Ch.UI, type);
             if (skill.target_sub == "all")
             {
                 for (DUnit u = targetBase.headUnit; u.nextUnit != null; u = u.nextUnit)
@@ -275,7 +275,7 @@ public class DSkillEff {
         }
         else if (type == "heal")
         {
-            SoundManager.playDefenceEffect(2, "heal");
+            SoundManager.playDefenceEffect(SoundManager.Ch.UI, "heal");
             if (skill.target_sub == "all")
             {
                 for (DUnit u = targetBase.headUnit; u != null; u = u.nextUnit)
@@ -529,19 +529,19 @@ public class DSkillEff {
         skillObject.transform.position = setPosition();
 
         if (skill.image == "lightning" || skill.image == "lightning_big" || skill.image == "lightning_small")
-            SoundManager.playDefenceEffect(2, "lightning");
+            SoundManager.playDefenceEffect(SoundManager.Ch.UI, "lightning");
         else if (skill.image == "fireball" || skill.image == "fireball_small" || skill.image == "fireball_big")
-            SoundManager.playDefenceEffect(2, "fireball");
+            SoundManager.playDefenceEffect(SoundManager.Ch.UI, "fireball");
         else if (skill.image == "hurricane" || skill.image == "hurricane_big")
         {
-            SoundManager.playDefenceEffect(2, "hurricane");
+            SoundManager.playDefenceEffect(SoundManager.Ch.UI, "hurricane");
             iTween.MoveTo(skillObject, skillObject.transform.localPosition + new Vector3(3 * (ally.isLeft? 1:-1), 0, 0), 1);
         }
         else if (skill.image == "blizzard")
         {
         }
         else
-            SoundManager.playDefenceEffect(2, "fireball");
+            SoundManager.playDefenceEffect(SoundManager.Ch.UI, "fireball");
         
         (skillObject.GetComponent<DParticleEffect>() as DParticleEffect).setFunc(doSkillEffect, DefenceBGControl.coverShow, DefenceBGControl.coverHide);
 

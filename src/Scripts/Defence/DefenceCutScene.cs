@@ -148,7 +148,7 @@ public class DefenceCutScene : MonoBehaviour
             colorIdx = 2;
         }
         showEffect(isLeft, colorIdx);
-        SoundManager.playDefenceEffect(2, army.image + "_voice");
+        SoundManager.playDefenceEffect(SoundManager.Ch.UI, army.image + "_voice");
         if (isLeft)
         {
             iTween.MoveTo(go, iTween.Hash("position", go.transform.position + new Vector3(640, 0, 0), "time", 0.1f, "oncomplete", "playCutScene1", "oncompletetarget", instance, "oncompleteparams", go));

@@ -196,7 +196,7 @@ public class GachaListItem : MonoBehaviour
 			return;
 		}
 
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 		GachaLogic.gacha(model.id);
 	}
 
@@ -210,7 +210,7 @@ public class GachaListItem : MonoBehaviour
 			return;
 		}
 
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 		GachaLogic.gacha(addModel.id);
 	}
 
@@ -224,7 +224,7 @@ public class GachaListItem : MonoBehaviour
 			return;
 		}
 
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 		GameView.loadPopupSimple("gacha_detail", new object[] { Value.getValueString(model.detail_link) });
 	}
 }

@@ -25,7 +25,7 @@ public class Page_Gacha : MonoBehaviour {
 	Dictionary<int, GameObject> curGachaListItem = new Dictionary<int, GameObject>();
 
 	public void close() {
-		SoundManager.playSound(2, "click_back");
+		SoundManager.playSound(SoundManager.Ch.UI, "click_back");
 		GameView.loadPage("main", true);
 	}
 

@@ -158,7 +158,7 @@ public class DBossCutScene : MonoBehaviour {
             SoundManager.stopBgm();
         }
 
-        SoundManager.playDefenceEffect(2, army.image + "_voice");
+        SoundManager.playDefenceEffect(SoundManager.Ch.UI, army.image + "_voice");
     }
 
     public void showColorEffect(int colorIdx)
@@ -187,7 +187,7 @@ public class DBossCutScene : MonoBehaviour {
             DefenceMain.state = DefenceMain.DefenceState.Play;
             if (!SoundManager.isPlayingNow("bossbattle"))
             {
-                SoundManager.playDefenceEffect(1, "bossbattle");
+                SoundManager.playDefenceEffect(SoundManager.Ch.BGM, "bossbattle");
             }
         }
     }

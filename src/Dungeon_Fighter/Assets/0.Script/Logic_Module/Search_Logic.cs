@@ -246,7 +246,7 @@ class SearchLogic
 			Quest2Data.setQuest2List(data["quest2_list"] as ArrayList);
 		}
 
-		SoundManager.playSound(2, "good1");
+		SoundManager.playSound(SoundManager.Ch.UI, "good1");
 
 		return rewardList;
 	}

@@ -386,7 +386,7 @@ public class DeploySlot : MonoBehaviour
 	/// </summary>
 	public void onClick()
 	{
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 	}
 
 	/// <summary>

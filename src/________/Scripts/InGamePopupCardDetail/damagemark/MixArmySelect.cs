@@ -68,7 +68,7 @@ public class MixArmySelect : MonoBehaviour
 			return;
 		}
 
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 
 		if (this.selectCallback != null) {
 			this.selectCallback(this.selectCard);

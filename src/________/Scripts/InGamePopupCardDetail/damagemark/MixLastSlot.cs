@@ -197,7 +197,7 @@ public class MixLastSlot : MonoBehaviour
 	/// </summary>
 	public void onClick()
 	{
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 
 		if (this.curCard != null) {
 			if (this.curCard.model.type == "army") {

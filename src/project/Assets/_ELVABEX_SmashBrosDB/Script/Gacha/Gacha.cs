@@ -176,7 +176,7 @@ public class Gacha : MonoBehaviour
         //ボタンの有効化消す
         btnStart.enabled = false;
         btnNext.enabled = false;
-        SoundManager.playSound(1, "gacha");
+        SoundManager.playSound(SoundManager.Ch.BGM, "gacha");
         StartCoroutine("initCameraZoom", 1f);
 
         StartCoroutine(boxAnimation());
@@ -189,7 +189,7 @@ public class Gacha : MonoBehaviour
      **/
     IEnumerator boxAnimation()
     {
-        SoundManager.playDefenceEffect(2, "drob_box");
+        SoundManager.playDefenceEffect(SoundManager.Ch.UI, "drob_box");
         var anim =  boxObj.GetComponent<SkeletonAnimation>().state.SetAnimation(1, "init", false);
         yield return new WaitForSpineAnimationComplete(anim);
         boxObj.GetComponent<SkeletonAnimation>().state.SetAnimation(1, "idle", true);
@@ -197,7 +197,7 @@ public class Gacha : MonoBehaviour
         arrowObj.GetComponent<Animator>().SetTrigger(arrow_anim);
         if (isSpecial)
         {
-            SoundManager.playDefenceEffect(2, "shake_box");
+            SoundManager.playDefenceEffect(SoundManager.Ch.UI, "shake_box");
         }
 
     }
@@ -456,7 +456,7 @@ public class Gacha : MonoBehaviour
 
         yield return new WaitForSeconds(0.7f);
 
-        SoundManager.playDefenceEffect(2, "open_box");
+        SoundManager.playDefenceEffect(SoundManager.Ch.UI, "open_box");
         StartCoroutine(spreadScroll());
 
         Vector3 pos = gachaCamera.transform.position;
@@ -490,7 +490,7 @@ public class Gacha : MonoBehaviour
             gObj.SetActive(true);
             iTween.RotateAdd(gObj, new Vector3(0f, 0f, UnityEngine.Random.Range(180, 360)), 2f);
             iTween.MoveTo(gObj, gObj.transform.position + new Vector3(0f, 10f, 0f), 2f);
-            SoundManager.playDefenceEffect(2, "up_scroll");
+            SoundManager.playDefenceEffect(SoundManager.Ch.UI, "up_scroll");
             yield return new WaitForSeconds(0.1f);
         }
     }
@@ -661,11 +661,11 @@ public class Gacha : MonoBehaviour
 
         if(isSpecialScroll)
         {
-            SoundManager.playDefenceEffect(2, "fanfare");
+            SoundManager.playDefenceEffect(SoundManager.Ch.UI, "fanfare");
         }
         else
         {
-            SoundManager.playDefenceEffect(2, "open_scroll");
+            SoundManager.playDefenceEffect(SoundManager.Ch.UI, "open_scroll");
         }
 
         yield return new WaitForSeconds(waitTime);
@@ -689,7 +689,7 @@ public class Gacha : MonoBehaviour
 
         specialScrollOpenEff.SetActive(false);
         normalScrollOpenEff.SetActive(false);
-        SoundManager.playDefenceEffect(2, "stamp");
+        SoundManager.playDefenceEffect(SoundManager.Ch.UI, "stamp");
 
         sprStamp.SetActive(true);
         yield return new WaitForSpineAnimationComplete(stampAnim);
@@ -708,7 +708,7 @@ public class Gacha : MonoBehaviour
             var star = showStarList[i];
             star.SetActive(true);
             iTween.ScaleFrom(star, star.transform.localScale*2f, 0.5f);
-            SoundManager.playDefenceEffect(2, "star");
+            SoundManager.playDefenceEffect(SoundManager.Ch.UI, "star");
             yield return new WaitForSeconds(0.2f);
         }
     }
@@ -820,7 +820,7 @@ public class Gacha : MonoBehaviour
     {
         if (!isResultPlaying)
         {
-            SoundManager.playDefenceEffect(2, "click");
+            SoundManager.playDefenceEffect(SoundManager.Ch.UI, "click");
             showGachaResultOne();
         }
         else

@@ -95,13 +95,13 @@ public class ArtificeInfoPopup : MonoBehaviour
 
     public void onClose()
     {
-        SoundManager.playSound(2, "click_back");
+        SoundManager.playSound(SoundManager.Ch.UI, "click_back");
         basePopup.closePopup();
     }
 
     public void onLevelup()
     {
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
 
         if (selectCard != null)
         {
@@ -111,6 +111,6 @@ public class ArtificeInfoPopup : MonoBehaviour
 
     private void onEffect(Card levelupCard)
     {
-        SoundManager.playSound(2, "card_levelup");
+        SoundManager.playSound(SoundManager.Ch.UI, "card_levelup");
     }
 }

@@ -837,7 +837,7 @@ public class DUnit
             {
                 new DSkillEff(getBase(), 0).playAttackParticle(target.spineObject.transform.position);
             }
-            SoundManager.playDefenceEffect(2, "attack1");
+            SoundManager.playDefenceEffect(SoundManager.Ch.UI, "attack1");
             shotAttackResult(atkInfo);
         }
     }

@@ -161,7 +161,7 @@ public class Page_Battle : MonoBehaviour {
 
 	/** 랭킹 오픈  */
 	public void onClickRank() {
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 
 		RankLogic.requestWarRankOpen ();
 	}
@@ -343,13 +343,13 @@ public class Page_Battle : MonoBehaviour {
 
 	/** 닫기 */
 	public void onClickClose() {
-		SoundManager.playSound (2, "click_back");
+		SoundManager.playSound (SoundManager.Ch.UI, "click_back");
 		GameView.loadPage ("main", true);
 	}
 
 	/** 카드 */
 	public void onClickCard() {
-		SoundManager.playSound (2, "click");
+		SoundManager.playSound (SoundManager.Ch.UI, "click");
 
 		MapData.prev_page_key = "battle";
 		MapData.pvp_mode = 10;
@@ -359,20 +359,20 @@ public class Page_Battle : MonoBehaviour {
 
 	/** 다시찾기 */
 	public void onClickSearch() {
-		SoundManager.playSound (2, "click");
+		SoundManager.playSound (SoundManager.Ch.UI, "click");
 		WarLogic.reqWarTargetRefresh ();
 	}
 
 	/** 우승자 보상  */
 	public void onClickReward() {
-		SoundManager.playSound (2, "click");
+		SoundManager.playSound (SoundManager.Ch.UI, "click");
 
 		GameView.loadPopupSimple("battle_reward");
 	}
 
 	/** 최근 기록  */
 	public void onClickLog() {
-		SoundManager.playSound (2, "click");
+		SoundManager.playSound (SoundManager.Ch.UI, "click");
 
 		WarLogic.reqWarLog ();
 	}

@@ -90,7 +90,7 @@ public class RetryAlet : MonoBehaviour {
 
 	/** 다시하기!! */
 	public void onRetry() {
-		SoundManager.playSound (2, "click");
+		SoundManager.playSound (SoundManager.Ch.UI, "click");
 
 		GameView.addLoading ();
 		this.closePopup ();
@@ -101,7 +101,7 @@ public class RetryAlet : MonoBehaviour {
 
 	/** 타이틀로..  */
 	public void onTitle() {
-		SoundManager.playSound (2, "click");
+		SoundManager.playSound (SoundManager.Ch.UI, "click");
 
 		this.closePopup ();
 		Comm.returnTitle ();
