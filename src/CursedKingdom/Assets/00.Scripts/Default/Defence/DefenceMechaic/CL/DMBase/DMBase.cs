@@ -159,7 +159,7 @@ public class DMBase
             genPoint = castlePoint + ADJUST_GENPOINT;
             if (InterDefence.type == InterDefence.DefenceType.DEFENCE) //Legacy
             {
-                money += DefenceMain.playerResearchList[20].effect;
+                money += DefenceMain.playerResearchList[DefenceMain.START_MONEY_ID].effect;
 
                 castleAtkCoolTime = (castleAtkCoolTime + DefenceMain.castleCoolFixedBonus) * (1 + DefenceMain.castleCoolRatioBonus);
                 curAtkCool = castleAtkCoolTime;
@@ -268,8 +268,8 @@ public class DMBase
             return 0f;
         }
 
-        float maxMoney = maxMoneyBase + ((isLeft) ? DefenceMain.playerResearchList[21].effect : 0);
-        maxMoney = ((maxMoneyBase + ((isLeft) ? DefenceMain.playerResearchList[21].effect : 0)) > maxMoneyLimit) ? maxMoneyLimit : maxMoney;
+        float maxMoney = maxMoneyBase + ((isLeft) ? DefenceMain.playerResearchList[DefenceMain.MAX_MONEY_ID].effect : 0);
+        maxMoney = ((maxMoneyBase + ((isLeft) ? DefenceMain.playerResearchList[DefenceMain.MAX_MONEY_ID].effect : 0)) > maxMoneyLimit) ? maxMoneyLimit : maxMoney;
         return maxMoney;
     }
 
