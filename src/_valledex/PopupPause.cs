@@ -24,7 +24,7 @@ public class PopupPause : MonoBehaviour {
 	
 	public void initPause(){
 		gameObject.SetActive(false);
-		if(InterDefence.type == InterDefence.DefenceType.DEFENCE || InterDefence.type == 0){
+		if(InterDefence.type == InterDefence.DefenceType.DEFENCE || InterDefence.type == InterDefence.DefenceType.NONE){
 			warBtnMain.SetActive(false);
 			warBtnContinue.SetActive(false);
 		}
