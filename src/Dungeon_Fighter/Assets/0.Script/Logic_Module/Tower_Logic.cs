@@ -169,8 +169,8 @@ class TowerLogic
 		setPlayerTower(res.data["player_tower"] as PlayerTower);
 		int postSilver = PlayerData.player.silver;
 		int postMedal = PlayerData.player.tower_medal;
-		int towerMedalDecrease = postMedal - preMedal;
-		int silverReduce = postSilver - preSilver;
+		int towerMedalGain = postMedal - preMedal;
+		int silverGain = postSilver - preSilver;
 		int money = playerTower.money;
 		int curSeq = playerTower.cur_seq+1;
 		for(int i=1; i<=20;i++)
@@ -191,17 +191,17 @@ class TowerLogic
 		List<RewardItem> logList = new List<RewardItem>();
 
 
-		if (silverReduce > 0)
+		if (silverGain > 0)
 		{
 			RewardItem towerSilver = new RewardItem();
-			towerSilver.setSilver(silverReduce);
+			towerSilver.setSilver(silverGain);
 			logList.Add(towerSilver);
 		}
 
-		if (towerMedalDecrease > 0)
+		if (towerMedalGain > 0)
 		{
 			RewardItem towerMedal = new RewardItem();
-			towerMedal.setTowerMedal(towerMedalDecrease);
+			towerMedal.setTowerMedal(towerMedalGain);
 			logList.Add(towerMedal);
 		}
 
