@@ -226,18 +226,18 @@ public class Page_Battle : MonoBehaviour {
 
 		WarGrade warGrade = null;
 		int gradeValue = 1;
-		int currentGrade = 0;
+		int currentPoint = 0;
 
 		if (WarData.player_war == null) {
 			warGrade = WarData.getWarGradeModel (1);
 		} else if (WarData.player_war.status == 1) {
 			warGrade = WarData.getWarGradeModel (WarData.player_war.grade1);
 			gradeValue = WarData.player_war.grade1;
-			currentGrade = WarData.player_war.point1;
+			currentPoint = WarData.player_war.point1;
 		} else if (WarData.player_war.status == 2) {
 			warGrade = WarData.getWarGradeModel (WarData.player_war.grade2);
 			gradeValue = WarData.player_war.grade2;
-			currentGrade = WarData.player_war.point2;
+			currentPoint = WarData.player_war.point2;
 		} else {
 			warGrade = WarData.getWarGradeModel (1);
 		}
@@ -250,7 +250,7 @@ public class Page_Battle : MonoBehaviour {
 		textMyBattleGradeName.text = L.get ("ID_COMMON_CONST_MSG_BATTLE_GRADE") + gradeValue;
 		curGrade = gradeValue;
 
-		int currentExp = currentGrade - prevExp;
+		int currentExp = currentPoint - prevExp;
 		int maxExp = nextExp - prevExp;
 
 		// NEW : MAX값이면
