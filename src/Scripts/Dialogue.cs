@@ -180,20 +180,20 @@ public class Dialogue : MonoBehaviour
     /// <param name="objTarget">연결할 대상(CharImageSpine-스파인 이미지)</param>
     public void procCharSpine(object objSpine, object objMaterial, object objTarget)
     {
-        SkeletonGraphic meterial = objTarget as SkeletonGraphic;
+        SkeletonGraphic charSpine = objTarget as SkeletonGraphic;
 
         //1.9.0 변경
-        meterial.skeletonDataAsset = objSpine as SkeletonDataAsset;
+        charSpine.skeletonDataAsset = objSpine as SkeletonDataAsset;
         if (objMaterial != null)
         {
-            meterial.material = objMaterial as Material;
+            charSpine.material = objMaterial as Material;
         }
-        meterial.startingLoop = true;
-        meterial.startingAnimation = "basic";
-        meterial.Initialize(true);
+        charSpine.startingLoop = true;
+        charSpine.startingAnimation = "basic";
+        charSpine.Initialize(true);
 
         //22.4.9 기본 이미지 가림 문제 수정
-        meterial.gameObject.SetActive(true);
+        charSpine.gameObject.SetActive(true);
 
         loadCount--;
     }
