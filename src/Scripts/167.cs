@@ -646,11 +646,11 @@ public class Page_Stage : MonoBehaviour
 		
 		stageWindow.SetActive(true);  
 		
-		string cardID = null;
+		string mainImage = null;
 		if(PlayerData.player.main > 0){
-			cardID = CardData.getModel(PlayerData.player.main).image;
+			mainImage = CardData.getModel(PlayerData.player.main).image;
 		}else{
-			cardID = "sonkwon";
+			mainImage = "sonkwon";
 		}
 		
 		List<TowerInfoModel.MonsterInfo> soldier = curStageModel.monsterList;
