@@ -178,7 +178,7 @@ public class OptionPopup : MonoBehaviour
 
     }
 
-    // 핑 드모니 - 온 오프
+    // 푸시 알림 - 온 오프
     public void onClickNotice()
     {
         SoundManager.playSound(SoundManager.Ch.UI, "click");
