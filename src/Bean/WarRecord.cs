@@ -27,7 +27,7 @@ class WarRecord : Bean
 	{
 		if (oppo_guild_name == null || oppo_guild_name.Length <= 0)
 		{
-			return (string)L.get("ID_COMMON_CONST_MSG_BATTLE_NO_GUILD");
+			return L.get("ID_COMMON_CONST_MSG_BATTLE_NO_GUILD");
 		}
 		return oppo_guild_name;
 	}

@@ -338,7 +338,7 @@ public class Page_Stage : MonoBehaviour
 					chap = curChapListItem[j];
 					li = chap.GetComponent<ChapListItem>();
 				}else{
-					chap = Instantiate(listitem) as GameObject;
+					chap = Instantiate(listitem);
 					curChapListItem.Add (j, chap);
 					li = chap.GetComponent<ChapListItem>();
 					li.setCallback(onClickChap);
@@ -500,7 +500,7 @@ public class Page_Stage : MonoBehaviour
 					stage = curStageListItem[j];
 					li = stage.GetComponent<StageListItem>();
 				}else{
-					stage = Instantiate(listitemStage) as GameObject;
+					stage = Instantiate(listitemStage);
 					curStageListItem.Add (j, stage);
 					li = stage.GetComponent<StageListItem>();
 					li.setCallback(onClickStage);

@@ -304,7 +304,7 @@ public class ArmyInfoSlot : MonoBehaviour
 					expNum = 0;
 				else
 					expNum = ( curExp * 1.0f / maxExp );
-				if( expNum >= (double)1 )
+				if( expNum >= 1 )
 					expNum = 1.0f;
 
 				int expSize = (int)( 140 * expNum );
@@ -374,7 +374,7 @@ public class ArmyInfoSlot : MonoBehaviour
 					expNum = 0;
 				else
 					expNum = ( curExp * 1.0f / maxExp );
-				if( expNum >= (double)1 )
+				if( expNum >= 1 )
 					expNum = 1.0f;
 
 				int expSize = (int)( 140 * expNum );
@@ -421,7 +421,7 @@ public class ArmyInfoSlot : MonoBehaviour
 			expNum = 0;
 		else
 			expNum = ( curExp * 1.0f / maxExp );
-		if( expNum >= (double)1 )
+		if( expNum >= 1 )
 			expNum = 1.0f;
 
 		int prevExpSize = (int)( 140 * expNum );
@@ -461,7 +461,7 @@ public class ArmyInfoSlot : MonoBehaviour
 				expNum = 0;
 			else
 				expNum = ( curExp * 1.0f / maxExp );
-			if( expNum >= (double)1 )
+			if( expNum >= 1 )
 				expNum = 1.0f;
 
 			int nextExpSize = (int)( 140 * expNum );

@@ -132,7 +132,7 @@ class NoticePopup : MonoBehaviour
             }
             else
             {
-                target = Instantiate(listitem as GameObject);
+                target = Instantiate(listitem);
                 curNoticeListItem.Add(szNo, target);
                 component = target.GetComponent<NoticeSlot>();
             }

@@ -139,7 +139,7 @@ public class PayPopup : MonoBehaviour
                 else
                 {
 
-                    baseObj = UnityEngine.Object.Instantiate(PrefabLoader.load("pay_base")) as GameObject;
+                    baseObj = UnityEngine.Object.Instantiate(PrefabLoader.load("pay_base"));
                     slot = baseObj.GetComponent<PaySlot>();
                     base_slots.Add(seq, slot);
                 }
@@ -163,7 +163,7 @@ public class PayPopup : MonoBehaviour
                 }
                 else
                 {
-                    baseObj = UnityEngine.Object.Instantiate(PrefabLoader.load("pay_big")) as GameObject;
+                    baseObj = UnityEngine.Object.Instantiate(PrefabLoader.load("pay_big"));
                     bigSlot = baseObj.GetComponent<PayBigSlot>();
                     big_slots.Add(seq, bigSlot);
                 }

@@ -230,7 +230,7 @@ public class PostPopup : MonoBehaviour
             }
             else
             {
-                target = Instantiate(listitem as GameObject);
+                target = Instantiate(listitem);
                 curPostListItem.Add(szNo, target);
                 component = target.GetComponent<PostListItem>();
             }

@@ -431,11 +431,11 @@ public class DSkillEff {
     // 캐슬소환 사거리 관련. 
     void playCastleArrowSpine()
     {
-        skillObject = (GameObject)GameObject.Instantiate(
+        skillObject = GameObject.Instantiate(
             Resources.Load<GameObject>("Defence/Object/ArrowObject")
             );
 
-        sa = skillObject.GetComponent<SkeletonAnimation>() as SkeletonAnimation;            // 초기화
+        sa = skillObject.GetComponent<SkeletonAnimation>();            // 초기화
         sa.Initialize(true);
 
         // 이벤트 연결
@@ -467,16 +467,16 @@ public class DSkillEff {
 
         if (unit.isLeft)
         {
-            skillObject = (GameObject)GameObject.Instantiate(
+            skillObject = GameObject.Instantiate(
             Resources.Load<GameObject>("Defence/Object/GhostObject")
             );
         }
         else
-            skillObject = (GameObject)GameObject.Instantiate(
+            skillObject = GameObject.Instantiate(
             Resources.Load<GameObject>("Defence/Object/NpcGhostObject")
             );
 
-        sa = skillObject.GetComponent<SkeletonAnimation>() as SkeletonAnimation;            // 초기화
+        sa = skillObject.GetComponent<SkeletonAnimation>();            // 초기화
         sa.Initialize(true);
 
         // 이벤트 연결
@@ -516,7 +516,7 @@ public class DSkillEff {
     {
         GameObject vfx = Resources.Load<GameObject>("Defence/Effect/" + skill.image);
         if (vfx == null) vfx = Resources.Load<GameObject>("Defence/Effect/fireball");
-        skillObject = (GameObject)GameObject.Instantiate(vfx);
+        skillObject = GameObject.Instantiate(vfx);
         if (skillObject.transform.Find("ground") != null)
         {
             Vector3 groundY = skillObject.transform.Find("ground").transform.position;
@@ -543,7 +543,7 @@ public class DSkillEff {
         else
             SoundManager.playDefenceEffect(SoundManager.Ch.UI, "fireball");
         
-        (skillObject.GetComponent<DParticleEffect>() as DParticleEffect).setFunc(doSkillEffect, DefenceBGControl.coverShow, DefenceBGControl.coverHide);
+        skillObject.GetComponent<DParticleEffect>().setFunc(doSkillEffect, DefenceBGControl.coverShow, DefenceBGControl.coverHide);
 
         if (!targetBase.isLeft)
             skillObject.transform.localRotation = new Quaternion(0, 180, 0, 0);
@@ -555,7 +555,7 @@ public class DSkillEff {
     {
         GameObject vfx = Resources.Load<GameObject>("Defence/Effect/" + effName);
         if (vfx == null) return;
-        skillObject = (GameObject)GameObject.Instantiate(vfx);
+        skillObject = GameObject.Instantiate(vfx);
         // 레이어 끼우기
         skillObject.transform.SetParent(DefenceObject.unitLayer.transform);
         pos.z -= 0.001f;
@@ -565,7 +565,7 @@ public class DSkillEff {
     // 타격 이펙트. 
     public void playAttackParticle(Vector3 pos)
     {
-        GameObject vfx = (GameObject)GameObject.Instantiate(
+        GameObject vfx = GameObject.Instantiate(
             Resources.Load<GameObject>("Defence/Effect/car_attack")
             );
 
@@ -581,7 +581,7 @@ public class DSkillEff {
         if (vfx == null)
             vfx = Resources.Load<GameObject>("Defence/Effect/car_attack");
 
-        GameObject go = (GameObject)GameObject.Instantiate(vfx);
+        GameObject go = GameObject.Instantiate(vfx);
 
         // 레이어 끼우기
         go.transform.SetParent(DefenceObject.unitLayer.transform);
@@ -590,7 +590,7 @@ public class DSkillEff {
 
     public void playCastleBreak(Vector3 pos)
     {
-        GameObject vfx = (GameObject)GameObject.Instantiate(
+        GameObject vfx = GameObject.Instantiate(
             Resources.Load<GameObject>("Defence/Effect/Castle_Broke")
             );
 
@@ -922,7 +922,7 @@ public class DSkillEff {
         GameObject prefab = Resources.Load<GameObject>("Defence/Effect/Skill/" + effName);
         if (prefab == null)
             return;
-        GameObject obj = (GameObject)GameObject.Instantiate(prefab);
+        GameObject obj = GameObject.Instantiate(prefab);
 
         obj.transform.SetParent(targetObj.transform);
         obj.transform.localScale *= unit.model.scale;

@@ -47,8 +47,8 @@ public class DUnitHpBar : MonoBehaviour
 
 				targetHpGauge = targetHpBar.transform.Find("게이지").gameObject;
 				
-				targetHpGauge.GetComponent<SpriteRenderer>().sprite = playerNormal as Sprite;
-				targetHpBar.transform.Find("등급판").GetComponent<SpriteRenderer>().sprite = gradeBg[unit.grade-1] as Sprite;
+				targetHpGauge.GetComponent<SpriteRenderer>().sprite = playerNormal;
+				targetHpBar.transform.Find("등급판").GetComponent<SpriteRenderer>().sprite = gradeBg[unit.grade-1];
 				targetHpBar.transform.Find("등급판/레벨").GetComponent<TextMesh>().text = unit.level.ToString();
 			}
 			else if (unit.grade == 4)
@@ -61,8 +61,8 @@ public class DUnitHpBar : MonoBehaviour
 				targetHpBar = grade4HpBar;
 				targetHpGauge = targetHpBar.transform.Find("게이지").gameObject;
 				
-				targetHpGauge.GetComponent<SpriteRenderer>().sprite = playerHigh as Sprite;
-				targetHpBar.transform.Find("등급판").GetComponent<SpriteRenderer>().sprite = gradeBg[unit.grade-1] as Sprite;
+				targetHpGauge.GetComponent<SpriteRenderer>().sprite = playerHigh;
+				targetHpBar.transform.Find("등급판").GetComponent<SpriteRenderer>().sprite = gradeBg[unit.grade-1];
 				targetHpBar.transform.Find("등급판/레벨").GetComponent<TextMesh>().text = unit.level.ToString();
 			}
 			else
@@ -75,8 +75,8 @@ public class DUnitHpBar : MonoBehaviour
 				targetHpBar = grade5HpBar;
 				targetHpGauge = targetHpBar.transform.Find("게이지").gameObject;
 				
-				targetHpGauge.GetComponent<SpriteRenderer>().sprite = playerHigh as Sprite;
-				targetHpBar.transform.Find("등급판").GetComponent<SpriteRenderer>().sprite = gradeBg[unit.grade-1] as Sprite;
+				targetHpGauge.GetComponent<SpriteRenderer>().sprite = playerHigh;
+				targetHpBar.transform.Find("등급판").GetComponent<SpriteRenderer>().sprite = gradeBg[unit.grade-1];
 				targetHpBar.transform.Find("등급판/레벨").GetComponent<TextMesh>().text = unit.level.ToString();
 			}
 		}
@@ -92,8 +92,8 @@ public class DUnitHpBar : MonoBehaviour
 				targetHpBar = normalHpBar;
 				targetHpGauge = targetHpBar.transform.Find("게이지").gameObject;
 				
-				targetHpGauge.GetComponent<SpriteRenderer>().sprite = enemyNormal as Sprite;
-				targetHpBar.transform.Find("등급판").GetComponent<SpriteRenderer>().sprite = gradeBg[unit.grade-1] as Sprite;
+				targetHpGauge.GetComponent<SpriteRenderer>().sprite = enemyNormal;
+				targetHpBar.transform.Find("등급판").GetComponent<SpriteRenderer>().sprite = gradeBg[unit.grade-1];
 				targetHpBar.transform.Find("등급판/레벨").GetComponent<TextMesh>().text = unit.level.ToString();
 			}
 			else if (unit.grade == 4)
@@ -106,8 +106,8 @@ public class DUnitHpBar : MonoBehaviour
 				targetHpBar = grade4HpBar;
 				targetHpGauge = targetHpBar.transform.Find("게이지").gameObject;
 				
-				targetHpGauge.GetComponent<SpriteRenderer>().sprite = enemyHigh as Sprite;
-				targetHpBar.transform.Find("등급판").GetComponent<SpriteRenderer>().sprite = gradeBg[unit.grade-1] as Sprite;
+				targetHpGauge.GetComponent<SpriteRenderer>().sprite = enemyHigh;
+				targetHpBar.transform.Find("등급판").GetComponent<SpriteRenderer>().sprite = gradeBg[unit.grade-1];
 				targetHpBar.transform.Find("등급판/레벨").GetComponent<TextMesh>().text = unit.level.ToString();
 			}
 			else
@@ -120,8 +120,8 @@ public class DUnitHpBar : MonoBehaviour
 				targetHpBar = grade5HpBar;
 				targetHpGauge = targetHpBar.transform.Find("게이지").gameObject;
 				
-				targetHpGauge.GetComponent<SpriteRenderer>().sprite = enemyHigh as Sprite;
-				targetHpBar.transform.Find("등급판").GetComponent<SpriteRenderer>().sprite = gradeBg[unit.grade-1] as Sprite;
+				targetHpGauge.GetComponent<SpriteRenderer>().sprite = enemyHigh;
+				targetHpBar.transform.Find("등급판").GetComponent<SpriteRenderer>().sprite = gradeBg[unit.grade-1];
 				targetHpBar.transform.Find("등급판/레벨").GetComponent<TextMesh>().text = unit.level.ToString();
 			}
 		}
@@ -129,7 +129,7 @@ public class DUnitHpBar : MonoBehaviour
 	
 	public void updateHpBar()
 	{
-		float hpRatio = (unit.hp / (float)unit.maxHp);
+		float hpRatio = (unit.hp / unit.maxHp);
 		if (hpRatio > 1)
 			hpRatio = 1;
 		else if (hpRatio < 0)

@@ -73,7 +73,7 @@ public class DShot
         shotObj.transform.SetParent(DefenceObject.getStage().transform);
 
         // heavy effect
-        if (((Spine.Unity.SkeletonRenderer)unit.sa).skeleton.FindBone("effect_pos") != null)
+        if (unit.sa.skeleton.FindBone("effect_pos") != null)
         {
             
             Vector3 tempEff;
