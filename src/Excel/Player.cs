@@ -123,22 +123,22 @@ public class Player : Bean
     // 1 : wei, 2 : shu, 3 : wu
     public int getTypeLeast()
     {
-        int count = 1;
+        int type = 1;
 
-        int sum = this.wei_count;
+        int least = this.wei_count;
 
-        if (sum > this.shu_count)
+        if (least > this.shu_count)
         {
-            count = 2;
-            sum = this.shu_count;
+            type = 2;
+            least = this.shu_count;
         }
 
-        if (sum > this.wu_count)
+        if (least > this.wu_count)
         {
-            count = 3;
+            type = 3;
         }
 
-        return count;
+        return type;
     }
 
     public string getGuildName()
