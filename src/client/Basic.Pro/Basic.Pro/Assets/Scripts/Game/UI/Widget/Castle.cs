@@ -31,18 +31,18 @@ public class Castle : MonoBehaviour {
 
 		// 일반 성
 		if (type == 1) {
-			int indeX = 0;
+			int index = 0;
 
 			// 우리편
 			if (flag > 0) {
-				indeX = 0;
+				index = 0;
 			} 
 			// 아니다
 			else {
-				indeX = 15;
+				index = 15;
 			}
 
-			this.imgCastle.sprite = castleSprite[indeX];
+			this.imgCastle.sprite = castleSprite[index];
 			this.imgCastle.enabled = true;
 
 			this.textName.text = name;
