@@ -180,20 +180,20 @@ public class Dialogue : MonoBehaviour
     /// <param name="objTarget">연결할 대상(CharImageSpine-스파인 이미지)</param>
     public void procCharSpine(object objSpine, object objMaterial, object objTarget)
     {
-        SkeletonGraphic meterial = objTarget as SkeletonGraphic;
+        SkeletonGraphic charSpine = objTarget as SkeletonGraphic;
 
         //1.9.0 변경
-        meterial.skeletonDataAsset = objSpine as SkeletonDataAsset;
+        charSpine.skeletonDataAsset = objSpine as SkeletonDataAsset;
         if (objMaterial != null)
         {
-            meterial.material = objMaterial as Material;
+            charSpine.material = objMaterial as Material;
         }
-        meterial.startingLoop = true;
-        meterial.startingAnimation = "basic";
-        meterial.Initialize(true);
+        charSpine.startingLoop = true;
+        charSpine.startingAnimation = "basic";
+        charSpine.Initialize(true);
 
         //22.4.9 기본 이미지 가림 문제 수정
-        meterial.gameObject.SetActive(true);
+        charSpine.gameObject.SetActive(true);
 
         loadCount--;
     }
@@ -456,13 +456,13 @@ public class Dialogue : MonoBehaviour
                             textName.text = string.Empty;
                             break;
                         case DScript.DAction.DActionType.bgm_on:
-                            SoundManager.playSound(1, action.c);
+                            SoundManager.playSound(SoundManager.Ch.BGM, action.c);
                             break;
                         case DScript.DAction.DActionType.bgm_off:
                             SoundManager.stopBgm();
                             break;
                         case DScript.DAction.DActionType.effect:
-                            SoundManager.playSound(2, action.c);
+                            SoundManager.playSound(SoundManager.Ch.UI, action.c);
                             break;
                         case DScript.DAction.DActionType.flame_on:
                             flameEffect.SetActive(true);
@@ -501,7 +501,7 @@ public class Dialogue : MonoBehaviour
                 nextArrow.SetActive(false);
                 while (tIdx < ds.text.Length) {
                     if(!isClick && Input.GetMouseButtonDown(0)) {
-                        SoundManager.playSound(2, "click");
+                        SoundManager.playSound(SoundManager.Ch.UI, "click");
                         textContents.text = ds.text;
                         isClick = true;
                         break;
@@ -524,7 +524,7 @@ public class Dialogue : MonoBehaviour
                 nextArrow.SetActive(true);
                 while (true) {
                     if (!isClick && Input.GetMouseButtonDown(0)) {
-                        SoundManager.playSound(2, "click");
+                        SoundManager.playSound(SoundManager.Ch.UI, "click");
                         isClick = true;
                         break;
                     }

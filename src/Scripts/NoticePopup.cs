@@ -72,7 +72,7 @@ class NoticePopup : MonoBehaviour
 
     public void onClose()
     {
-        SoundManager.playSound(2, "click_back");
+        SoundManager.playSound(SoundManager.Ch.UI, "click_back");
         basePopup.closePopup();
     }
 
@@ -132,7 +132,7 @@ class NoticePopup : MonoBehaviour
             }
             else
             {
-                target = Instantiate(listitem as GameObject);
+                target = Instantiate(listitem);
                 curNoticeListItem.Add(szNo, target);
                 component = target.GetComponent<NoticeSlot>();
             }

@@ -139,7 +139,7 @@ public class PayPopup : MonoBehaviour
                 else
                 {
 
-                    baseObj = UnityEngine.Object.Instantiate(PrefabLoader.load("pay_base")) as GameObject;
+                    baseObj = UnityEngine.Object.Instantiate(PrefabLoader.load("pay_base"));
                     slot = baseObj.GetComponent<PaySlot>();
                     base_slots.Add(seq, slot);
                 }
@@ -163,7 +163,7 @@ public class PayPopup : MonoBehaviour
                 }
                 else
                 {
-                    baseObj = UnityEngine.Object.Instantiate(PrefabLoader.load("pay_big")) as GameObject;
+                    baseObj = UnityEngine.Object.Instantiate(PrefabLoader.load("pay_big"));
                     bigSlot = baseObj.GetComponent<PayBigSlot>();
                     big_slots.Add(seq, bigSlot);
                 }
@@ -200,14 +200,14 @@ public class PayPopup : MonoBehaviour
 
     public void onClickTab(int tab)
     {
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
         curTab = tab;
         BuildMain();
     }
 
     public void onClose()
     {
-        SoundManager.playSound(2, "click_back");
+        SoundManager.playSound(SoundManager.Ch.UI, "click_back");
         basePopup.closePopup();
     }
 

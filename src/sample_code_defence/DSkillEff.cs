@@ -167,7 +167,7 @@ public class DSkillEff {
             ArmyModel m = CardData.getArmyModel(skill.summon_unit);
             if (skill.effect == "SummonBarrack")
             {
-                SoundManager.playDefenceEffect(2, "drop");
+                SoundManager.playDefenceEffect(SoundManager.Ch.UI, "drop");
                 ally.checkAllTrait(DTrait.CheckType.SummonObj, null);
                 GameObject obj = DefenceObject.makeObject(ally, m.image);
                 obj.transform.position = setPosition();
@@ -179,7 +179,7 @@ public class DSkillEff {
             }
             else if (skill.effect == "SummonTotem")
             {
-                SoundManager.playDefenceEffect(2, "drop2");
+                SoundManager.playDefenceEffect(SoundManager.Ch.UI, "drop2");
                 ally.checkAllTrait(DTrait.CheckType.SummonObj, null);
                 GameObject obj = DefenceObject.makeObject(ally, m.image);
                 obj.transform.position = setPosition();
@@ -192,7 +192,7 @@ public class DSkillEff {
             }
             else if (skill.effect == "SummonWall")
             {
-                SoundManager.playDefenceEffect(2, "drop2");
+                SoundManager.playDefenceEffect(SoundManager.Ch.UI, "drop2");
                 ally.checkAllTrait(DTrait.CheckType.SummonObj, null);
                 GameObject obj = DefenceObject.makeObject(ally, m.image);
                 obj.transform.position = setPosition();
@@ -206,7 +206,7 @@ public class DSkillEff {
 
             }
             else if (skill.effect == "SummonUnit") {
-                SoundManager.playDefenceEffect(2, "summon");
+                SoundManager.playDefenceEffect(SoundManager.Ch.UI, "summon");
                 GameObject obj = DefenceObject.make(ally, m.image, false);
                 obj.transform.position = setPosition();
                 DUnit u = new DUnit(m, obj, ally, card, DUnit.UnitType.ProdUnit);
@@ -214,7 +214,7 @@ public class DSkillEff {
                 ally.addUnit(u);
             }
             else if (skill.effect == "SummonTrap") {
-                SoundManager.playDefenceEffect(2, "drop2");
+                SoundManager.playDefenceEffect(SoundManager.Ch.UI, "drop2");
                 ally.checkAllTrait(DTrait.CheckType.SummonObj, null);
                 GameObject obj = DefenceObject.make(ally, m.image, false);
                 obj.transform.position = setPosition();
@@ -228,7 +228,7 @@ public class DSkillEff {
         }
         else if (type == "buff" || type == "debuff")
         {
-            SoundManager.playDefenceEffect(2, type);
+            SoundManager.playDefenceEffect(SoundManager.Ch.UI, type);
             if (skill.target_sub == "all")
             {
                 for (DUnit u = targetBase.headUnit; u.nextUnit != null; u = u.nextUnit)
@@ -275,7 +275,7 @@ public class DSkillEff {
         }
         else if (type == "heal")
         {
-            SoundManager.playDefenceEffect(2, "heal");
+            SoundManager.playDefenceEffect(SoundManager.Ch.UI, "heal");
             if (skill.target_sub == "all")
             {
                 for (DUnit u = targetBase.headUnit; u != null; u = u.nextUnit)
@@ -431,11 +431,11 @@ public class DSkillEff {
     // 캐슬소환 사거리 관련. 
     void playCastleArrowSpine()
     {
-        skillObject = (GameObject)GameObject.Instantiate(
+        skillObject = GameObject.Instantiate(
             Resources.Load<GameObject>("Defence/Object/ArrowObject")
             );
 
-        sa = skillObject.GetComponent<SkeletonAnimation>() as SkeletonAnimation;            // 초기화
+        sa = skillObject.GetComponent<SkeletonAnimation>();            // 초기화
         sa.Initialize(true);
 
         // 이벤트 연결
@@ -467,16 +467,16 @@ public class DSkillEff {
 
         if (unit.isLeft)
         {
-            skillObject = (GameObject)GameObject.Instantiate(
+            skillObject = GameObject.Instantiate(
             Resources.Load<GameObject>("Defence/Object/GhostObject")
             );
         }
         else
-            skillObject = (GameObject)GameObject.Instantiate(
+            skillObject = GameObject.Instantiate(
             Resources.Load<GameObject>("Defence/Object/NpcGhostObject")
             );
 
-        sa = skillObject.GetComponent<SkeletonAnimation>() as SkeletonAnimation;            // 초기화
+        sa = skillObject.GetComponent<SkeletonAnimation>();            // 초기화
         sa.Initialize(true);
 
         // 이벤트 연결
@@ -516,7 +516,7 @@ public class DSkillEff {
     {
         GameObject vfx = Resources.Load<GameObject>("Defence/Effect/" + skill.image);
         if (vfx == null) vfx = Resources.Load<GameObject>("Defence/Effect/fireball");
-        skillObject = (GameObject)GameObject.Instantiate(vfx);
+        skillObject = GameObject.Instantiate(vfx);
         if (skillObject.transform.Find("ground") != null)
         {
             Vector3 groundY = skillObject.transform.Find("ground").transform.position;
@@ -529,21 +529,21 @@ public class DSkillEff {
         skillObject.transform.position = setPosition();
 
         if (skill.image == "lightning" || skill.image == "lightning_big" || skill.image == "lightning_small")
-            SoundManager.playDefenceEffect(2, "lightning");
+            SoundManager.playDefenceEffect(SoundManager.Ch.UI, "lightning");
         else if (skill.image == "fireball" || skill.image == "fireball_small" || skill.image == "fireball_big")
-            SoundManager.playDefenceEffect(2, "fireball");
+            SoundManager.playDefenceEffect(SoundManager.Ch.UI, "fireball");
         else if (skill.image == "hurricane" || skill.image == "hurricane_big")
         {
-            SoundManager.playDefenceEffect(2, "hurricane");
+            SoundManager.playDefenceEffect(SoundManager.Ch.UI, "hurricane");
             iTween.MoveTo(skillObject, skillObject.transform.localPosition + new Vector3(3 * (ally.isLeft? 1:-1), 0, 0), 1);
         }
         else if (skill.image == "blizzard")
         {
         }
         else
-            SoundManager.playDefenceEffect(2, "fireball");
+            SoundManager.playDefenceEffect(SoundManager.Ch.UI, "fireball");
         
-        (skillObject.GetComponent<DParticleEffect>() as DParticleEffect).setFunc(doSkillEffect, DefenceBGControl.coverShow, DefenceBGControl.coverHide);
+        skillObject.GetComponent<DParticleEffect>().setFunc(doSkillEffect, DefenceBGControl.coverShow, DefenceBGControl.coverHide);
 
         if (!targetBase.isLeft)
             skillObject.transform.localRotation = new Quaternion(0, 180, 0, 0);
@@ -555,7 +555,7 @@ public class DSkillEff {
     {
         GameObject vfx = Resources.Load<GameObject>("Defence/Effect/" + effName);
         if (vfx == null) return;
-        skillObject = (GameObject)GameObject.Instantiate(vfx);
+        skillObject = GameObject.Instantiate(vfx);
         // 레이어 끼우기
         skillObject.transform.SetParent(DefenceObject.unitLayer.transform);
         pos.z -= 0.001f;
@@ -565,7 +565,7 @@ public class DSkillEff {
     // 타격 이펙트. 
     public void playAttackParticle(Vector3 pos)
     {
-        GameObject vfx = (GameObject)GameObject.Instantiate(
+        GameObject vfx = GameObject.Instantiate(
             Resources.Load<GameObject>("Defence/Effect/car_attack")
             );
 
@@ -581,7 +581,7 @@ public class DSkillEff {
         if (vfx == null)
             vfx = Resources.Load<GameObject>("Defence/Effect/car_attack");
 
-        GameObject go = (GameObject)GameObject.Instantiate(vfx);
+        GameObject go = GameObject.Instantiate(vfx);
 
         // 레이어 끼우기
         go.transform.SetParent(DefenceObject.unitLayer.transform);
@@ -590,7 +590,7 @@ public class DSkillEff {
 
     public void playCastleBreak(Vector3 pos)
     {
-        GameObject vfx = (GameObject)GameObject.Instantiate(
+        GameObject vfx = GameObject.Instantiate(
             Resources.Load<GameObject>("Defence/Effect/Castle_Broke")
             );
 
@@ -922,7 +922,7 @@ public class DSkillEff {
         GameObject prefab = Resources.Load<GameObject>("Defence/Effect/Skill/" + effName);
         if (prefab == null)
             return;
-        GameObject obj = (GameObject)GameObject.Instantiate(prefab);
+        GameObject obj = GameObject.Instantiate(prefab);
 
         obj.transform.SetParent(targetObj.transform);
         obj.transform.localScale *= unit.model.scale;

@@ -161,7 +161,7 @@ public class Page_Battle : MonoBehaviour {
 
 	/** 랭킹 오픈  */
 	public void onClickRank() {
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 
 		RankLogic.requestWarRankOpen ();
 	}
@@ -226,18 +226,18 @@ public class Page_Battle : MonoBehaviour {
 
 		WarGrade warGrade = null;
 		int gradeValue = 1;
-		int currentGrade = 0;
+		int currentPoint = 0;
 
 		if (WarData.player_war == null) {
 			warGrade = WarData.getWarGradeModel (1);
 		} else if (WarData.player_war.status == 1) {
 			warGrade = WarData.getWarGradeModel (WarData.player_war.grade1);
 			gradeValue = WarData.player_war.grade1;
-			currentGrade = WarData.player_war.point1;
+			currentPoint = WarData.player_war.point1;
 		} else if (WarData.player_war.status == 2) {
 			warGrade = WarData.getWarGradeModel (WarData.player_war.grade2);
 			gradeValue = WarData.player_war.grade2;
-			currentGrade = WarData.player_war.point2;
+			currentPoint = WarData.player_war.point2;
 		} else {
 			warGrade = WarData.getWarGradeModel (1);
 		}
@@ -250,7 +250,7 @@ public class Page_Battle : MonoBehaviour {
 		textMyBattleGradeName.text = L.get ("ID_COMMON_CONST_MSG_BATTLE_GRADE") + gradeValue;
 		curGrade = gradeValue;
 
-		int currentExp = currentGrade - prevExp;
+		int currentExp = currentPoint - prevExp;
 		int maxExp = nextExp - prevExp;
 
 		// NEW : MAX값이면
@@ -343,13 +343,13 @@ public class Page_Battle : MonoBehaviour {
 
 	/** 닫기 */
 	public void onClickClose() {
-		SoundManager.playSound (2, "click_back");
+		SoundManager.playSound (SoundManager.Ch.UI, "click_back");
 		GameView.loadPage ("main", true);
 	}
 
 	/** 카드 */
 	public void onClickCard() {
-		SoundManager.playSound (2, "click");
+		SoundManager.playSound (SoundManager.Ch.UI, "click");
 
 		MapData.prev_page_key = "battle";
 		MapData.pvp_mode = 10;
@@ -359,20 +359,20 @@ public class Page_Battle : MonoBehaviour {
 
 	/** 다시찾기 */
 	public void onClickSearch() {
-		SoundManager.playSound (2, "click");
+		SoundManager.playSound (SoundManager.Ch.UI, "click");
 		WarLogic.reqWarTargetRefresh ();
 	}
 
 	/** 우승자 보상  */
 	public void onClickReward() {
-		SoundManager.playSound (2, "click");
+		SoundManager.playSound (SoundManager.Ch.UI, "click");
 
 		GameView.loadPopupSimple("battle_reward");
 	}
 
 	/** 최근 기록  */
 	public void onClickLog() {
-		SoundManager.playSound (2, "click");
+		SoundManager.playSound (SoundManager.Ch.UI, "click");
 
 		WarLogic.reqWarLog ();
 	}
