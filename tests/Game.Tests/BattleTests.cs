@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The defence battle (issue 10): scDefence from a stage's attack to the result popup, and the rules it rests on.
+// The defence battle: scDefence from a stage's attack to the result popup, and the rules it rests on.
 public class BattleTests
 {
     public BattleTests()

@@ -4,7 +4,7 @@ using Server;
 using UnityEngine;
 using Xunit;
 
-// Quests, attendance, events; the dialogue scene and the new player's name (issue 23).
+// Quests, attendance, events; the dialogue scene and the new player's name.
 public class QuestDialogueTests
 {
     public QuestDialogueTests()

@@ -2,7 +2,7 @@ using Server;
 using UnityEngine;
 using Xunit;
 
-// Story stages (issue 9): the stage page, instant clear, the AP check before a battle.
+// Story stages: the stage page, instant clear, the AP check before a battle.
 public class StageTests
 {
     public StageTests()

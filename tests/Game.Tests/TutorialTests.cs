@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// The battle tutorial (issue 11): section 1's stages pause for a scripted card.
+// The battle tutorial: section 1's stages pause for a scripted card.
 public class TutorialTests
 {
     public TutorialTests()
