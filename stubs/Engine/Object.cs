@@ -122,7 +122,7 @@ namespace UnityEngine
             if (parent != null) { t._parent = parent; parent.children.Add(t); }
             else { clone.scene = Scenes.Current; clone.scene.roots.Add(clone); }
             Life.Refresh(clone);
-            return original is GameObject ? (Object)clone : (Object)map[original];
+            return original is GameObject ? clone : map[original];
         }
 
         static GameObject CloneTree(GameObject src, Dictionary<Object, Object> map)

@@ -23,7 +23,7 @@ namespace UnityEngine
         string _headersString = "";
         AssetBundle _bundle;
 
-        public WWW(string url) : this(url, (byte[])null, null) { }
+        public WWW(string url) : this(url, null, null) { }
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
             _url = url;
