@@ -667,7 +667,7 @@ public class PopupDefenceOver : MonoBehaviour
         // bgm 멈춤
         SoundManager.stopBgm();
         // 싸움 시작 사운드 재생
-        SoundManager.playDefenceEffect(2, "war_start");
+        SoundManager.playDefenceEffect(SoundManager.Ch.UI, "war_start");
 
         if (InterDefence.type == InterDefence.DefenceType.DEFENCE || InterDefence.type == InterDefence.DefenceType.NONE)
         {
@@ -808,8 +808,8 @@ public class PopupDefenceOver : MonoBehaviour
             DefenceUI.showStageText();
         }
 
-        SoundManager.playDefenceEffect(1, "");
-        SoundManager.playDefenceEffect(1, "bgm_battle1");
+        SoundManager.playDefenceEffect(SoundManager.Ch.BGM, "");
+        SoundManager.playDefenceEffect(SoundManager.Ch.BGM, "bgm_battle1");
         appearUI();
         instance.StartCoroutine(instance.resultInvoke(1.6f, gameStart));
     }
@@ -923,8 +923,8 @@ public class PopupDefenceOver : MonoBehaviour
             instance.StartCoroutine(instance.resultInvoke(1.5f, playTowerWinReward));
         }
 
-        SoundManager.playDefenceEffect(2, "shout");
-        SoundManager.playDefenceEffect(2, "win");
+        SoundManager.playDefenceEffect(SoundManager.Ch.UI, "shout");
+        SoundManager.playDefenceEffect(SoundManager.Ch.UI, "win");
     }
 
     IEnumerator resultInvoke(float time, System.Action func)
@@ -1122,7 +1122,7 @@ public class PopupDefenceOver : MonoBehaviour
     {
         if (InterDefence.type == InterDefence.DefenceType.DEFENCE)
         {
-            SoundManager.playDefenceEffect(2, "player_levelup");
+            SoundManager.playDefenceEffect(SoundManager.Ch.UI, "player_levelup");
             TextLevel.GetComponent<Text>().text = "LV. " + (++userOrgLevel).ToString();
 
             expRatio = curRatio;
@@ -1132,7 +1132,7 @@ public class PopupDefenceOver : MonoBehaviour
         }
         else if(InterDefence.type == InterDefence.DefenceType.PVP)
         {
-            SoundManager.playDefenceEffect(2, "player_levelup");
+            SoundManager.playDefenceEffect(SoundManager.Ch.UI, "player_levelup");
 
             TextureLoader.request("BattleGrade", (++userOrgGrade).ToString(), setGradeImage, warGradeImage, "png");
 
@@ -1147,7 +1147,7 @@ public class PopupDefenceOver : MonoBehaviour
         }
         else
         {
-            SoundManager.playDefenceEffect(2, "player_levelup");
+            SoundManager.playDefenceEffect(SoundManager.Ch.UI, "player_levelup");
             TextLevel.GetComponent<Text>().text = (++userOrgLevel).ToString();
 
             expRatio = curRatio;
@@ -1196,19 +1196,19 @@ public class PopupDefenceOver : MonoBehaviour
 
     static void towerRewardAppear1()
     {
-        SoundManager.playDefenceEffect(2, "getsome");
+        SoundManager.playDefenceEffect(SoundManager.Ch.UI, "getsome");
         towerRewardSlot[0].GetComponent<DefenceRewardSlot>().showRewardSlot();
     }
 
     static void towerRewardAppear2()
     {
-        SoundManager.playDefenceEffect(2, "getsome");
+        SoundManager.playDefenceEffect(SoundManager.Ch.UI, "getsome");
         towerRewardSlot[1].GetComponent<DefenceRewardSlot>().showRewardSlot();
     }
 
     static void towerRewardAppear3()
     {
-        SoundManager.playDefenceEffect(2, "getsome");
+        SoundManager.playDefenceEffect(SoundManager.Ch.UI, "getsome");
         towerRewardSlot[2].GetComponent<DefenceRewardSlot>().showRewardSlot();
     }
 
@@ -1219,12 +1219,12 @@ public class PopupDefenceOver : MonoBehaviour
 
     static void rewardAppear1()
     {
-        SoundManager.playDefenceEffect(2, "getsome");
+        SoundManager.playDefenceEffect(SoundManager.Ch.UI, "getsome");
         rewardSlots[0].GetComponent<DefenceRewardSlot>().showRewardSlot();
     }
     static void rewardAppear2()
     {
-        SoundManager.playDefenceEffect(2, "getsome");
+        SoundManager.playDefenceEffect(SoundManager.Ch.UI, "getsome");
         rewardSlots[1].GetComponent<DefenceRewardSlot>().showRewardSlot();
     }
 
@@ -1269,7 +1269,7 @@ public class PopupDefenceOver : MonoBehaviour
 
     void rewardAppear3()
     {
-        SoundManager.playDefenceEffect(2, "getsome");
+        SoundManager.playDefenceEffect(SoundManager.Ch.UI, "getsome");
         rewardSlots[2].GetComponent<DefenceRewardSlot>().showRewardSlot();
     }
 
@@ -1315,7 +1315,7 @@ public class PopupDefenceOver : MonoBehaviour
 
     public static void setLosePopup()
     {
-        SoundManager.playDefenceEffect(2, "lose");
+        SoundManager.playDefenceEffect(SoundManager.Ch.UI, "lose");
 
         PopupLose.SetActive(true);
         loseBgAppear();
@@ -1361,14 +1361,14 @@ public class PopupDefenceOver : MonoBehaviour
     public void doRetry()
     {
         //재도전 기본 수치 초기화
-        SoundManager.playDefenceEffect(2, "click_button1");
+        SoundManager.playDefenceEffect(SoundManager.Ch.UI, "click_button1");
         DefenceLogic.isRetry = true;
         DefenceLogic.defenceStart(InterDefence.DefenceType.DEFENCE, 0);
     }
 
     public void doExit()
     {
-        SoundManager.playDefenceEffect(2, "click_button1");
+        SoundManager.playDefenceEffect(SoundManager.Ch.UI, "click_button1");
 
         if (InterDefence.type == InterDefence.DefenceType.DEFENCE)
         {
@@ -1398,7 +1398,7 @@ public class PopupDefenceOver : MonoBehaviour
 
     public void btnWin1()
     {
-        SoundManager.playDefenceEffect(2, "click_button1");
+        SoundManager.playDefenceEffect(SoundManager.Ch.UI, "click_button1");
         DefenceLogic.isRetry = true;
         DefenceLogic.defenceStart(InterDefence.DefenceType.DEFENCE, 0);
     }
@@ -1427,7 +1427,7 @@ public class PopupDefenceOver : MonoBehaviour
             MapData.prev_page_key = "tower";
         }
 
-        SoundManager.playDefenceEffect(2, "click_button1");
+        SoundManager.playDefenceEffect(SoundManager.Ch.UI, "click_button1");
         SceneControl.defenceToMain();
     }
 
@@ -1451,7 +1451,7 @@ public class PopupDefenceOver : MonoBehaviour
             }
             MapData.prev_page_key = "stage";
         }
-        SoundManager.playDefenceEffect(2, "click_button1");
+        SoundManager.playDefenceEffect(SoundManager.Ch.UI, "click_button1");
         SceneControl.defenceToMain();
     }
 
@@ -1468,7 +1468,7 @@ public class PopupDefenceOver : MonoBehaviour
             InterDialogue.textName2 = null;
         }
 
-        SoundManager.playDefenceEffect(2, "click_button1");
+        SoundManager.playDefenceEffect(SoundManager.Ch.UI, "click_button1");
         SceneControl.defenceToMain();
     }
 //------------------------------------------------------------------------------------------------------//

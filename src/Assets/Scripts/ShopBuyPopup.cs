@@ -111,7 +111,7 @@ public class ShopBuyPopup : MonoBehaviour
 
 	public void onClose()
 	{
-		SoundManager.playSound (2, "click_back");
+		SoundManager.playSound (SoundManager.Ch.UI, "click_back");
 		onEnd ();
 		this.basePopup.closePopup ();
 	}
@@ -133,7 +133,7 @@ public class ShopBuyPopup : MonoBehaviour
 	//구매하기
 	public void onClickBuy()
 	{
-		SoundManager.playSound (2, "click");
+		SoundManager.playSound (SoundManager.Ch.UI, "click");
 
 		if (this.ownItem != null) {
 			ShopLogic.reqShopBuy (this.ownShop, this.ownItem, this.closeSe);

@@ -42,7 +42,7 @@ public class ShopLevelPopup : MonoBehaviour
 
 	public void onYes()
 	{
-		SoundManager.playSound (2, "click_back");
+		SoundManager.playSound (SoundManager.Ch.UI, "click_back");
 		this.basePopup.closePopup ();
 		if (this.callback != null) {
 			this.callback ();

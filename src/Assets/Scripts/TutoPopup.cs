@@ -84,7 +84,7 @@ public class TutoPopup : MonoBehaviour
 
 	public void onClose()
 	{
-		SoundManager.playSound (2, "click_back");
+		SoundManager.playSound (SoundManager.Ch.UI, "click_back");
 		this.basePopup.closePopup ();
 		Quest2Data.doTutoIng = false;
 		Quest2Data.stateTutoPopup = false;
@@ -265,7 +265,7 @@ public class TutoPopup : MonoBehaviour
 		if (curQuest == null) {
 			return;
 		}
-		SoundManager.playSound (2, "click");
+		SoundManager.playSound (SoundManager.Ch.UI, "click");
 	}
 
 	private int completeIdx;

@@ -166,7 +166,7 @@ internal class PaySlot : MonoBehaviour
 
     public void onClickBuy()
     {
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
 
         StringBuilder msg = new StringBuilder();
         if (null != curIap)

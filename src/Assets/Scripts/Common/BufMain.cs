@@ -148,7 +148,7 @@ class BufMain : MonoBehaviour {
     }
 
 	public void onClickBuf() {
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
         if (bufList != null) {
 			GameView.loadPopupSimple("buf_info", bufList);
 		}

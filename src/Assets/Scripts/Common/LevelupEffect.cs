@@ -28,7 +28,7 @@ public class LevelupEffect : MonoBehaviour {
         canvasGroupObj.alpha = 1;
         objLevelUpEffect.SetActive(true);
 
-        SoundManager.playSound(2, "player_levelup");
+        SoundManager.playSound(SoundManager.Ch.UI, "player_levelup");
         StartCoroutine(onStartEffect());
     }
 

@@ -67,7 +67,7 @@ public class DefenceDeck
         if (DefenceMain.base1.money < cost || DefenceMain.isMaxObjectNum())
         {
             iTween.ShakePosition(a.go, new Vector3(5f, 0, 0), 0.5f);
-            SoundManager.playDefenceEffect(2, "error_001");
+            SoundManager.playDefenceEffect(SoundManager.Ch.UI, "error_001");
             return null;
         }
 

@@ -301,7 +301,7 @@ class SynthesisSlot : MonoBehaviour
 
         if (callbackThisClick != null)
         {
-            SoundManager.playSound(2, "click");
+            SoundManager.playSound(SoundManager.Ch.UI, "click");
             callbackThisClick(this.model);
         }
     }
@@ -315,7 +315,7 @@ class SynthesisSlot : MonoBehaviour
 
         if (selectSlot.addAll >= 10)
         {
-            SoundManager.playSound(2, "error_0610");
+            SoundManager.playSound(SoundManager.Ch.UI, "error_0610");
             return;
         }
 
@@ -331,7 +331,7 @@ class SynthesisSlot : MonoBehaviour
         {
             if(curHaveDict.Count >= 5)
             {
-                SoundManager.playSound(2, "error_0610");
+                SoundManager.playSound(SoundManager.Ch.UI, "error_0610");
                 GameView.loadNotice(L.get("ID_PAGE_SYNTHESIS_MSG_CARD_SELECT_ERROR_FULL_MAT"));
                 return;
             }
@@ -344,7 +344,7 @@ class SynthesisSlot : MonoBehaviour
             imptSlot = armySlot[sameCardIdx];
         }
 
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
 
         bool fullExpChk = false;
         int  totalExp = 0;
@@ -362,14 +362,14 @@ class SynthesisSlot : MonoBehaviour
 
                 if (slotCard.model.is_main > 0)
                 {
-                    SoundManager.playSound(2, "error_0610");
+                    SoundManager.playSound(SoundManager.Ch.UI, "error_0610");
                     GameView.loadNotice(L.get("ID_PAGE_SYNTHESIS_MSG_ERROR_MSG_NO_USE_MAT_MAIN_CARD"));
                     return;
                 }
 
                 if (CardData.getTotalCardCount() - curHaveDict.Count <= 4)
                 {
-                    SoundManager.playSound(2, "error_0610");
+                    SoundManager.playSound(SoundManager.Ch.UI, "error_0610");
                     GameView.loadNotice(L.get("ID_COMMON_TUTORIAL_MSG_LEAST_CARD_HAVE_ALERT_MSG"));
                     return;
                 }
@@ -388,14 +388,14 @@ class SynthesisSlot : MonoBehaviour
 
                 if (slotCard.model.is_main > 0)
                 {
-                    SoundManager.playSound(2, "error_0610");
+                    SoundManager.playSound(SoundManager.Ch.UI, "error_0610");
                     GameView.loadNotice(L.get("ID_PAGE_SYNTHESIS_MSG_ERROR_MSG_NO_USE_MAT_MAIN_CARD"));
                     return;
                 }
 
                 if (CardData.getTotalCardCount() - curHaveDict.Count <= 4)
                 {
-                    SoundManager.playSound(2, "error_0610");
+                    SoundManager.playSound(SoundManager.Ch.UI, "error_0610");
                     GameView.loadNotice(L.get("ID_COMMON_TUTORIAL_MSG_LEAST_CARD_HAVE_ALERT_MSG"));
                     return;
                 }
@@ -678,7 +678,7 @@ class SynthesisSlot : MonoBehaviour
     public void onClickRelease(int releaseIdx)
     {
         int sampleIdx = releaseIdx - 1;
-        SoundManager.playSound(2, "click_back");
+        SoundManager.playSound(SoundManager.Ch.UI, "click_back");
 
         if(releaseIdx <= 0)
         {
@@ -763,7 +763,7 @@ class SynthesisSlot : MonoBehaviour
 
         if (m_exist_count <= 0) return;
 
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
         CardLogic.doSynthesis(model.id, strCardArray.ToString());
     }
 

@@ -95,7 +95,7 @@ public class GachaLogic
 			Quest2Data.setQuest2List((ArrayList)res.data["quest2_list"]);
 		}		
 		CardData.update();
-		SoundManager.playSound(2, "good1");
+		SoundManager.playSound(SoundManager.Ch.UI, "good1");
 
 		if (GachaData.gachaEffectCallback != null)
 			GachaData.gachaEffectCallback();
@@ -130,7 +130,7 @@ public class GachaLogic
 		CardData.update();
 
 
-		SoundManager.playSound(2, "good1");
+		SoundManager.playSound(SoundManager.Ch.UI, "good1");
 
 		if (GachaData.gachaEffectCallback != null)
 			GachaData.gachaEffectCallback();

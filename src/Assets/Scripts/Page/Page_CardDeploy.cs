@@ -827,7 +827,7 @@ public class Page_CardDeploy : MonoBehaviour
 	// 창 닫기
 	public void onClose()
 	{
-		SoundManager.playSound(2, "click_back");
+		SoundManager.playSound(SoundManager.Ch.UI, "click_back");
 
 		if (MapData.prev_page_key != null && MapData.prev_page_key.Length > 0)
 		{
@@ -871,7 +871,7 @@ public class Page_CardDeploy : MonoBehaviour
 	// 상단 덱 버튼 선택
 	public void onClickTab(int tabNum)
 	{
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 
 		// 튜토리얼 중에는 다른 덱 선택 막기
 		if (PlayerData.player.tutorial <= 0 && tabNum > 1)
@@ -998,7 +998,7 @@ public class Page_CardDeploy : MonoBehaviour
 		{
 			if(paramSlot.deployIdx > 0)
 			{
-				SoundManager.playSound(2, "click_back");
+				SoundManager.playSound(SoundManager.Ch.UI, "click_back");
 
 				// 해제 알림 팝업 빼고 바로 실행
 				CardLogic.doReleaseOne(curTab, paramSlot.deployIdx);
@@ -1025,7 +1025,7 @@ public class Page_CardDeploy : MonoBehaviour
 	// 슬롯 클릭 시 발생하는 이벤트
 	public void onClickSlot(DeploySlot paramSlot)
 	{
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 		
 		// 첫 실행 : 슬롯교체를 열어준다.
 		if (statusDeploy == false)
@@ -1219,7 +1219,7 @@ public class Page_CardDeploy : MonoBehaviour
 	// 카드 정보 보기
 	public void onClickInfo()
 	{
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 
 		GameView.loadPage("card_info",true);
 	}
@@ -1227,7 +1227,7 @@ public class Page_CardDeploy : MonoBehaviour
 	//모두 내림
 	public void onClickReleaseAll()
 	{
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 
 		if (PlayerData.player.tutorial <= 0)
 		{
@@ -1259,7 +1259,7 @@ public class Page_CardDeploy : MonoBehaviour
 			return;
 		}
 
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 
 		// 카드 분류별 리스트 갱신
 		curSortTab = tabSortNum;

@@ -366,7 +366,7 @@ public class Page_Guild : MonoBehaviour
 
     public void onClickTab(int tab)
     {
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
 
         if (tab == 5)
         {
@@ -407,7 +407,7 @@ public class Page_Guild : MonoBehaviour
 
     public void onBack()
     {
-        SoundManager.playSound(2, "click_back");
+        SoundManager.playSound(SoundManager.Ch.UI, "click_back");
         GameView.loadPage("main");
     }
 
@@ -934,7 +934,7 @@ public class Page_Guild : MonoBehaviour
     // 연맹 만들기
     public void onClickGuildMake()
     {
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
 
         if (PlayerData.get().guild_id > 0)
         {
@@ -949,21 +949,21 @@ public class Page_Guild : MonoBehaviour
     // 모두 거절하기
     public void onClickAllCancel()
     {
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
         GuildLogic.reqGuildReqAllCancel(PlayerData.get().guild_id);
     }
 
     // 연맹 정보
     public void onClickGuildInfo()
     {
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
         GameView.loadPopupSimple("guild_info", GuildData.guild);
     }
 
     // 연맹 관리
     public void onClickGuildManage()
     {
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
         if (GuildData.player_guild.grade >= 2)
         {
             GameView.loadPopupSimple("guild_manage");
@@ -978,7 +978,7 @@ public class Page_Guild : MonoBehaviour
     // 채팅보내기
     public void sendMsg()
     {
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
         if (inputMsg.text == null || inputMsg.text.Length <= 0)
         {
             return;
@@ -991,7 +991,7 @@ public class Page_Guild : MonoBehaviour
 
     public void onClickOpenBanq()
     {
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
 
         GameView.loadPopupSimple("banq");
     }
@@ -1004,7 +1004,7 @@ public class Page_Guild : MonoBehaviour
             return;
         }
 
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
 
         if (inputSearch.text == null || inputSearch.text.Length <= 0)
         {
@@ -1023,7 +1023,7 @@ public class Page_Guild : MonoBehaviour
             return;
         }
 
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
         GuildLogic.reqGuildListOther(1);
     }
 
@@ -1035,7 +1035,7 @@ public class Page_Guild : MonoBehaviour
             return;
         }
 
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
         GuildLogic.reqGuildListOther(2);
     }
 
@@ -1047,7 +1047,7 @@ public class Page_Guild : MonoBehaviour
             return;
         }
 
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
         GuildLogic.reqGuildListOther(3);
     }
 
@@ -1075,7 +1075,7 @@ public class Page_Guild : MonoBehaviour
             return;
         }
 
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
         PlayerLogic.reqJoinBanq(banq.id);
     }
 

@@ -96,7 +96,7 @@ public class QuestPopup : MonoBehaviour
 
     public void onClose ()
     {
-        SoundManager.playSound(2, "click_back");
+        SoundManager.playSound(SoundManager.Ch.UI, "click_back");
         basePopup.closePopup ();
     }
 
@@ -253,7 +253,7 @@ public class QuestPopup : MonoBehaviour
 
     public void onClickTab (int tab)
     {
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
 
         curTab = tab;
 
@@ -266,7 +266,7 @@ public class QuestPopup : MonoBehaviour
     {
         canvasGroupObj.alpha = 1f;
         objLevelUpEffect.SetActive(true);
-        SoundManager.playSound(2, "player_levelup");
+        SoundManager.playSound(SoundManager.Ch.UI, "player_levelup");
         StartCoroutine(onStartEffect());
     }
 

@@ -87,7 +87,7 @@ public class RankPopup : MonoBehaviour
 
     public void onClickTab(int tab)
     {
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
 
         curTab = tab;
 
@@ -323,13 +323,13 @@ public class RankPopup : MonoBehaviour
 
     public void onClose()
     {
-        SoundManager.playSound(2, "click_back");
+        SoundManager.playSound(SoundManager.Ch.UI, "click_back");
 		basePopup.closePopup();
     }
 
     public void onClickPrev()
     {
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
 
         page--;
 
@@ -338,7 +338,7 @@ public class RankPopup : MonoBehaviour
 
     public void onClickNext()
     {
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
 
         page++;
 

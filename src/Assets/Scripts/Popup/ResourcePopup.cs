@@ -48,7 +48,7 @@ public class ResourcePopup : MonoBehaviour
 
     public void onClose()
     {
-        SoundManager.playSound(2, "click_back");
+        SoundManager.playSound(SoundManager.Ch.UI, "click_back");
         onEnd();
         basePopup.closePopup();
     }
@@ -129,6 +129,6 @@ public class ResourcePopup : MonoBehaviour
 
 	public void openHelp ()
     {
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 	}
 }

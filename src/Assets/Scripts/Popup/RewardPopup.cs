@@ -52,7 +52,7 @@ public class RewardPopup : MonoBehaviour
 
 	public void onClose()
     {
-		SoundManager.playSound(2, "click_back");
+		SoundManager.playSound(SoundManager.Ch.UI, "click_back");
 		onEnd ();
 
         if(callback != null)

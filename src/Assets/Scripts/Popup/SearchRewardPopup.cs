@@ -157,7 +157,7 @@ public class SearchRewardPopup : MonoBehaviour
     //Close
     public void onClose()
     {
-        SoundManager.playSound(2, "click_back");
+        SoundManager.playSound(SoundManager.Ch.UI, "click_back");
         onEnd();
         basePopup.closePopup();
 
@@ -175,7 +175,7 @@ public class SearchRewardPopup : MonoBehaviour
     {
         if (!onClickChkReward)
         {
-            SoundManager.playSound(2, "click");
+            SoundManager.playSound(SoundManager.Ch.UI, "click");
             SearchLogic.getSearchReward(setReward);
             onClickChkReward = true;
         }

@@ -76,7 +76,7 @@ public class AttendancePopup : MonoBehaviour {
 
 
     public void onClose() {
-        SoundManager.playSound(2, "click_back");
+        SoundManager.playSound(SoundManager.Ch.UI, "click_back");
         PlayerAttendance pa = AttendanceLogic.getPlayerAttendance();
         if ( type == 1 && pa.btype_id > 0 && pa.btype_status > 0 && nextOpen) {
             type = 2;
@@ -250,7 +250,7 @@ public class AttendancePopup : MonoBehaviour {
             return;
         if (type == 0)
             return ;
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
         AttendanceLogic.doAttendanceGetRewardLast(type, curModel.id);
         
     }

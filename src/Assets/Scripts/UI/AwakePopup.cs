@@ -214,7 +214,7 @@ public class AwakePopup : MonoBehaviour {
             return;
         }
 
-        SoundManager.playSound(2, "click_back");
+        SoundManager.playSound(SoundManager.Ch.UI, "click_back");
         onEnd();
         basePopup.closePopup();
     }
@@ -223,7 +223,7 @@ public class AwakePopup : MonoBehaviour {
     }
 
     public void onClickAwake() {
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
         if (!isAwake) {
             GameView.loadNotice(L.get("ID_COMMON_CONST_MSG_AWAKE_REQ_NO_COND"));
             return;

@@ -143,7 +143,7 @@ public class BanqPopup : MonoBehaviour {
     }
 
     public void onClose() {
-        SoundManager.playSound(2, "click_back");
+        SoundManager.playSound(SoundManager.Ch.UI, "click_back");
         onEnd();
         basePopup.closePopup();
     }
@@ -152,7 +152,7 @@ public class BanqPopup : MonoBehaviour {
     }
 
     public void onClickMake() {
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
         PlayerLogic.reqBanqOpen(curModel.id, this.onClose);
     }
 
@@ -168,7 +168,7 @@ public class BanqPopup : MonoBehaviour {
     }
 
     public void onClickOpen() {
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
     }
 
     private void updateCounter() {

@@ -37,7 +37,7 @@ public class BasePopup : MonoBehaviour {
 
     private void onYes() {
 
-        SoundManager.playSound(2, "click_back");
+        SoundManager.playSound(SoundManager.Ch.UI, "click_back");
         basePopup.closePopup();
 
         if (callback != null) {

@@ -46,7 +46,7 @@ public class BattleLogPopup : MonoBehaviour {
     }
 
     public void onClose() {
-        SoundManager.playSound(2, "click_back");
+        SoundManager.playSound(SoundManager.Ch.UI, "click_back");
         onEnd();
         basePopup.closePopup();
     }
@@ -117,6 +117,6 @@ public class BattleLogPopup : MonoBehaviour {
     }
 
     public void openHelp() {
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
     }
 }

@@ -83,7 +83,7 @@ public class BattleResultPopup : MonoBehaviour {
 	}
 
     public void onClose() {
-        SoundManager.playSound(2, "click_back");
+        SoundManager.playSound(SoundManager.Ch.UI, "click_back");
         basePopup.closePopup();
     }
 }

@@ -193,7 +193,7 @@ public class Page_Research : MonoBehaviour
 	// 홈으로
 	public void onClickBack()
 	{
-		SoundManager.playSound(2, "click_back");
+		SoundManager.playSound(SoundManager.Ch.UI, "click_back");
 		GameView.loadPage("main", true);
 	}
 
@@ -212,7 +212,7 @@ public class Page_Research : MonoBehaviour
 
 	public void clickTab(int tab)
 	{
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 		curTab = tab;
 		Build();
 	}

@@ -93,7 +93,7 @@ class EventQuestSlot : MonoBehaviour {
 	}
 
 	public void onClickReward() {
-		SoundManager.playSound (2, "click");
+		SoundManager.playSound (SoundManager.Ch.UI, "click");
 		if (chkQuest != null) {
 			QuestLogic2.doCompleteQuestGroup2Event (chkQuest, onUpdateEvent);
 		}

@@ -46,7 +46,7 @@ class TabButton : MonoBehaviour {
 	}
 
 	public void onClick() {
-		SoundManager.playSound (2, "click");
+		SoundManager.playSound (SoundManager.Ch.UI, "click");
 		if (clickCallback != null && curEvent != null) {
 			this.clickCallback (idx);
 		}

@@ -133,7 +133,7 @@ public class DefenceStage : MonoBehaviour
 
                     int cnt = (int)castle.stat[DUnit.Stat.Range] * 3;
 
-                    SoundManager.playDefenceEffect(2, "rainofarrow");
+                    SoundManager.playDefenceEffect(SoundManager.Ch.UI, "rainofarrow");
 
                     for (int i = 0; i < cnt; i++)
                     {
@@ -166,7 +166,7 @@ public class DefenceStage : MonoBehaviour
                     
                     int cnt = (int)castle.stat[DUnit.Stat.Range] * 3;
 
-                    SoundManager.playDefenceEffect(2, "rainofarrow");
+                    SoundManager.playDefenceEffect(SoundManager.Ch.UI, "rainofarrow");
 
                     for (int i = 0; i < cnt; i++)
                     {

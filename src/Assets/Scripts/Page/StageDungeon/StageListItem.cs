@@ -278,7 +278,7 @@ class StageListItem: MonoBehaviour {
 	
 	public void onClickInfo() {
 		if(model != null) {
-            SoundManager.playSound(2, "click");
+            SoundManager.playSound(SoundManager.Ch.UI, "click");
 
             if (!chkEnable) {
                 return;

@@ -197,7 +197,7 @@ class TutoSlot : MonoBehaviour {
             return;
 
         }
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
 
         if (Quest2Data.tutoCloseCallback != null) {
             Quest2Data.tutoCloseCallback();

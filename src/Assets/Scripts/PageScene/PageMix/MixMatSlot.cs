@@ -250,7 +250,7 @@ public class MixMatSlot : MonoBehaviour {
             return;
         }
 
-        SoundManager.playSound(2, "click");
+        SoundManager.playSound(SoundManager.Ch.UI, "click");
 
         if (curCard != null) {
             if (selectable) {

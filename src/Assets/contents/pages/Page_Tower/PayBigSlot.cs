@@ -105,7 +105,7 @@ class PayBigSlot : MonoBehaviour
 	}
 	
 	public void onClickBuy(){
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 		StringBuilder sb = new StringBuilder();
 		if(curIap != null){
 			if(curIap.type == 1 || curIap.type == 2){

@@ -602,7 +602,7 @@ public class Page_Relation : MonoBehaviour
 
 	public void goRight ()
 	{
-		SoundManager.playSound (2, "click");
+		SoundManager.playSound (SoundManager.Ch.UI, "click");
 
 
 		curCardIdx++;
@@ -616,7 +616,7 @@ public class Page_Relation : MonoBehaviour
 
 	public void goLeft ()
 	{
-		SoundManager.playSound (2, "click");
+		SoundManager.playSound (SoundManager.Ch.UI, "click");
 		curCardIdx--;
 		if (curCardIdx <= 0) {
 			curCardIdx = 0;
@@ -628,7 +628,7 @@ public class Page_Relation : MonoBehaviour
 
 	public void onBack ()
 	{
-		SoundManager.playSound (2, "click_back");
+		SoundManager.playSound (SoundManager.Ch.UI, "click_back");
 		GameView.loadPage ("main", true);
 
 
@@ -636,7 +636,7 @@ public class Page_Relation : MonoBehaviour
 
 	public void onFav ()
 	{
-		SoundManager.playSound (2, "click");
+		SoundManager.playSound (SoundManager.Ch.UI, "click");
 		Card viewCard = null;
 		int viewCount = viewCardList.Count;
 		if (curCardIdx > viewCount - 1) {
@@ -652,7 +652,7 @@ public class Page_Relation : MonoBehaviour
 
 	public void onUnFav ()
 	{
-		SoundManager.playSound (2, "click");
+		SoundManager.playSound (SoundManager.Ch.UI, "click");
 		Card viewCard = null;
 		int viewCount = viewCardList.Count;
 		if (curCardIdx > viewCount - 1) {
@@ -668,7 +668,7 @@ public class Page_Relation : MonoBehaviour
 
 	public void onToggle ()
 	{
-		SoundManager.playSound (2, "click");
+		SoundManager.playSound (SoundManager.Ch.UI, "click");
 		if (this.curMode == 1) {
 			this.setCardList (2);
 			this.Build ();
@@ -680,7 +680,7 @@ public class Page_Relation : MonoBehaviour
 
 	public void doGift ()
 	{
-		SoundManager.playSound (2, "click");
+		SoundManager.playSound (SoundManager.Ch.UI, "click");
 		Card curCard = this.getCurCard ();
 
 		if (curCard != null) {
@@ -691,7 +691,7 @@ public class Page_Relation : MonoBehaviour
 
 	public void onClickSay ()
 	{
-		SoundManager.playSound (2, "click");
+		SoundManager.playSound (SoundManager.Ch.UI, "click");
 		Card curCard = this.getCurCard ();
 		this.onClickSayNo ();
 		if (curCard != null) {
@@ -719,7 +719,7 @@ public class Page_Relation : MonoBehaviour
 	public void DialogGift ()
 	{
 		Card curCard = this.getCurCard ();
-		SoundManager.playSound (2, "relationship");
+		SoundManager.playSound (SoundManager.Ch.UI, "relationship");
 
 		onGiftEffect ();
 
@@ -825,7 +825,7 @@ public class Page_Relation : MonoBehaviour
 
 	public void onClickMainCard ()
 	{
-		SoundManager.playSound (2, "click");
+		SoundManager.playSound (SoundManager.Ch.UI, "click");
 		Card curCard = this.getCurCard ();
 
 		if (curCard != null) {
@@ -955,6 +955,6 @@ public class Page_Relation : MonoBehaviour
 
 	public void onClickCollectionGift ()
 	{
-		SoundManager.playSound (2, "click");
+		SoundManager.playSound (SoundManager.Ch.UI, "click");
 	}
 }

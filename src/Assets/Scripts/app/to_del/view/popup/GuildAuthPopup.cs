@@ -78,7 +78,7 @@ public class GuildAuthPopup : MonoBehaviour {
 	}
 
 	public void onClose() {
-		SoundManager.playSound(2, "click_back");
+		SoundManager.playSound(SoundManager.Ch.UI, "click_back");
 		onEnd();
 		basePopup.closePopup();
 	}
@@ -87,7 +87,7 @@ public class GuildAuthPopup : MonoBehaviour {
 	}
 
 	public void onClickAuth() {
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 
 		GuildLogic.reqAuthMasterSe(Build);
 	}

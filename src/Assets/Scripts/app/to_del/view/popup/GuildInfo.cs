@@ -120,7 +120,7 @@ public class GuildInfo : MonoBehaviour {
 	}
 
 	public void onClose() {
-		SoundManager.playSound(2, "click_back");
+		SoundManager.playSound(SoundManager.Ch.UI, "click_back");
 		onEnd();
 		basePopup.closePopup();
 	}
@@ -129,7 +129,7 @@ public class GuildInfo : MonoBehaviour {
 	}
 
 	public void onClickBtn() {
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 
 		int guild_id = PlayerData.get().guild_id;
 		if(guild_id>0) {

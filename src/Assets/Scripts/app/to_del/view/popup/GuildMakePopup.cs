@@ -136,19 +136,19 @@ public class GuildMakePopup : MonoBehaviour {
 	}
 
 	public void onClickType(int type) {
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 		curType = type;
 		procType();
 	}
 
 	public void onClickPublic(int isPublic) {
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 		curPublic = isPublic;
 		procPublic();
 	}
 
 	public void onClose() {
-		SoundManager.playSound(2, "click_back");
+		SoundManager.playSound(SoundManager.Ch.UI, "click_back");
 		onEnd();
 		basePopup.closePopup();
 	}
@@ -157,7 +157,7 @@ public class GuildMakePopup : MonoBehaviour {
 	}
 
 	public void onClickMake() {
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 
 		GuildLogic.reqGuildMake(curType,curPublic-1,inputName.text,inputDetail.text,onClose);
 	}

@@ -190,25 +190,25 @@ public class GuildManagePopup : MonoBehaviour {
 	}
 
 	public void onClickType(int type) {
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 		curType = type;
 		procType();
 	}
 
 	public void onClickPublic(int isPublic) {
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 		curPublic = isPublic;
 		procPublic();
 	}
 
 	public void onClose() {
-		SoundManager.playSound(2, "click_back");
+		SoundManager.playSound(SoundManager.Ch.UI, "click_back");
 		onEnd();
 		basePopup.closePopup();
 	}
 
 	public void onClickRight() {
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 		curImageIdx++;
 		if(curImageIdx>GuildData.maxGuildLevel) {
 			curImageIdx = GuildData.maxGuildLevel;
@@ -218,7 +218,7 @@ public class GuildManagePopup : MonoBehaviour {
 	}
 
 	public void onClickLeft() {
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 		curImageIdx--;
 		if(curImageIdx<1) {
 			curImageIdx = 1;
@@ -231,7 +231,7 @@ public class GuildManagePopup : MonoBehaviour {
 	}
 
 	public void doClickMod() {
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 
 		if(isValidImg<1) {
 			GameView.loadNotice(L.get("ID_COMMON_CONST_MSG_GUILD_MOD_ERROR_MASCOT"));
@@ -241,7 +241,7 @@ public class GuildManagePopup : MonoBehaviour {
 	}
 
 	public void onClickAuthMaster() {
-		SoundManager.playSound(2, "click");
+		SoundManager.playSound(SoundManager.Ch.UI, "click");
 		GuildLogic.reqAuthMaster(Build);
 	}
 }
