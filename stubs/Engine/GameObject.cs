@@ -1,7 +1,6 @@
 // Stand-in for Unity's GameObject: name, active flag, components, Find by name/path (a path nothing made answers with blank placeholders).
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine
 {

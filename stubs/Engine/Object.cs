@@ -98,7 +98,6 @@ namespace UnityEngine
     static class Cloner
     {
         static readonly Assembly engineAsm = typeof(Object).Assembly;
-        const int ArrayLength = 24;
 
         // The copy keeps the original's local position; with no parent it becomes a root of the current scene.
         internal static Object Instantiate(Object original, Transform parent)
