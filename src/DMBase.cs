@@ -216,26 +216,26 @@ public class DMBase
     public void initDefenceBase()
     {
         castleLevel = 1;
-        maxLevel = (int)PlayerData.getDefenceBase((int)DefenceMain.DefenceBaseID.MAX_LEVEL, 1);
-        maxMoneyBase = (int)PlayerData.getDefenceBase((int)DefenceMain.DefenceBaseID.BASE_MAX_MONEY, 1);
-        maxMoneyLimit = (int)PlayerData.getDefenceBase((int)DefenceMain.DefenceBaseID.MAX_MONEY_LIMIT, 1);
-        moneyPerSecondBase = PlayerData.getDefenceBase((int)DefenceMain.DefenceBaseID.BASE_MPS, 1);
-        mpsMinusDiff = (PlayerData.getDefenceBase((int)DefenceMain.DefenceBaseID.MPS_MINUS_PER_CARD, 1) != 0) ? PlayerData.getDefenceBase((int)DefenceMain.DefenceBaseID.MPS_MINUS_PER_CARD, 1) : DEFAULT_MINUS_MPS;
-        minMps = PlayerData.getDefenceBase((int)DefenceMain.DefenceBaseID.MIN_MPS, 1);
+        maxLevel = (int)PlayerData.getDefenceBase(6, 1);
+        maxMoneyBase = (int)PlayerData.getDefenceBase(7, 1);
+        maxMoneyLimit = (int)PlayerData.getDefenceBase(8, 1);
+        moneyPerSecondBase = PlayerData.getDefenceBase(9, 1);
+        mpsMinusDiff = (PlayerData.getDefenceBase(11, 1) != 0) ? PlayerData.getDefenceBase(11, 1) : DEFAULT_MINUS_MPS;
+        minMps = PlayerData.getDefenceBase(10, 1);
         mpsDiff = new float[maxLevel];
         upgradeCost = new int[maxLevel];
         for (int i = 0; i < mpsDiff.Length; i++)
         {
-            mpsDiff[i] = PlayerData.getDefenceBase((int)DefenceMain.DefenceBaseID.ADDED_MPS, i + 1);
-            upgradeCost[i] = (int)PlayerData.getDefenceBase((int)DefenceMain.DefenceBaseID.UPGRADE_COST, i + 1);
+            mpsDiff[i] = PlayerData.getDefenceBase(12, i + 1);
+            upgradeCost[i] = (int)PlayerData.getDefenceBase(5, i + 1);
         }
         UpgradeCost = upgradeCost;
         MpsDiff = mpsDiff;
 
-        castleAtkCoolTime = (PlayerData.getDefenceBase((int)DefenceMain.DefenceBaseID.ARROW_COOLTIME, 1) != 0) ? PlayerData.getDefenceBase((int)DefenceMain.DefenceBaseID.ARROW_COOLTIME, 1) : DEFAULT_ARROW_COOLTIME;
+        castleAtkCoolTime = (PlayerData.getDefenceBase(3, 1) != 0) ? PlayerData.getDefenceBase(3, 1) : DEFAULT_ARROW_COOLTIME;
 
-        killBonusCount = (int)PlayerData.getDefenceBase((int)DefenceMain.DefenceBaseID.KILL_BONUS_COUNT, 1);
-        killBonusMoney = PlayerData.getDefenceBase((int)DefenceMain.DefenceBaseID.MONEY_PER_KILL, 1);
+        killBonusCount = (int)PlayerData.getDefenceBase(14, 1);
+        killBonusMoney = PlayerData.getDefenceBase(13, 1);
     }
 
     public void setGenPoint()
