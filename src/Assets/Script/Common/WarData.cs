@@ -53,12 +53,12 @@ class WarData
 		if (player_war != null)
 		{
 			player_war.makeRemainTime();
-		}
 		
-		Log.i("player_war.grade1 = " + player_war.grade1 + ", player_war.grade2  = " + player_war.grade2 + ", player_war.point1 = " + player_war.point1 + ", player_war point2 = " + player_war.point2 + ", status = " + player_war.status);
-		if (player_war.bp_update_remain > 0)
-		{
-			bpTimer.setCount(player_war.bp_update_remain);
+			Log.i("player_war.grade1 = " + player_war.grade1 + ", player_war.grade2  = " + player_war.grade2 + ", player_war.point1 = " + player_war.point1 + ", player_war point2 = " + player_war.point2 + ", status = " + player_war.status);
+			if (player_war.bp_update_remain > 0)
+			{
+				bpTimer.setCount(player_war.bp_update_remain);
+			}
 		}
 	}
 	
