@@ -823,7 +823,7 @@ public class DSkillEff {
                     }
                     else if(skill.target == "OppoUnit" || skill.target == "AllyUnit")
                     {
-                        pos.x = targetUnit.spineObject.transform.position.x;
+                        pos.x = targetBase.headUnit.spineObject.transform.position.x;
                         pos.y = Y;
                         pos.z = -(maxY - Y) / (maxY - minY);
                     }

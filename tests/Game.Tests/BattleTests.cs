@@ -82,6 +82,16 @@ public class BattleTests
     }
 
     [Fact]
+    public void anAttackSkillAtAnEnemyUnitWithoutATargetIsCast()
+    {
+        startStageBattle(2, 1);
+        CardData.getSkillModel(5011).effect = "";   // a one-target attack: no AttackAll spread
+        DefenceMain.useCard(true, new DefenceCard(CardData.get(5011)));
+        EngineLoop.run(1f);
+        Assert.Empty(EngineLoop.exceptions);
+    }
+
+    [Fact]
     public void damageIsAtLeastAThirdOfTheAttackAndACriticalAddsItsPower()
     {
         startStageBattle(2, 1);
