@@ -51,6 +51,30 @@ public class QuestDialogueTests
     }
 
     [Fact]
+    public void aQuestsProgressKeepsTheMainQuest()
+    {
+        toMainWithQuests();
+        Assert.Equal(301, Quest2Data.mainQuestQcode);
+        GameObject.Find("/page_main").SendMessage("clickMenu", "gacha");
+        TestGame.runUntil(() => TestGame.active<Page_Gacha>() != null);
+        find<GachaListItem>(i => i.textName.text == "ノーマル召喚").SendMessage("onClickGacha");
+        TestGame.runUntil(() => Quest2Data.getQuest2(101).count == 1);
+        Assert.Equal(301, Quest2Data.mainQuestQcode);
+        Assert.Empty(EngineLoop.exceptions);
+    }
+
+    [Fact]
+    public void theTutorialWindowOfAQuestWithoutGroupDataOpens()
+    {
+        TestGame.server.state.list("quest2").Find("qcode", 301).Set("group_id", 41);
+        toMainWithQuests();
+        TestGame.active<Page_Main>().onClickTutorialBtn();
+        TestGame.runUntil(() => TestGame.active<TutoPopup>() != null);
+        EngineLoop.run(1f);
+        Assert.Empty(EngineLoop.exceptions);
+    }
+
+    [Fact]
     public void localProgressSendsCheckReadyAtItsCount()
     {
         toMainWithQuests();   // quest 106: reach_quest2_count, max_count 1

@@ -155,6 +155,9 @@ class Quest2Data {
             Quest2 quest2 = obj as Quest2;
             setQuest2One(quest2);
         }
+        if(!isFirst){
+            chkAndSetMainQuest();
+        }
         onQuestChangeUpdate();
     }
 

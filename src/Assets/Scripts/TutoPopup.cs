@@ -130,12 +130,12 @@ public class TutoPopup : MonoBehaviour
 		Quest2Model questmodel1 = Quest2Data.getModelOne (curQuest.group_id);
 		if (questmodel1 != null) {
 			this.textTitle.text = questmodel1.group_name;
-		}
 
-		this.textLastDetail.text = L.get ("ID_POPUP_TUTORIAL_MSG_LAST_NOTICE_COMPLETE_NOTICE", questmodel1.name);
-		this.lastReward.gameObject.SetActive (true);
-		this.lastReward.BuildEffectSimple (new RewardItem (questmodel1.group_reward));
-		this.lastReward.setClick (true);
+			this.textLastDetail.text = L.get ("ID_POPUP_TUTORIAL_MSG_LAST_NOTICE_COMPLETE_NOTICE", questmodel1.name);
+			this.lastReward.gameObject.SetActive (true);
+			this.lastReward.BuildEffectSimple (new RewardItem (questmodel1.group_reward));
+			this.lastReward.setClick (true);
+		}
 
 		List<Quest2Model> questmodels = Quest2Data.getQuest2ModelList(curQuest.group_id);
 		if (questmodels == null || questmodels.Count <= 0) {
