@@ -100,7 +100,7 @@ public class Gacha : MonoBehaviour
     //今表示してる結果カードが見える演出の奴のカードの箱？んー？
     private List<GameObject> resultItemSlot;
     //キャラのカードのリスト
-    private static List<Card> cardList;
+    private static List<GachaCard> cardList;
     //ガチャのなんか
     private List<Sprite> gradeTexture;
     //スパインのアセットデータ　キャラ(spriteになんとかしてるので関係なし)
@@ -249,7 +249,7 @@ public class Gacha : MonoBehaviour
      **/
     public static void initCardList()
     {
-        cardList = new List<Card>();
+        cardList = new List<GachaCard>();
         cardList.Clear();
     }
 
@@ -272,8 +272,8 @@ public class Gacha : MonoBehaviour
             if (tmpGacha == null || tmpGacha.Length <= 0)
             {
                 master.gacha_count = 0;
-                cardList.Add(master);
                 GachaCard gc = new GachaCard(master, master.gacha_count);
+                cardList.Add(gc);
             }
             else
             {
@@ -286,8 +286,8 @@ public class Gacha : MonoBehaviour
                     if (gacha_count > 0)
                     {
                         master.gacha_count = gacha_count;
-                        cardList.Add(master);
                         GachaCard gc = new GachaCard(master, master.gacha_count);
+                        cardList.Add(gc);
                     }
                 }
             }
@@ -392,11 +392,11 @@ public class Gacha : MonoBehaviour
         //gacha_countっていう奴でカード枚数の分な～　結果次第でレアリティとか名前とかセットするな～
         for (int i = 0;i < cardList.Count; i++)
         {
-            var tmp = cardList[i];
-            var gc = new GachaCard(tmp, tmp.gacha_count);
+            var tmp = cardList[i].card;
+            var gc = cardList[i];
             gcQueue.Enqueue(gc);
 
-            resultItemSlot[i].GetComponent<GachaCardSlot>().Build(tmp, tmp.gacha_count, false);
+            resultItemSlot[i].GetComponent<GachaCardSlot>().Build(tmp, gc.count, false);
             resultItemSlot[i].SetActive(true);
 
 

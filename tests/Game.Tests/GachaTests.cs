@@ -42,6 +42,19 @@ public class GachaTests
     }
 
     [Fact]
+    public void eachCountOfACardDrawnTwiceHasItsSlot()
+    {
+        openGachaItem("ノーマル召喚").SendMessage("onClickGacha");
+        TestGame.runUntil(() => TestGame.active<Gacha>() != null);
+        Gacha.initCardList();
+        Gacha.addGachaCard(new Card { card_id = 1041, gacha = "1 2" });
+        Gacha gacha = TestGame.active<Gacha>();
+        gacha.initGacha();
+        string[] counts = gacha.gachaResultObject.GetComponentsInChildren<GachaCardSlot>(true).Select(s => s.textCount.text).ToArray();
+        Assert.Equal(new[] { "x1", "x2" }, counts.Take(2).ToArray());
+    }
+
+    [Fact]
     public void aDrawLowersTheGemsShownAndADrawPastThemOffersTheShop()
     {
         TestGame.server.state.player.Set("cash", 300);
