@@ -11,7 +11,7 @@ public class GachaTests
         TestGame.start();
     }
 
-    static GachaListItem openGachaItem(string name)
+    internal static GachaListItem openGachaItem(string name)
     {
         TestGame.toMain();
         GameObject.Find("/page_main").SendMessage("clickMenu", "gacha");

@@ -53,11 +53,10 @@ public class QuestDialogueTests
     [Fact]
     public void aQuestsProgressKeepsTheMainQuest()
     {
-        toMainWithQuests();
+        GachaListItem item = GachaTests.openGachaItem("ノーマル召喚");
+        TestGame.runUntil(() => Quest2Data.getQuest2(104) != null);
         Assert.Equal(301, Quest2Data.mainQuestQcode);
-        GameObject.Find("/page_main").SendMessage("clickMenu", "gacha");
-        TestGame.runUntil(() => TestGame.active<Page_Gacha>() != null);
-        find<GachaListItem>(i => i.textName.text == "ノーマル召喚").SendMessage("onClickGacha");
+        item.SendMessage("onClickGacha");
         TestGame.runUntil(() => Quest2Data.getQuest2(101).count == 1);
         Assert.Equal(301, Quest2Data.mainQuestQcode);
         Assert.Empty(EngineLoop.exceptions);
